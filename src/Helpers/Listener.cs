@@ -1,0 +1,22 @@
+using System;
+using UnityEngine;
+
+namespace Helpers
+{
+    public static class Listener
+    {
+        public static void Create<T>(ref T listener) where T : new()
+        {
+            if(listener == null)
+                listener = new T();
+        }
+        
+        public static void Dispose<T>(ref T listener) where T : IDisposable
+        {
+            if (listener != null)
+                listener.Dispose();
+            
+            listener = default;
+        }
+    }
+}

@@ -1,0 +1,46 @@
+using UnityEngine;
+
+/// <summary>
+/// Desaturates and darkens cloud sprites until progress reaches firstNodeIndex.
+/// </summary>
+public class SaturationClouds : MonoBehaviour
+{
+    public int firstNodeIndex;
+    SpriteRenderer[] sprites;
+
+    const string saturationID = "_saturation";
+    /// <summary>
+    /// Both constants hold the same property name, so only one shader property gets written.
+    /// </summary>
+    const string brigthnessID = "_saturation";
+
+    private void Start()
+    {
+        ProgressMapViewController.Instance.OnUnlockChanged += SetupSaturation;
+
+        sprites = GetComponentsInChildren<SpriteRenderer>();
+
+        if (ProgressMapViewController.Instance.editorMode)
+        {
+            SetupSaturation(0);
+            return;
+        }
+
+        // AuxIndex is one-based, while OnUnlockChanged later passes the unlocked node's one-based
+        // number.
+        SetupSaturation(ProgressMapService.Instance.AuxIndex - 1);
+    }
+    void SetupSaturation(int _index)
+    {
+        float saturationValue = _index >= firstNodeIndex ? 1 : 0;
+        float brightnessValue = _index >= firstNodeIndex ? 1 : 0.1f;
+
+        foreach (var sprite in sprites)
+        {
+            // Accessing .material creates a per-renderer material instance.
+            sprite.material.SetFloat(saturationID, saturationValue);
+            // The second write overwrites the first, so the final value is brightnessValue.
+            sprite.material.SetFloat(saturationID, brightnessValue);
+        }
+    }
+}

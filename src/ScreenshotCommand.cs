@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ScreenshotCommand : MonoBehaviour
+{
+    public void Handle_OnCommand()
+    {
+    }
+}

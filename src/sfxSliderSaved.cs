@@ -1,0 +1,27 @@
+using UnityEngine.UI;
+using UnityEngine;
+
+public class sfxSliderSaved : MonoBehaviour
+{
+    [SerializeField] private Slider slider;
+
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+        
+    }
+
+    public void sfxSliderChanged()
+    {
+        // Stored under "sfxSlider" on every change and written to disk on quit.
+        PlayerPrefs.SetFloat("sfxSlider", slider.value); 
+    }
+    
+    void OnApplicationQuit()
+    {
+        PlayerPrefs.Save();
+    }
+}
