@@ -19,13 +19,13 @@ public class Flash : MonoBehaviour
     /// The byte key wraps after 255 starts (255 + 1 becomes 0). A stale loop would only match again
     /// if exactly 256 starts happened within one frame.
     /// </summary>
-    public void StartFlashLoop(System.Action _callback)
+    public void StartFlashLoop(System.Action _callback = null)
     {
         byte key = (byte)(animKey + 1);
         animKey = key;
         StartCoroutine(LoopSequence(_callback, key));
     }
-    public void StartFlashBreak(System.Action _callback)
+    public void StartFlashBreak(System.Action _callback = null)
     {
         byte key = (byte)(animKey + 1);
         animKey = key;

@@ -20,14 +20,14 @@ public class HubTimeMachine : MonoBehaviour
     public bool locked; 
     public BoxCollider2D collider;
     public GameObject lockObject;
-    CrossfadeController crossfadeCtrl;
+    CurtainController crossfadeCtrl;
 
     private void Start()
     {
         thePlayer = GameObject.FindGameObjectWithTag("Player").GetComponent<Player>();
         GameStateService.Instance.Lives = 3;
 
-        crossfadeCtrl = GameObject.FindObjectOfType<CrossfadeController>();
+        crossfadeCtrl = GameObject.FindObjectOfType<CurtainController>();
 
         // The journey is cleared here so that GetNextLevel(1) in Warp starts from the beginning.
         JourneyProgressionService.Instance.ClearJourney(true);
@@ -81,7 +81,7 @@ public class HubTimeMachine : MonoBehaviour
 
         if (crossfadeCtrl != null)
         {
-            crossfadeCtrl.PlayStartAnimation();
+            crossfadeCtrl.PlayOutro();
         }
 
         yield return new WaitForSeconds(1);

@@ -21,12 +21,12 @@ public class ImpossibleModeTimeMachine : MonoBehaviour
     public int startLivesForThisMode = 3;
 
     Player player;
-    CrossfadeController crossfadeCtrl;
+    CurtainController crossfadeCtrl;
 
     void Start()
     {
         player = FindObjectOfType<Player>();
-        crossfadeCtrl = FindObjectOfType<CrossfadeController>();
+        crossfadeCtrl = FindObjectOfType<CurtainController>();
 
         // The mode flag is reset on every hub load, so only this portal's warp turns it on for a
         // run.
@@ -120,7 +120,7 @@ public class ImpossibleModeTimeMachine : MonoBehaviour
 
         if (crossfadeCtrl != null)
         {
-            crossfadeCtrl.PlayStartAnimation();
+            crossfadeCtrl.PlayOutro();
         }
 
         yield return new WaitForSeconds(1);

@@ -212,7 +212,7 @@ public class PauseMenu : MonoBehaviour
         if(!player.tutorial)
         {
             GameStateService.Instance.Lives = 0;
-            player.playerLivesUI.UpdateLivesUI(playAnim: false, isLifePowerUp: false);
+            player.playerLivesUI.UpdateLivesUI(false, false);
             player.die();
         }
         else if (player.tutorial)

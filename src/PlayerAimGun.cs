@@ -291,7 +291,7 @@ public class PlayerAimGun : MonoBehaviour
         m_DiscoBallCharged = true;
 
         // Only Girl mode switches to the disco ball automatically when it is recharged.
-        if (player.mode == Player.PlayerMode.Girl) {
+        if (player.mode == Player.PlayerMode.Default) {
             TryForceSwitchWeapon(WeaponType.Disco);
         }
     }
@@ -566,7 +566,7 @@ public class PlayerAimGun : MonoBehaviour
                 
             
         }
-        else if(player.mode == Player.PlayerMode.Girl)
+        else if(player.mode == Player.PlayerMode.Default)
         {
             
             if (currentWeapon == WeaponType.Disco && m_DiscoBallCharged) {

@@ -37,7 +37,7 @@ public class RendererSpriteAnimation : MonoBehaviour
         animKey++;
     }
 
-    public void PlayAnimation(System.Action _completionCallback)
+    public void PlayAnimation(System.Action _completionCallback = null)
     {
         byte key = ++animKey;
 

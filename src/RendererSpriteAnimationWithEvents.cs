@@ -33,7 +33,7 @@ public class RendererSpriteAnimationWithEvents : MonoBehaviour
         animKey++;
     }
 
-    public void PlayAnimation(System.Action _completionCallback)
+    public void PlayAnimation(System.Action _completionCallback = null)
     {
         byte key = ++animKey;
 

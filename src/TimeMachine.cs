@@ -162,7 +162,7 @@ public class TimeMachine : MonoBehaviour
 
         if (!creditsLevel)
         {
-            ChangeMusicParameter((int)MusicManagerNEW.MusicType.Runtime_Normal);
+            ChangeMusicParameter((int)MusicTypes.Runtime_Normal);
         }
 
         upgradeDropWasPickedUp = true;
@@ -395,7 +395,7 @@ public class TimeMachine : MonoBehaviour
         // completes rather than at once.
         SpawnUpgradeDrop();
 
-        ChangeMusicParameter((int)MusicManagerNEW.MusicType.Runtime_Normal);
+        ChangeMusicParameter((int)MusicTypes.Runtime_Normal);
         OnCharged?.Invoke();
         FrameStopManager.StopFrameEffect(FrameStopManager.TimeMachineCompletedStopParams);
     }

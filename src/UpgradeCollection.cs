@@ -30,7 +30,7 @@ public class UpgradeCollection : SingletonAsComponent<UpgradeCollection>
         }
     }
 
-    public WorldCardItem[] worldCards;
+    public CardWorldItem[] worldCards;
     public int totalUpgradesS;
     public int totalUpgradesA;
     public int totalUpgradesB;

@@ -28,7 +28,7 @@ public class WeaponSwitchComponent : MonoBehaviour
             return;
         }
 
-        if ( player.mode != Mode.platform )
+        if ( player.mode != Player.PlayerMode.Default )
         {
             return;
         }

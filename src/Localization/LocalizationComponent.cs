@@ -58,7 +58,7 @@ namespace Localization
             OnRefreshRequired?.Invoke();
         }
 
-        public void SetText(string _text, Action _refreshCallback)
+        public void SetText(string _text, Action _refreshCallback = null)
         {
             m_Text.text = string.Empty;
             m_Text.font = LocalizationService.Instance.GetFontAsset(m_FontKey);

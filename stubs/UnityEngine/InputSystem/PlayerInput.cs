@@ -1,0 +1,153 @@
+// Stand-in for the Input System's PlayerInput: holds the actions and the control scheme and raises
+// its C# events; the host switches schemes, reports lost/regained devices and triggers the actions.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.InputSystem
+{
+    public class PlayerInput : MonoBehaviour
+    {
+        private InputActionAsset m_Actions;
+        private InputActionMap m_CurrentActionMap;
+        private InputDevice[] m_Devices = new InputDevice[0];
+
+        public string defaultControlScheme { get; set; }
+        public string defaultActionMap { get; set; }
+        public string currentControlScheme { get; private set; }
+        public IReadOnlyList<InputDevice> devices => m_Devices;
+        public bool inputIsActive { get; private set; }
+
+        /// <summary>Every started/performed/canceled of an action of <see cref="actions"/>.</summary>
+        public event Action<InputAction.CallbackContext> onActionTriggered;
+        public event Action<PlayerInput> onControlsChanged;
+        public event Action<PlayerInput> onDeviceLost;
+        public event Action<PlayerInput> onDeviceRegained;
+
+        /// <summary>Assigning actions to an enabled PlayerInput activates them.</summary>
+        public InputActionAsset actions
+        {
+            get { return m_Actions; }
+            set
+            {
+                if (m_Actions == value)
+                {
+                    return;
+                }
+                if (m_Actions != null)
+                {
+                    DeactivateInput();
+                    m_Actions.actionTriggered -= RaiseActionTriggered;
+                }
+                m_Actions = value;
+                m_CurrentActionMap = null;
+                if (m_Actions != null)
+                {
+                    m_Actions.actionTriggered += RaiseActionTriggered;
+                    if (isActiveAndEnabled)
+                    {
+                        ActivateInput();
+                    }
+                }
+            }
+        }
+
+        /// <summary>Switching disables the previous map and, while input is active, enables the new one.</summary>
+        public InputActionMap currentActionMap
+        {
+            get { return m_CurrentActionMap; }
+            set
+            {
+                m_CurrentActionMap?.Disable();
+                m_CurrentActionMap = value;
+                if (inputIsActive)
+                {
+                    m_CurrentActionMap?.Enable();
+                }
+            }
+        }
+
+        public void SwitchCurrentActionMap(string mapNameOrId)
+        {
+            currentActionMap = m_Actions.FindActionMap(mapNameOrId, true);
+        }
+
+        /// <summary>Raises onControlsChanged when the scheme differs from the current one.</summary>
+        public bool SwitchCurrentControlScheme(string controlScheme, params InputDevice[] devices)
+        {
+            m_Devices = devices ?? new InputDevice[0];
+            if (currentControlScheme == controlScheme)
+            {
+                return true;
+            }
+            currentControlScheme = controlScheme;
+            onControlsChanged?.Invoke(this);
+            return true;
+        }
+
+        /// <summary>Enables the current (or default) action map, or every map when there is none.</summary>
+        public void ActivateInput()
+        {
+            if (m_Actions == null)
+            {
+                return;
+            }
+            inputIsActive = true;
+            if (m_CurrentActionMap == null && !string.IsNullOrEmpty(defaultActionMap))
+            {
+                m_CurrentActionMap = m_Actions.FindActionMap(defaultActionMap);
+            }
+            if (m_CurrentActionMap != null)
+            {
+                m_CurrentActionMap.Enable();
+            }
+            else
+            {
+                m_Actions.Enable();
+            }
+            if (currentControlScheme == null)
+            {
+                currentControlScheme = defaultControlScheme;
+            }
+        }
+
+        public void DeactivateInput()
+        {
+            inputIsActive = false;
+            if (m_CurrentActionMap != null)
+            {
+                m_CurrentActionMap.Disable();
+            }
+            else
+            {
+                m_Actions?.Disable();
+            }
+        }
+
+        /// <summary>Host/test extra: a device of the scheme was unplugged.</summary>
+        public void RaiseDeviceLost()
+        {
+            onDeviceLost?.Invoke(this);
+        }
+
+        /// <summary>Host/test extra: the lost device came back.</summary>
+        public void RaiseDeviceRegained()
+        {
+            onDeviceRegained?.Invoke(this);
+        }
+
+        private void RaiseActionTriggered(InputAction.CallbackContext _context)
+        {
+            onActionTriggered?.Invoke(_context);
+        }
+
+        private void OnEnable()
+        {
+            ActivateInput();
+        }
+
+        private void OnDisable()
+        {
+            DeactivateInput();
+        }
+    }
+}

@@ -1,0 +1,65 @@
+// Stand-in for UnityEngine.UI's Slider: value kept within min/max (rounded with wholeNumbers);
+// onValueChanged fires when the value changes.
+using UnityEngine.Events;
+
+namespace UnityEngine.UI
+{
+    public class Slider : Selectable
+    {
+        public class SliderEvent : UnityEvent<float> { }
+
+        private float m_MinValue = 0f;
+        private float m_MaxValue = 1f;
+        private bool m_WholeNumbers;
+        private float m_Value;
+
+        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
+
+        public float minValue
+        {
+            get { return m_MinValue; }
+            set { m_MinValue = value; Set(m_Value, true); }
+        }
+
+        public float maxValue
+        {
+            get { return m_MaxValue; }
+            set { m_MaxValue = value; Set(m_Value, true); }
+        }
+
+        public bool wholeNumbers
+        {
+            get { return m_WholeNumbers; }
+            set { m_WholeNumbers = value; Set(m_Value, true); }
+        }
+
+        public float value
+        {
+            get { return m_Value; }
+            set { Set(value, true); }
+        }
+
+        public void SetValueWithoutNotify(float input)
+        {
+            Set(input, false);
+        }
+
+        private void Set(float _input, bool _sendCallback)
+        {
+            float newValue = Mathf.Clamp(_input, m_MinValue, m_MaxValue);
+            if (m_WholeNumbers)
+            {
+                newValue = Mathf.Round(newValue);
+            }
+            if (newValue == m_Value)
+            {
+                return;
+            }
+            m_Value = newValue;
+            if (_sendCallback)
+            {
+                onValueChanged.Invoke(newValue);
+            }
+        }
+    }
+}

@@ -1,0 +1,48 @@
+using System;
+using System.IO;
+using FMODUnity;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts from an empty engine and its own save folder, booted as the start does.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+    protected readonly string m_saveFolder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+
+    protected GameTest()
+    {
+        PlayerLoopHost.ResetWorld();
+        RuntimeManager.ResetRecording();
+        DemoManager.DemoMode = true;
+    }
+
+    protected void Boot()
+    {
+        Scenes.Boot(m_saveFolder);
+    }
+
+    /// <summary>
+    /// Boots and runs until the Menu scene is active (intro video played, sign-in wait over).
+    /// </summary>
+    protected void BootToMenu()
+    {
+        Boot();
+        Assert.True(PlayerLoopHost.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == SceneConstants.SPECIAL_MENU, 60 * 60));
+        PlayerLoopHost.RunFrame();
+    }
+
+    public void Dispose()
+    {
+        Exception[] errors = PlayerLoopHost.Exceptions.ToArray();
+        PlayerLoopHost.ResetWorld();
+        Assert.Empty(errors);
+        if (Directory.Exists(m_saveFolder))
+        {
+            Directory.Delete(m_saveFolder, true);
+        }
+    }
+}
