@@ -69,8 +69,7 @@ public class BossDisco : MonoBehaviour
         TimeMachine.bossDead = false;
         player = FindObjectOfType<Player>();
         cameraShaker = FindObjectOfType<cameraShake>();
-        // SpawnEgg repeats every eggSpawnRate seconds from here; BecomeVulnerable starts another
-        // repeating call without cancelling this one, so each call adds a further spawn stream.
+        // SpawnEgg repeats every eggSpawnRate seconds from here; BecomeVulnerable restarts it.
         InvokeRepeating("SpawnEgg", eggSpawnRate, eggSpawnRate);
         recoveryTimer = recoveryTime;
         StartCoroutine(BiteCooldown());
@@ -97,11 +96,6 @@ public class BossDisco : MonoBehaviour
 
         hpView.UpdateVulnerableMode(vulnerable);
 
-        //Reseteo del cooldown de daño
-        if (damageCooldown > 0)
-        {
-            damageCooldown -= deltaTime;
-        }
         //Reseteo del decanso con daño maximo
         //Tambien lo reseteo si me hacen 200 de daño sin romper el pico. Asi esta claro!
         if ((vulnerable && recoveryTimer <= 0) || damageTakenInThisWindow > 200)
@@ -127,8 +121,6 @@ public class BossDisco : MonoBehaviour
 
     public void TakeDamage(int damage, bool _critical = false)
     {
-        // damageCooldown counts down in Update, so this gate narrows over time; once it reaches
-        // zero or below, every hit passes.
         if (Time.time - lastDamage < damageCooldown) return;
 
         cameraShaker.shootShake();
@@ -223,6 +215,7 @@ public class BossDisco : MonoBehaviour
     {
         animator.SetTrigger("BecomeVulnerable");
         vulnerable = true;
+        CancelInvoke("SpawnEgg");
         InvokeRepeating("SpawnEgg", eggSpawnRate, eggSpawnRate);
     }
 

@@ -49,6 +49,7 @@ public class Cannon : MonoBehaviour
     public GameObject drIAGO;
 
     private GameObject TargetToValidateDistance;
+    private bool dead;
 
     private void Awake()
     {
@@ -296,10 +297,16 @@ public class Cannon : MonoBehaviour
     /// </summary>
     void Die()
     {
+        // Several hits in one frame, or a hit in the frame the machine charges, die only once.
+        if (dead)
+        {
+            return;
+        }
+        dead = true;
+
         if (cameraShaker != null)
             cameraShaker.explosionShake();
 
-        // Each Die call reports one kill.
         GameStateService.Instance.EnemiesKilled(1);
 
         Instantiate(deathEffect, transform.position, Quaternion.identity);

@@ -174,8 +174,7 @@ public class CanvasUpgradeHUD : MonoBehaviour
 
     /// <summary>
     /// Rebuilds from game state with one element per upgrade whose stack is above 0, in upgrade
-    /// order. Needs a pool at least as large as the owned count. ResetPool sets currentIndex to 0
-    /// and this loop leaves it there.
+    /// order. Needs a pool at least as large as the owned count. AddUpgrade fills on after them.
     /// </summary>
     public void refreshUpgradeUI() {
         ResetPool();
@@ -190,6 +189,7 @@ public class CanvasUpgradeHUD : MonoBehaviour
                 ++currIx;
             }
         }
+        currentIndex = currIx;
     }
 
     private void ResetPool() {

@@ -181,6 +181,12 @@ public class CinematicController : MonoBehaviour
 
     void Handle_OnCinematicComplete(int _index)
     {
+        // A second skip of a seen cinematic must not run the exit again.
+        if (complete)
+        {
+            return;
+        }
+
         complete = true;
         transitioning = false;
 

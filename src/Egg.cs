@@ -32,6 +32,7 @@ public class Egg : MonoBehaviour
     private Rigidbody2D rb;
     private Vector2 pendingForce;
     private TimeMachine timeMachine;
+    private bool dead;
 
     private void Start()
     {
@@ -88,6 +89,13 @@ public class Egg : MonoBehaviour
     
     public void Die()
     {
+        // Several hits in one frame break the egg only once.
+        if (dead)
+        {
+            return;
+        }
+        dead = true;
+
         if (spawnDeathSpawn == true)
         {
             Instantiate(deathSpawn, transform.position, transform.rotation);

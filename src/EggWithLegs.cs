@@ -41,7 +41,7 @@ public class EggWithLegs : MonoBehaviour
                     BecomeTransparent();
                }
           }
-          else if (!Player.enemyNearPlayer && isTransparent)
+          if (!Player.enemyNearPlayer && isTransparent)
           {
                BecomeVisible();
           }

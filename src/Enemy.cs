@@ -251,15 +251,16 @@ public class Enemy : MonoBehaviour
 	{
 		yield return new WaitForSeconds(chainDelay);
 		cameraShaker.megaExplosionShake();
-		// About 70% of the time this is a chain kill with its own drops; otherwise it falls back
-		// to a normal Die.
-		if (Random.value >= 0.3f)
+		// About 70% of the time this is a chain kill with its own drops; otherwise, or when the
+		// enemy already died meanwhile, it falls back to Die.
+		if (!dead && Random.value >= 0.3f)
 		{
 			Instantiate(chainExplosion, transform.position, Quaternion.identity);
 			FrameStopManager.StopFrameEffect(FrameStopManager.MegaExplosionStopParams);
 			DropKronobit();
 			bulletCounter.addBullets(-3);
-			// This path does not set dead or report EnemiesKilled, unlike Die.
+			dead = true;
+			GameStateService.Instance.EnemiesKilled(1);
 			enemyCounter.CountEnemies(-1);
 			DropOnDeath();
 			SpawnCloudPlatform();

@@ -32,11 +32,6 @@ public class EnemyGhost : MonoBehaviour
 		}
 	}
 
-	void Start () {
-		// Copied from Enemy on Start; if Enemy starts its sound later, this copy stays unset.
-		_enemyIdleSoundInstance = objectForSound.GetComponent<Enemy>().enemyIdleSoundInstance;
-	}
-
 	void Update ()
 	{
 		UpdateTimer();
@@ -53,6 +48,8 @@ public class EnemyGhost : MonoBehaviour
 	}
 
 	public void SetVisibility(bool visible) {
+		// Read at each switch: Enemy starts its idle sound only once the player is near.
+		_enemyIdleSoundInstance = objectForSound.GetComponent<Enemy>().enemyIdleSoundInstance;
 		if (visible)
 		{
 			FMODUnity.RuntimeManager.PlayOneShotAttached("event:/Gameplay/SFX/Characters/Duck/GhostDuck_Phase_ToTangible", objectForSound);

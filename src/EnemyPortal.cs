@@ -5,7 +5,7 @@ using FMODUnity;
 using UnityEngine.Events;
 using TMPro;
 
-public class EnemyPortal : MonoBehaviour
+public class EnemyPortal : MonoBehaviour, IEntitySpawner
 {
     [Header("*Variables to adjust*")]
     public GameObject spawnee;
@@ -44,6 +44,16 @@ public class EnemyPortal : MonoBehaviour
 
     Color spriteColor;
     bool ready;
+
+    // Set when an endless spawner opened this portal: it tracks each wave and hears when it ends.
+    endlessSpawner owner;
+    System.Action onSpawnCompleted;
+
+    public void Initialize(endlessSpawner _owner, System.Action _onSpawnCompleted)
+    {
+        owner = _owner;
+        onSpawnCompleted = _onSpawnCompleted;
+    }
 
     void Awake(){
         scene = SceneManager.GetActiveScene();
@@ -132,7 +142,8 @@ public class EnemyPortal : MonoBehaviour
             //spawns enemies
             for (int i = 0; i <= JourneyProgressionService.Instance.Loop; i++)
             {
-                Instantiate(spawnee, transform.position, transform.rotation);
+                GameObject spawned = Instantiate(spawnee, transform.position, transform.rotation);
+                if (owner != null) owner.TrackEntity(spawned);
                 Instantiate(spawnParticles, transform.position, transform.rotation);
                 rayParticle.Stop();
                 rayParticle.Clear();
@@ -140,6 +151,7 @@ public class EnemyPortal : MonoBehaviour
             }
             ChangeAlphaColor(mediumAlpha);
             SetLocalScale(new Vector2(1.2f, 1.2f));
+            onSpawnCompleted?.Invoke();
         }
     }
 

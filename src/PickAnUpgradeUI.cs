@@ -27,7 +27,6 @@ public class PickAnUpgradeUI : MonoBehaviour
 
     public Selectable rerollBtn;
 
-    private ButtonChoiceForSFXOption _PickAnUpgradeUIRerollClick;
     private PlayerInputUpdater inputUpdater;
     /// <summary>
     /// Searches again on every access while no PlayerInputUpdater has been found.
@@ -145,7 +144,7 @@ public class PickAnUpgradeUI : MonoBehaviour
     public void Reroll()
     {
         
-        UIAudioManager.Instance.PlayUIBtnSFX(_PickAnUpgradeUIRerollClick);
+        UIAudioManager.Instance.PlayUIBtnSFX(ButtonChoiceForSFXOption._PickAnUpgradeUIRerollClick);
         // A roll is spent before the reroll; the button hides once none are left.
         rolls -= 1;
         manager.Rerroll();

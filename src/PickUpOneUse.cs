@@ -177,7 +177,7 @@ public class PickUpOneUse : MonoBehaviour, IPickupTrackable
         interactable = _value >= interactableThreshold;
         mySprite.enabled = _value > 0;
         Color c = mySprite.color;
-        c.a = alphaValue;
+        c.a = _value;
         mySprite.color = c;
 
         myCollider.enabled = interactable;

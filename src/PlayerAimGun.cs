@@ -204,7 +204,7 @@ public class PlayerAimGun : MonoBehaviour
         // Strict greater-than here, but the laser exit check below uses less-than. At exactly
         // gigaLaserCost fuel the laser is not entered, but it is not left either.
         if ((player.fuelState.currentFuel > gigaLaserCost)
-            && (bulletTypesIndex != 2)
+            && (bulletTypesIndex == 0)
             && player.IsUsingSlowMoPower
             && (GameStateService.Instance.GetUpgradeStack(Player.upgradeIdx_07_GigaDuck) > 0))
         {

@@ -55,7 +55,6 @@ public class PlayerModeDefault : MonoBehaviour, IPlayerMode
     public int invertedGravityOngoingCost = 2;
 
     public bool IsImmune => m_duckinatorImmunity || (isDashing && m_riftSlashing);
-    public int CurrentDashCharges => m_dashCharges;
 
     private const float defaultFixedDeltaTime = 0.02f;
     private const float gravityValue = 9.81f;
@@ -74,6 +73,7 @@ public class PlayerModeDefault : MonoBehaviour, IPlayerMode
     private int m_dashCharges = 1;
     private float m_dashRechargeETA;
     private Coroutine m_dashRoutine;
+    private float m_gravityScaleBeforeDash;
 
     #endregion
 
@@ -335,7 +335,8 @@ public class PlayerModeDefault : MonoBehaviour, IPlayerMode
             core.lightsaber.SetActive(true);
         }
 
-        // Gravity is off for the dash so it keeps a straight line.
+        // Gravity is off for the dash so it keeps a straight line; EndDash gives it back.
+        m_gravityScaleBeforeDash = core.RigBody.gravityScale;
         core.RigBody.gravityScale = 0;
         core.RigBody.velocity = _direction * dashSpeed;
 
@@ -365,7 +366,7 @@ public class PlayerModeDefault : MonoBehaviour, IPlayerMode
         {
             core.lightsaber.SetActive(false);
         }
-        core.RigBody.gravityScale = regularGravityScale;
+        core.RigBody.gravityScale = m_gravityScaleBeforeDash;
     }
 
     /// <summary>

@@ -166,11 +166,9 @@ public class PlayerModeDuck : MonoBehaviour, IPlayerMode
             }
         }
         
-        // While stunned, player-versus-default collisions are turned off; nothing here turns them
-        // back on when the stun ends.
-        if (isStunned) {
-            Physics2D.IgnoreLayerCollision(Player.layerPlayer,Player.layerDefault, true);
-        }
+        // While stunned, player-versus-default collisions are turned off; they come back when the
+        // stun ends.
+        Physics2D.IgnoreLayerCollision(Player.layerPlayer,Player.layerDefault, isStunned);
     }
 
     public void OnFixedUpdate(float _dt) {

@@ -92,11 +92,6 @@ public class PortalBoss : MonoBehaviour
         float deltaTime = Time.deltaTime;
         Flee();
         FacePlayer();
-
-        if (damageCooldown > 0f)
-        {
-            damageCooldown -= deltaTime;
-        }
         RangeCheck();
         lightSaberDC.OnUpdate(deltaTime);
     }

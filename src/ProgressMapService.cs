@@ -29,7 +29,7 @@ public class ProgressMapService : SingletonAsComponent<ProgressMapService>
     public LoadCommandType CommandType => m_LoadCommand;
     public int AuxIndex => m_AuxIndex;
 
-    private void Start()
+    private void Awake()
     {
         DontDestroyOnLoad(this);
     }

@@ -3,9 +3,9 @@ using UnityEngine;
 public class QAToolPopup : MonoBehaviour
 {
     /// <summary>
-    /// World1 equals 1, which lets DisplayWorld cast a world number straight into the mode.
+    /// World1..World3 equal 1..3, which lets DisplayWorld cast a world number straight into the mode.
     /// </summary>
-    private enum QAContextMode { Main, World1, Upgrades, Ingame, MAX }
+    private enum QAContextMode { Main, World1, World2, World3, Upgrades, Ingame, MAX }
 
     [SerializeField]
     public GameObject contextMain;
@@ -85,8 +85,7 @@ public class QAToolPopup : MonoBehaviour
         contextUpgrades.SetActive(false);
         contextIngame.SetActive(false);
 
-        // Only world 1 maps to a named mode; other numbers give unnamed values that Back treats as
-        // the default case, returning to Main.
+        // Back treats every world page as the default case, returning to Main.
         mode = (QAContextMode)_world;
     }
 

@@ -9,10 +9,7 @@ public class SaturationClouds : MonoBehaviour
     SpriteRenderer[] sprites;
 
     const string saturationID = "_saturation";
-    /// <summary>
-    /// Both constants hold the same property name, so only one shader property gets written.
-    /// </summary>
-    const string brigthnessID = "_saturation";
+    const string brigthnessID = "_brightness";
 
     private void Start()
     {
@@ -39,8 +36,7 @@ public class SaturationClouds : MonoBehaviour
         {
             // Accessing .material creates a per-renderer material instance.
             sprite.material.SetFloat(saturationID, saturationValue);
-            // The second write overwrites the first, so the final value is brightnessValue.
-            sprite.material.SetFloat(saturationID, brightnessValue);
+            sprite.material.SetFloat(brigthnessID, brightnessValue);
         }
     }
 }

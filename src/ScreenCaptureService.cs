@@ -29,7 +29,7 @@ public class ScreenCaptureService : SingletonAsComponent<ScreenCaptureService>
     /// </summary>
     public void CaptureScreenshot(int _key) { // The key is to identify the screenshot with the corresponding death
         screenshotKey = _key;
-        ScreenCapture.CaptureScreenshot(FILENAME);
+        ScreenCapture.CaptureScreenshot(Path.Combine(Application.dataPath, FILENAME));
     }
 
     /// <summary>

@@ -431,6 +431,7 @@ public class TimeMachine : MonoBehaviour
         {
             thePlayer.followingDuck.gameObject.SetActive(false);
             thePlayer.followingDuck = null;
+            GameStateService.Instance.DuckSaved();
         }
 
         Instantiate(machineChargedExplosion, transform.position, Quaternion.identity);

@@ -62,7 +62,7 @@ public class VFXDiscoBall : MonoBehaviour
         }
         else
         {
-            Draw2DRay(laserFirePoint.position, laserFirePoint.transform.right * defDistanceRay);
+            Draw2DRay(laserFirePoint.position, laserFirePoint.position + laserFirePoint.transform.right * defDistanceRay);
         }
 
         // Editor-only debug rays, visible in the Scene view.

@@ -106,7 +106,7 @@ public class VFXLaser : MonoBehaviour
         }
         else
         {
-            Draw2DRay(laserFirePoint.position, laserFirePoint.transform.right * defDistanceRay);
+            Draw2DRay(laserFirePoint.position, laserFirePoint.position + laserFirePoint.transform.right * defDistanceRay);
         }
 
     }
@@ -129,7 +129,7 @@ public class VFXLaser : MonoBehaviour
         }
         else
         {
-            Draw2DRay(laserFirePoint.position, laserFirePoint.transform.right * defDistanceRay);
+            Draw2DRay(laserFirePoint.position, laserFirePoint.position + laserFirePoint.transform.right * defDistanceRay);
         }
 
     }
@@ -149,7 +149,7 @@ public class VFXLaser : MonoBehaviour
         }
         else
         {
-            Draw2DRay(laserFirePoint.position, laserFirePoint.transform.right * defDistanceRay);
+            Draw2DRay(laserFirePoint.position, laserFirePoint.position + laserFirePoint.transform.right * defDistanceRay);
         }
 
     }

@@ -12,20 +12,18 @@ public class WorldButton : MonoBehaviour
 
     void Start()
     {
-        // The inner condition compares a value with itself, so it is never true.
         if (PlayerPrefs.GetInt("levelAt") > 10)
-            if (PlayerPrefs.GetInt("worldAtIndex") < PlayerPrefs.GetInt("worldAtIndex"))
+            if (PlayerPrefs.GetInt("worldAtIndex") < worldAtIndex)
                 PlayerPrefs.SetInt("worldAtIndex", PlayerPrefs.GetInt("worldAtIndex") + 1);
 
         button = GetComponentInChildren<Button>();
 
-        // Both branches make the button interactable.
         if (PlayerPrefs.GetInt("worldAtIndex") >= worldAtIndex)
         {
             button.interactable = true;
         }
         else
-            button.interactable = true;
+            button.interactable = false;
     }
 
     void Update()

@@ -105,5 +105,7 @@ public class endlessModeRounds : MonoBehaviour
     {
         if (highestRound < currentRound)
         { highestRound = currentRound; }
+        if (GameStateService.Instance.GetBestScoreValueWhitId(SceneConstants.SPECIAL_SURVIVAL) < highestRound)
+        { GameStateService.Instance.SetBestScoreWithID(SceneConstants.SPECIAL_SURVIVAL, highestRound); }
     }
 }

@@ -35,7 +35,8 @@ public static class Program
 
         Scenes.Boot(dataPath);
         Console.WriteLine($"scene: {SceneManager.GetActiveScene().name}, intro video playing ({Scenes.INTRO_CLIP_LENGTH} s)");
-        Console.WriteLine($"save folder: {Path.GetDirectoryName(GameSave.SaveServiceGlobals.GetSaveFilePath(DemoManager.DemoMode))}");
+        string saveFile = GameSave.SaveServiceGlobals.GetSaveFilePath(DemoManager.DemoMode);
+        Console.WriteLine($"save file: {saveFile} ({(File.Exists(saveFile) ? "found" : "none yet")})");
         Console.WriteLine($"language: {LocalizationService.Instance.CurrentLang}");
         Console.WriteLine($"signed in: {GalaxyManager.Instance.IsSignedIn()}; waiting up to 10 s for sign-in once the video ends");
 

@@ -121,7 +121,10 @@ public static class Scenes
         GameObject popUpObject = new GameObject("ConfirmPopUp");
         popUpObject.transform.SetParent(settingsObject.transform);
         popUpObject.SetActive(false);
-        Set(settings, "m_confirmationPopUp", popUpObject.AddComponent<SettingsConfirmPopUp>());
+        SettingsConfirmPopUp popUp = popUpObject.AddComponent<SettingsConfirmPopUp>();
+        AddButton(popUpObject.transform, "ConfirmButton", null, popUp.OnConfirmClick);
+        popUp.m_firstButton = AddButton(popUpObject.transform, "DeclineButton", null, popUp.OnDeclineClick);
+        Set(settings, "m_confirmationPopUp", popUp);
         Set(menu, "settings", settings);
 
         Activate(roots);

@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using FMODUnity;
 using UnityEngine;
 using Xunit;
@@ -13,9 +16,19 @@ public abstract class GameTest : IDisposable
 {
     protected readonly string m_saveFolder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 
+    /// <summary>
+    /// The game's static fields as a new program starts with them; each test begins from them.
+    /// </summary>
+    private static readonly List<(FieldInfo field, object value)> s_statics = typeof(GameStateService).Assembly.GetTypes()
+        .Where(t => !t.ContainsGenericParameters)
+        .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+        .Where(f => !f.IsLiteral && !f.IsInitOnly)
+        .Select(f => (f, f.GetValue(null))).ToList();
+
     protected GameTest()
     {
         PlayerLoopHost.ResetWorld();
+        s_statics.ForEach(s => s.field.SetValue(null, s.value));
         RuntimeManager.ResetRecording();
         DemoManager.DemoMode = true;
     }

@@ -55,9 +55,9 @@ namespace Localization
                 m_Current = (eSupportedLanguage)savedLangIdx;
             }
 
-            m_RuntimeDictionary = new Dictionary<string, List<string>>();
             if (m_Dictionary != null)
             {
+                m_RuntimeDictionary = new Dictionary<string, List<string>>();
                 for (int i = 0; i < m_Dictionary.m_Dictionary.Count; i++)
                 {
                     m_RuntimeDictionary.Add(m_Dictionary.m_Dictionary[i].m_Key, m_Dictionary.m_Dictionary[i].m_Texts);
@@ -109,6 +109,9 @@ namespace Localization
 
                 case SystemLanguage.Japanese:
                     return eSupportedLanguage.JAP;
+
+                case SystemLanguage.Italian:
+                    return eSupportedLanguage.ITA;
 
                 case SystemLanguage.ChineseSimplified:
                     return eSupportedLanguage.CHS;

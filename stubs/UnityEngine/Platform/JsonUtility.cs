@@ -116,7 +116,9 @@ namespace UnityEngine
             return (IsLeaf(item) || IsComposite(item)) && (element == null || ElementType(element) == null);
         }
 
-        private static object NewInstance(Type _t) => _t == typeof(string) ? "" : Activator.CreateInstance(_t, true);
+        // As the engine does, a class without a parameterless constructor is made without running one.
+        private static object NewInstance(Type _t) => _t == typeof(string) ? "" : _t.IsValueType || _t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+            ? Activator.CreateInstance(_t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(_t);
         #endregion
 
         #region Writing

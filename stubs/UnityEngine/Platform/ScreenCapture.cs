@@ -8,11 +8,11 @@ namespace UnityEngine
 {
     public static class ScreenCapture
     {
-        /// <summary>A relative file name is taken under Application.dataPath, where the game reads its capture back.</summary>
+        /// <summary>A relative file name is taken from the working directory, as the desktop player does.</summary>
         public static void CaptureScreenshot(string filename, int superSize = 1)
         {
             int scale = Math.Max(1, superSize);
-            string path = Path.IsPathRooted(filename) ? filename : Path.Combine(Application.dataPath, filename);
+            string path = Path.GetFullPath(filename);
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
             File.WriteAllBytes(path, BlankPng(Screen.width * scale, Screen.height * scale));
         }
