@@ -39,6 +39,30 @@ internal static class UpgradeLevel
         return sprite;
     }
 
+    /// <summary>
+    /// What a fresh start of the level holds: no eggs grabbed in an earlier level, a fixed seed,
+    /// and the upgrade assets' duckling frames (art the data has no place for).
+    /// </summary>
+    public static void Prepare()
+    {
+        UnityEngine.Random.InitState(7);
+        TimeMachine.grabbedEggs.Clear();
+        foreach (Upgrade upgrade in UpgradeCollection.Instance.upgrades)
+        {
+            upgrade.ducklingSprites = Enumerable.Range(0, 4).Select(i => NewSprite(upgrade.uniqueID + i)).ToArray();
+        }
+    }
+
+    public static string Errors()
+    {
+        return string.Join("\n----\n", PlayerLoopHost.Exceptions.Select(e => string.Join("\n", e.ToString().Split('\n').Take(4))));
+    }
+
+    /// <summary>
+    /// The player and what its start looks for: camera, A*, off-screen target, timer, pickup
+    /// tracker, frame stop, lives UI, weapon HUD, pause menu (with the world item row) and the
+    /// upgrade HUD.
+    /// </summary>
     public static Player BuildPlayer()
     {
         GameObject camera = new GameObject("MainCamera");
@@ -213,6 +237,7 @@ internal static class UpgradeLevel
         canvas.SetActive(true);
         return hud;
     }
+
     /// <summary>
     /// The "LevelLoader" with the manager, and the pick screen (two upgrade cards, the world
     /// card, the reroll button) whose card buttons click through to the card and its sound.
@@ -298,7 +323,7 @@ internal static class UpgradeLevel
         egg.eggWithLegs.sprite = egg.sprite;
         egg.eggWithLegs.followSpeed = 2f;
         Scenes.Set(egg, "objectForSound", go);
-        go.SetActive(_prefab ? true : true);
+        go.SetActive(true);
         return egg;
     }
 }
@@ -317,27 +342,13 @@ public class J13_UpgradesTests : GameTest
     private void BootToLevel(Action _beforeLevel = null)
     {
         BootToMenu();
-        UnityEngine.Random.InitState(7);
-        WeaponPickUp.levelCompleted = false;
-        Player.enemyNearPlayer = false;
-        PauseMenu.GameIsPaused = false;
-        PauseMenu.pickingUpgrade = false;
-        TimeMachine.grabbedEggs.Clear();
-        foreach (Upgrade upgrade in UpgradeCollection.Instance.upgrades)
-        {
-            upgrade.ducklingSprites = Enumerable.Range(0, 4).Select(i => UpgradeLevel.NewSprite(upgrade.uniqueID + i)).ToArray();
-        }
+        UpgradeLevel.Prepare();
         _beforeLevel?.Invoke();
         m_player = UpgradeLevel.BuildPlayer();
         m_hud = UnityEngine.Object.FindObjectOfType<CanvasUpgradeHUD>();
         m_pick = UpgradeLevel.BuildPickScreen();
         m_manager = UnityEngine.Object.FindObjectOfType<RandomUpgradesManager>();
         PlayerLoopHost.RunFrames(3);
-    }
-
-    private static string Errors()
-    {
-        return string.Join("\n----\n", PlayerLoopHost.Exceptions.Select(e => string.Join("\n", e.ToString().Split('\n').Take(4))));
     }
 
     private static void Touch(Component _receiver, Component _other)
@@ -367,10 +378,10 @@ public class J13_UpgradesTests : GameTest
         Assert.False(egg.triggerCollider.enabled);
 
         WeaponPickUp.levelCompleted = true;
-        Assert.True(PlayerLoopHost.RunUntil(() => egg.triggerCollider.enabled, 60), Errors());
+        Assert.True(PlayerLoopHost.RunUntil(() => egg.triggerCollider.enabled, 60), UpgradeLevel.Errors());
         Touch(m_player, egg.triggerCollider);
 
-        Assert.True(m_pick.gameObject.activeSelf, Errors());
+        Assert.True(m_pick.gameObject.activeSelf, UpgradeLevel.Errors());
         Assert.Equal(0f, Time.timeScale);
         Assert.True(PauseMenu.GameIsPaused);
         Upgrade offered = m_pick.upgradeCard1.myUpgrade;
@@ -416,7 +427,6 @@ public class J13_UpgradesTests : GameTest
         Assert.True(left.lockObject.activeSelf);
         Assert.Equal(RigidbodyType2D.Static, left.rb.bodyType);
         Assert.False(follower.locked);
-        WeaponPickUp.levelCompleted = false;
     }
 
     [Fact]
@@ -433,6 +443,12 @@ public class J13_UpgradesTests : GameTest
         PlayerLoopHost.RunFrame();
         Upgrade giga = UpgradeCollection.Instance.upgrades[7];
         Assert.Equal(new HashSet<Upgrade> { UpgradeCollection.Instance.upgrades[0], giga }, Offered());
+        UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(m_pick.upgradeCard2.cardBtn.gameObject);
+        Assert.True(m_hud.tooltipObject.gameObject.activeSelf);
+        Assert.Equal(m_pick.upgradeCard2.myUpgrade.NameKey, TooltipKey(m_hud.tooltipObject));
+        Assert.Equal(m_pick.upgradeCard2.myUpgrade.NameKey, m_pick.upgradeCard2.nameComp.m_Key);
+        UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(null);
+        Assert.False(m_hud.tooltipObject.gameObject.activeSelf);
 
         (m_pick.upgradeCard1.myUpgrade == giga ? m_pick.upgradeCard1 : m_pick.upgradeCard2).OnCardClick();
 
@@ -523,7 +539,7 @@ public class J13_UpgradesTests : GameTest
         Assert.Same(upgrades[7], m_hud.upgradesPool[1].myUpgrade);
         Assert.Equal("", m_hud.upgradesPool[1].stacks.text);
         Assert.False(m_hud.upgradesPool[2].gameObject.activeSelf);
-        Assert.Equal("B", m_hud.upgradesPool[0].background.sprite.name == "A" ? "B" : m_hud.upgradesPool[0].background.sprite.name);
+        Assert.Equal("A", m_hud.upgradesPool[0].background.sprite.name);
         Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<DucklingYoshiEgg>().Length);
 
         UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(m_hud.upgradesPool[1].gameObject);
@@ -583,7 +599,6 @@ public class J13_UpgradesTests : GameTest
             {
                 GameStateService.Instance.IncreaseStacks(upgrade.upgradeIndex);
             }
-            Player.enemyNearPlayer = false;
         });
         GameObject screen = new GameObject("DucklingProgressView");
         screen.SetActive(false);

@@ -14,16 +14,9 @@ public class J14_PickupsTests : GameTest
     private void BootToLevel()
     {
         BootToMenu();
-        UnityEngine.Random.InitState(7);
-        PauseMenu.GameIsPaused = false;
-        PauseMenu.pickingUpgrade = false;
+        UpgradeLevel.Prepare();
         m_player = UpgradeLevel.BuildPlayer();
         PlayerLoopHost.RunFrames(3);
-    }
-
-    private static string Errors()
-    {
-        return string.Join("\n----\n", PlayerLoopHost.Exceptions.Select(e => string.Join("\n", e.ToString().Split('\n').Take(4))));
     }
 
     private PickUpOneUse Pickup(string _name, PickUpOneUse.VisibilityMode _mode = PickUpOneUse.VisibilityMode.Both)
@@ -110,13 +103,13 @@ public class J14_PickupsTests : GameTest
 
         Assert.True(GameStateService.Instance.IsWorldItemCompleteForID("world1"));
         Assert.Equal(1, GameStateService.Instance.GetStatValueWithID(GameStateService.STAT_GLOBAL_BOSSTOKENW1));
-        Assert.True(view.root.activeSelf, Errors());
+        Assert.True(view.root.activeSelf, UpgradeLevel.Errors());
         Assert.True(m_player.CinematicInputBlocked);
         Assert.Contains("event:/Gameplay/SFX/WorldItems/WorldItem_UnlockAnimation_RiftSlasher", RuntimeManager.StartedEvents);
         PlayerLoopHost.RunFrames(2);
         Assert.Equal(0f, Time.timeScale);
 
-        Assert.True(PlayerLoopHost.RunUntil(() => !view.root.activeSelf, 600), Errors());
+        Assert.True(PlayerLoopHost.RunUntil(() => !view.root.activeSelf, 600), UpgradeLevel.Errors());
         Assert.All(view.pieces, p => Assert.False(p.gameObject.activeSelf));
         Assert.Equal(new Vector3(1.5f, 1.5f, 1f), view.complete.transform.localScale);
         Assert.True(view.flash.activeSelf);
@@ -238,7 +231,6 @@ public class J14_PickupsTests : GameTest
         egg.PickUp();
         WeaponPickUp.levelCompleted = true;
         PlayerLoopHost.RunFrames(30);
-        WeaponPickUp.levelCompleted = false;
         egg.PickUp();
 
         Assert.Equal(new[] { true, false, true }, PickupTrackerService.Instance.GetStatus().Select(s => s.collected));
@@ -283,7 +275,7 @@ public class J14_PickupsTests : GameTest
         GameStateService.Instance.SetStatWithID(view.tutoStatKey, 1);
         view.root.SetActive(true);
 
-        Assert.True(PlayerLoopHost.RunUntil(() => view.vPlayerPopup.vPlayer.isPlaying, 600), Errors());
+        Assert.True(PlayerLoopHost.RunUntil(() => view.vPlayerPopup.vPlayer.isPlaying, 600), UpgradeLevel.Errors());
         Assert.False(view.complete.gameObject.activeSelf);
         Assert.True(view.vPlayerPopup.context.activeSelf);
         Assert.Equal(Vector3.one, view.vPlayerPopup.animTutoIntro.transform.localScale);

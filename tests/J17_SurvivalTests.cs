@@ -180,49 +180,41 @@ public class J17_SurvivalTests : GameTest
         Assert.Contains(AchievementsConstants.QUACK_SQUAD, GalaxyManager.Instance.UnlockedAchievements);
     }
 
-    /// <summary>
-    /// What a portal prefab does for its spawner: reports the enemy it made, then its end.
-    /// </summary>
-    private class OneEnemyPortal : MonoBehaviour, IEntitySpawner
-    {
-        public void Initialize(endlessSpawner _owner, System.Action _onSpawnCompleted)
-        {
-            _owner.TrackEntity(new GameObject("Enemy"));
-            _onSpawnCompleted();
-        }
-    }
-
     [Fact]
     public void SpawnerOpenedByTheDuckRunsItsCooldownCutShortWhenItsEnemiesAreDead()
     {
         BootToMenu();
-        WeaponPickUp.levelCompleted = false;
-        GameObject prefabs = new GameObject("Prefabs");
-        prefabs.SetActive(false);
-        endlessSpawner spawner = new GameObject("EnemySpawner").AddComponent<endlessSpawner>();
-        spawner.Portalspawnee = RunScene.Child(prefabs, "Portal");
-        spawner.Portalspawnee.AddComponent<OneEnemyPortal>();
-        spawner.spawnPos = spawner.gameObject;
-        spawner.targetTransform = spawner.transform;
-        spawner.portalSpawnedLimit = 5;
-        spawner.SpawnPortalEveryXSeconds = 10;
+        GoalLevel level = GoalLevel.Load();
+        endlessSpawner prefab = level.Duck.EnemySpawner.GetComponent<endlessSpawner>();
+        prefab.portalSpawnedLimit = 5;
+        prefab.SpawnPortalEveryXSeconds = 5;
+        EnemyPortal portal = prefab.Portalspawnee.AddComponent<EnemyPortal>();
+        portal.spawnee = level.Prefab("Enemy");
+        portal.spawnParticles = level.Prefab("SpawnParticles");
+        portal.rayParticle = portal.gameObject.AddComponent<ParticleSystem>();
+        portal.sprite = portal.gameObject.AddComponent<SpriteRenderer>();
+        portal.detectionRadiusCenterPoint = GoalLevel.Child(portal.transform, "RadiusCenter").transform;
+        portal.distanceToStartSpawning = 50;
+        // A wave every 8 s: the first portal's second wave comes after the regular cooldown.
+        portal.spawnDelay = 8;
+        Scenes.Set(portal, "objectForSound", portal.gameObject);
+        float regular = 5 + JourneyProgressionService.Instance.GlobalLevel * 1.2f;
         PlayerLoopHost.RunFrame();
-        float regular = 10 + JourneyProgressionService.Instance.GlobalLevel * 1.2f;
 
-        spawner.OpenEndlessPortal();
-        PlayerLoopHost.RunFrames(62);
-        Assert.Equal(1, spawner.portalsSpawned);
-        PlayerLoopHost.RunFrames((int)(regular * 60) - 30);
-        Assert.Equal(1, spawner.portalsSpawned);
-        PlayerLoopHost.RunFrames(60);
-        Assert.Equal(2, spawner.portalsSpawned);
+        level.Duck.gameObject.SendMessage("OnTriggerEnter2D", level.Player.GetComponent<Collider2D>());
+        Assert.True(PlayerLoopHost.RunUntil(() => GameObject.Find("Enemy(Clone)") != null, 60 * 20));
+        float wave = Time.time;
+        endlessSpawner spawner = Object.FindObjectOfType<endlessSpawner>();
+        Assert.True(PlayerLoopHost.RunUntil(() => spawner.portalsSpawned == 2, 60 * 20));
+        Assert.InRange(Time.time - wave, regular, regular + 0.3f);
 
-        for (GameObject enemy = GameObject.Find("Enemy"); enemy != null; enemy = GameObject.Find("Enemy"))
-        {
-            Object.DestroyImmediate(enemy);
-        }
-        PlayerLoopHost.RunFrames((int)(spawner.allDeadCooldown * 60) + 2);
-        Assert.Equal(3, spawner.portalsSpawned);
+        // The first wave's enemy is no longer tracked; the next wave's, killed, cuts the wait.
+        Object.DestroyImmediate(GameObject.Find("Enemy(Clone)"));
+        Assert.True(PlayerLoopHost.RunUntil(() => GameObject.Find("Enemy(Clone)") != null, 60 * 5));
+        Object.DestroyImmediate(GameObject.Find("Enemy(Clone)"));
+        float killed = Time.time;
+        Assert.True(PlayerLoopHost.RunUntil(() => spawner.portalsSpawned == 3, 60 * 20));
+        Assert.InRange(Time.time - killed, spawner.allDeadCooldown, spawner.allDeadCooldown + 0.3f);
     }
 
     [Fact]

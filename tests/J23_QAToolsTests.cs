@@ -7,17 +7,8 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-public class J23_QAToolsTests : GameTest, IDisposable
+public class J23_QAToolsTests : GameTest
 {
-    /// <summary>
-    /// Cheats are a static of the time machine: off again for the tests that follow.
-    /// </summary>
-    public new void Dispose()
-    {
-        TimeMachine.cheatsEnabled = false;
-        base.Dispose();
-    }
-
     private Player m_player;
     private CanvasUpgradeHUD m_hud;
     private QAToolButton m_qaButton;
@@ -32,9 +23,7 @@ public class J23_QAToolsTests : GameTest, IDisposable
     private void BootToLevelWithQA()
     {
         BootToMenu();
-        UnityEngine.Random.InitState(7);
-        PauseMenu.GameIsPaused = false;
-        PauseMenu.pickingUpgrade = false;
+        UpgradeLevel.Prepare();
         TimeMachine.cheatsEnabled = true;
         m_player = UpgradeLevel.BuildPlayer();
         m_hud = UnityEngine.Object.FindObjectOfType<CanvasUpgradeHUD>();
@@ -181,6 +170,13 @@ public class J23_QAToolsTests : GameTest, IDisposable
         Assert.True(m_popup.contextMain.activeSelf);
         Assert.Same(UpgradeCollection.Instance.upgrades[Player.upgradeIdx_07_GigaDuck], m_hud.upgradesPool[0].myUpgrade);
         Assert.True(m_hud.upgradesPool[0].gameObject.activeSelf);
+
+        m_popup.contextMain.GetComponent<QAToolContextMain>().upgradesButton.onClick.Invoke();
+        giga.Handle_OnRemove();
+        Assert.Equal(0, GameStateService.Instance.GetUpgradeStack(Player.upgradeIdx_07_GigaDuck));
+        Assert.Equal("-", giga.stacks.text);
+        m_qaButton.m_PopupGo.SetActive(false);
+        Assert.False(m_hud.upgradesPool[0].gameObject.activeSelf);
         Assert.Empty(PlayerLoopHost.Exceptions);
     }
 
