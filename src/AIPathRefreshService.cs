@@ -10,10 +10,6 @@ public class AIPathRefreshService : SingletonAsComponent<AIPathRefreshService>
     private bool m_isDirty;
     #endregion
 
-    #region Properties
-    public bool IsDirty => m_isDirty;
-    #endregion
-
     #region Unity
     private void LateUpdate()
     {

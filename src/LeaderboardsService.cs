@@ -15,8 +15,6 @@ public class LeaderboardsService : SingletonAsComponent<LeaderboardsService>
     #endregion
 
     #region Properties
-    public string LeaderboardId => m_leaderboardId;
-
     /// <summary>
     /// Best survival score kept in the game state (0 when none was played).
     /// </summary>

@@ -19,11 +19,6 @@ public class ManualSpriteController
     #endregion
 
     #region Public
-    public int CurrentFrame
-    {
-        get { return m_frame; }
-    }
-
     /// <summary>
     /// Shows the first frame. Only the owner's first visibleTiles tiles are shown (all of them
     /// when it is 0 or less).

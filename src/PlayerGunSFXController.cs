@@ -12,17 +12,11 @@ public class PlayerGunSFXController : MonoBehaviour
     [SerializeField] private EventReference normalBulletSound;
     [SerializeField] private EventReference gigaLaserSound;
     [SerializeField] private EventReference explosiveBulletSound;
-
-    private int m_currentBulletType;
-
-    public int CurrentBulletType => m_currentBulletType;
     #endregion
 
     #region Public Methods
     public void BulletCheck(int _bulletTypesIndex)
     {
-        m_currentBulletType = _bulletTypesIndex;
-
         switch ((BulletType)_bulletTypesIndex)
         {
             case BulletType.normal:

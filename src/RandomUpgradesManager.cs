@@ -51,11 +51,6 @@ public class RandomUpgradesManager : MonoBehaviour
     #endregion
 
     #region Public
-    public bool IsPicking
-    {
-        get { return m_picking; }
-    }
-
     public void RequestUpgrade(PickupTier _tier)
     {
         if (m_picking)

@@ -25,7 +25,6 @@ public class TimerSystem : SingletonAsComponent<TimerSystem>
 
     #region Properties
     public bool IsRunning => m_running && !m_paused;
-    public bool IsPaused => m_paused;
     public float LevelTime => m_levelTime;
     public float LoopTime => m_loopTime;
     public float RunTime => m_runTime;
