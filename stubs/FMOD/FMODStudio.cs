@@ -48,7 +48,6 @@ namespace FMOD.Studio
     public struct PARAMETER_ID
     {
         public uint data1;
-        public uint data2;
     }
 
     public struct PARAMETER_DESCRIPTION
@@ -134,12 +133,6 @@ namespace FMOD.Studio
             handle.Attributes = attributes;
             return RESULT.OK;
         }
-
-        public RESULT get3DAttributes(out ATTRIBUTES_3D attributes)
-        {
-            attributes = isValid() ? handle.Attributes : default;
-            return isValid() ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
-        }
     }
 
     /// <summary>A mixer bus, known by its path; its state lives in RuntimeManager so every handle sees it.</summary>
@@ -194,14 +187,6 @@ namespace FMOD.Studio
         {
             value = 0f;
             if (string.IsNullOrEmpty(name)) return RESULT.ERR_INVALID_PARAM;
-            s_Globals.TryGetValue(name, out value);
-            return RESULT.OK;
-        }
-
-        public RESULT getParameterByID(PARAMETER_ID id, out float value)
-        {
-            value = 0f;
-            if (!s_NamesById.TryGetValue(id.data1, out string name)) return RESULT.ERR_INVALID_PARAM;
             s_Globals.TryGetValue(name, out value);
             return RESULT.OK;
         }

@@ -12,8 +12,6 @@ namespace FMODUnity
     {
         public string Path;
 
-        public bool IsNull => string.IsNullOrEmpty(Path);
-
         /// <summary>Makes a reference to the event at a path such as "event:/Music/Menu".</summary>
         public static EventReference Find(string path) => new EventReference { Path = path };
 
@@ -144,12 +142,6 @@ namespace FMODUnity
             instance.stop(AllowFadeout ? STOP_MODE.ALLOWFADEOUT : STOP_MODE.IMMEDIATE);
             instance.release();
             instance = default;
-        }
-
-        public bool IsPlaying()
-        {
-            instance.getPlaybackState(out PLAYBACK_STATE state);
-            return instance.isValid() && state != PLAYBACK_STATE.STOPPED;
         }
 
         public void SetParameter(string name, float value, bool ignoreseekspeed = false)

@@ -126,8 +126,6 @@ namespace Pathfinding
     public class AIBase : MonoBehaviour
     {
         public bool canMove = true;
-        public bool canSearch = true;
-        public bool isStopped;
         public float maxSpeed = 1f;
 
         /// <summary>Where the agent is heading; infinite until something sets it.</summary>
@@ -137,11 +135,6 @@ namespace Pathfinding
         public virtual Vector3 desiredVelocity => Vector3.zero;
 
         public virtual Vector3 velocity => Vector3.zero;
-
-        public virtual void Teleport(Vector3 newPosition, bool clearPath = true)
-        {
-            transform.position = newPosition;
-        }
     }
 
     public class AIPath : AIBase

@@ -24,8 +24,6 @@ namespace UnityEngine.Tilemaps
 
         public bool HasTile(Vector3Int position) => m_tiles.ContainsKey(position);
 
-        public TileBase GetTile(Vector3Int position) => m_tiles.TryGetValue(position, out TileBase tile) ? tile : null;
-
         public void SetTile(Vector3Int position, TileBase tile)
         {
             if (tile == null)

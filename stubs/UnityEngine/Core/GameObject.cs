@@ -329,8 +329,6 @@ namespace UnityEngine
             return MatchesPath(t.parent, path, index - 1, fromRoot);
         }
 
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-
         public static GameObject FindGameObjectWithTag(string tag)
         {
             GameObject[] all = FindGameObjectsWithTag(tag);

@@ -107,7 +107,5 @@ namespace UnityEngine
 
         internal static void ClearInvokes() => s_invokes.Clear();
         #endregion
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

@@ -4,9 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
-
     public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
 
     public class Object
@@ -20,7 +17,6 @@ namespace UnityEngine
         internal bool m_destroying;
 
         public virtual string name { get => m_name; set => m_name = value; }
-        public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() => m_instanceId;
         public override int GetHashCode() => m_instanceId;

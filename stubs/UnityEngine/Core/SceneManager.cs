@@ -97,7 +97,6 @@ namespace UnityEngine.SceneManagement
             PlayerLoopHost.DestroySceneObjects();
             s_active = new Scene(sceneName, s_buildScenes.IndexOf(sceneName), s_nextHandle++);
             s_loadedAny = true;
-            Time.MarkLevelLoaded();
             if (PlayerLoopHost.s_sceneHooks.TryGetValue(sceneName, out System.Action hook))
             {
                 try

@@ -8,7 +8,6 @@ namespace UnityEngine
         private static double s_time;
         private static double s_unscaledTime;
         private static double s_fixedTime;
-        private static double s_levelLoadTime;
         private static float s_deltaTime;
         private static float s_unscaledDeltaTime;
         private static float s_timeScale = 1f;
@@ -19,9 +18,7 @@ namespace UnityEngine
         public static float unscaledTime => (float)s_unscaledTime;
         public static float unscaledDeltaTime => s_unscaledDeltaTime;
         public static float realtimeSinceStartup => (float)s_unscaledTime;
-        public static float fixedTime => (float)s_fixedTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float timeSinceLevelLoad => (float)(timeAsDoubleInternal - s_levelLoadTime);
         public static int frameCount { get; private set; }
 
         public static float timeScale
@@ -53,11 +50,9 @@ namespace UnityEngine
             return true;
         }
 
-        internal static void MarkLevelLoaded() => s_levelLoadTime = s_time;
-
         internal static void Reset()
         {
-            s_time = s_unscaledTime = s_fixedTime = s_levelLoadTime = 0;
+            s_time = s_unscaledTime = s_fixedTime = 0;
             s_deltaTime = s_unscaledDeltaTime = 0f;
             s_timeScale = 1f;
             fixedDeltaTime = 0.02f;

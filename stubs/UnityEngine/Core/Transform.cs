@@ -150,26 +150,6 @@ namespace UnityEngine
             return false;
         }
 
-        public int GetSiblingIndex() => Siblings.IndexOf(this);
-
-        public void SetSiblingIndex(int index)
-        {
-            List<Transform> siblings = Siblings;
-            siblings.Remove(this);
-            siblings.Insert(Mathf.Clamp(index, 0, siblings.Count), this);
-        }
-
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
-        public void DetachChildren()
-        {
-            foreach (Transform child in m_children.ToArray())
-            {
-                child.SetParent(null, true);
-            }
-        }
-
         public IEnumerator GetEnumerator() => m_children.ToArray().GetEnumerator();
         #endregion
     }

@@ -19,6 +19,5 @@ namespace UnityEngine.EventSystems
 
         public Vector2 position { get; set; }
         public InputButton button { get; set; }
-        public GameObject pointerEnter { get; set; }
     }
 }

@@ -34,14 +34,7 @@ namespace UnityEngine.EventSystems
 
         public GameObject currentSelectedGameObject => m_CurrentSelected;
         public GameObject firstSelectedGameObject { get; set; }
-        public bool sendNavigationEvents { get; set; } = true;
         public bool alreadySelecting => m_SelectionGuard;
-
-        /// <summary>There is no pointer over the UI without a renderer.</summary>
-        public bool IsPointerOverGameObject()
-        {
-            return false;
-        }
 
         public void SetSelectedGameObject(GameObject selected)
         {

@@ -1,7 +1,6 @@
 // Stand-in for the Input System's InputAction, InputAction.CallbackContext and InputActionPhase.
 // No devices are read: the host or a test raises a phase with the extra Trigger(phase, value).
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 
 namespace UnityEngine.InputSystem
@@ -32,27 +31,9 @@ namespace UnityEngine.InputSystem
             {
                 return ConvertValue<TValue>(m_Value);
             }
-
-            /// <summary>A bool as it is, a number past the 0.5 press point, no value while started or performed.</summary>
-            public bool ReadValueAsButton()
-            {
-                if (m_Value == null)
-                {
-                    return started || performed;
-                }
-                return m_Value is bool pressed ? pressed : ConvertValue<float>(m_Value) >= 0.5f;
-            }
         }
-
-        private static readonly List<InputAction> s_PerformedThisFrame = new List<InputAction>();
 
         private object m_Value;
-
-        static InputAction()
-        {
-            PlayerLoopHost.FrameEnded += ClearFrame;
-            PlayerLoopHost.WorldReset += ClearFrame;
-        }
 
         public InputAction(string name = null)
         {
@@ -63,9 +44,6 @@ namespace UnityEngine.InputSystem
         public InputActionMap actionMap { get; internal set; }
         public bool enabled { get; private set; }
         public InputActionPhase phase { get; private set; } = InputActionPhase.Disabled;
-
-        /// <summary>Performed since the last frame ended.</summary>
-        public bool triggered => s_PerformedThisFrame.Contains(this);
 
         public event Action<CallbackContext> started;
         public event Action<CallbackContext> performed;
@@ -116,10 +94,6 @@ namespace UnityEngine.InputSystem
             bool isCanceled = phase == InputActionPhase.Canceled;
             m_Value = isCanceled ? null : value;
             this.phase = isCanceled ? InputActionPhase.Waiting : phase;
-            if (phase == InputActionPhase.Performed && !s_PerformedThisFrame.Contains(this))
-            {
-                s_PerformedThisFrame.Add(this);
-            }
             CallbackContext context = new CallbackContext(phase, value, this);
             Action<CallbackContext> handlers = phase == InputActionPhase.Started ? started
                 : phase == InputActionPhase.Performed ? performed : canceled;
@@ -144,11 +118,5 @@ namespace UnityEngine.InputSystem
                 return (TValue)Convert.ChangeType(_value, typeof(TValue), CultureInfo.InvariantCulture);
             }
             throw new InvalidOperationException("Cannot read value of type " + typeof(TValue).Name + " from " + _value.GetType().Name);
-        }
-
-        private static void ClearFrame()
-        {
-            s_PerformedThisFrame.Clear();
-        }
-    }
+        }    }
 }

@@ -9,8 +9,6 @@ namespace UnityEngine.InputSystem
     {
         private readonly List<InputActionMap> m_Maps = new List<InputActionMap>();
 
-        public IReadOnlyList<InputActionMap> actionMaps => m_Maps;
-
         /// <summary>Every phase of every action of the asset (PlayerInput listens).</summary>
         internal event Action<InputAction.CallbackContext> actionTriggered;
 

@@ -15,7 +15,6 @@ namespace UnityEngine.InputSystem
         public string defaultActionMap { get; set; }
         public string currentControlScheme { get; private set; }
         public IReadOnlyList<InputDevice> devices => m_Devices;
-        public bool inputIsActive { get; private set; }
 
         /// <summary>Every started/performed/canceled of an action of <see cref="actions"/>.</summary>
         public event Action<InputAction.CallbackContext> onActionTriggered;
@@ -51,26 +50,6 @@ namespace UnityEngine.InputSystem
             }
         }
 
-        /// <summary>Switching disables the previous map and, while input is active, enables the new one.</summary>
-        public InputActionMap currentActionMap
-        {
-            get { return m_CurrentActionMap; }
-            set
-            {
-                m_CurrentActionMap?.Disable();
-                m_CurrentActionMap = value;
-                if (inputIsActive)
-                {
-                    m_CurrentActionMap?.Enable();
-                }
-            }
-        }
-
-        public void SwitchCurrentActionMap(string mapNameOrId)
-        {
-            currentActionMap = m_Actions.FindActionMap(mapNameOrId, true);
-        }
-
         /// <summary>Raises onControlsChanged when the scheme differs from the current one.</summary>
         public bool SwitchCurrentControlScheme(string controlScheme, params InputDevice[] devices)
         {
@@ -91,7 +70,6 @@ namespace UnityEngine.InputSystem
             {
                 return;
             }
-            inputIsActive = true;
             if (m_CurrentActionMap == null && !string.IsNullOrEmpty(defaultActionMap))
             {
                 m_CurrentActionMap = m_Actions.FindActionMap(defaultActionMap);
@@ -112,7 +90,6 @@ namespace UnityEngine.InputSystem
 
         public void DeactivateInput()
         {
-            inputIsActive = false;
             if (m_CurrentActionMap != null)
             {
                 m_CurrentActionMap.Disable();

@@ -31,22 +31,6 @@ namespace UnityEngine
 
         public static int NameToLayer(string layerName) => Array.IndexOf(s_layerNames, layerName);
 
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? s_layerNames[layer] ?? "" : "";
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string n in layerNames)
-            {
-                int layer = NameToLayer(n);
-                if (layer >= 0)
-                {
-                    mask |= 1 << layer;
-                }
-            }
-            return mask;
-        }
-
         public static implicit operator int(LayerMask mask) => mask.m_Bits;
         public static implicit operator LayerMask(int intVal) => new LayerMask { m_Bits = intVal };
     }

@@ -50,13 +50,5 @@ namespace UnityEngine
 
         public bool Contains(Vector3 point) =>
             point.x >= min.x && point.x <= max.x && point.y >= min.y && point.y <= max.y && point.z >= min.z && point.z <= max.z;
-
-        public void Encapsulate(Vector3 point)
-        {
-            Vector3 lo = new Vector3(Math.Min(min.x, point.x), Math.Min(min.y, point.y), Math.Min(min.z, point.z));
-            Vector3 hi = new Vector3(Math.Max(max.x, point.x), Math.Max(max.y, point.y), Math.Max(max.z, point.z));
-            center = (lo + hi) * 0.5f;
-            extents = (hi - lo) * 0.5f;
-        }
     }
 }

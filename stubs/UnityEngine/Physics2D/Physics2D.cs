@@ -27,11 +27,8 @@ namespace UnityEngine
     {
         /// <summary>The incoming collider.</summary>
         public Collider2D collider { get; set; }
-        /// <summary>The receiver's own collider.</summary>
-        public Collider2D otherCollider { get; set; }
         /// <summary>The incoming body, if it has one.</summary>
         public Rigidbody2D rigidbody { get; set; }
-        public Vector2 relativeVelocity { get; set; }
         public ContactPoint2D[] contacts { get; set; } = new ContactPoint2D[0];
 
         /// <summary>The incoming body's object, or the incoming collider's without a body.</summary>

@@ -30,7 +30,6 @@ namespace UnityEngine
     public class Rigidbody2D : Component
     {
         private RigidbodyType2D m_bodyType = RigidbodyType2D.Dynamic;
-        private bool m_awake = true;
 
         public Vector2 velocity { get; set; }
         public float gravityScale { get; set; } = 1f;
@@ -59,11 +58,9 @@ namespace UnityEngine
             if ((constraints & RigidbodyConstraints2D.FreezePositionX) != 0) change.x = 0f;
             if ((constraints & RigidbodyConstraints2D.FreezePositionY) != 0) change.y = 0f;
             velocity += change;
-            m_awake = true;
         }
 
-        public void Sleep() => m_awake = false;
-        public void WakeUp() => m_awake = true;
-        public bool IsAwake() => m_awake;
+        public void Sleep() { }
+        public void WakeUp() { }
     }
 }

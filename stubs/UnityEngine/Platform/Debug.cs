@@ -7,15 +7,12 @@ namespace UnityEngine
     {
         private static readonly bool s_echo = Environment.GetEnvironmentVariable("UNITY_STUB_LOG") == "1";
 
-        public static bool isDebugBuild => false;
-
         public static void Log(object message) => Write("Log", message);
         public static void Log(object message, Object context) => Write("Log", message);
         public static void LogWarning(object message) => Write("Warning", message);
         public static void LogWarning(object message, Object context) => Write("Warning", message);
         public static void LogError(object message) => Write("Error", message);
         public static void LogError(object message, Object context) => Write("Error", message);
-        public static void LogException(Exception exception) => Write("Exception", exception);
 
         public static void Assert(bool condition, object message = null)
         {

@@ -20,7 +20,6 @@ namespace UnityEngine
         private static readonly HashSet<KeyCode> s_up = new HashSet<KeyCode>();
         private static readonly bool[] s_mouseHeld = new bool[3];
         private static readonly bool[] s_mouseDown = new bool[3];
-        private static readonly bool[] s_mouseUp = new bool[3];
 
         static Input()
         {
@@ -36,9 +35,7 @@ namespace UnityEngine
         public static bool GetKey(string name) => GetKey(ToKeyCode(name));
         public static bool GetKeyDown(string name) => GetKeyDown(ToKeyCode(name));
         public static bool GetKeyUp(string name) => GetKeyUp(ToKeyCode(name));
-        public static bool GetMouseButton(int button) => s_mouseHeld[button];
         public static bool GetMouseButtonDown(int button) => s_mouseDown[button];
-        public static bool GetMouseButtonUp(int button) => s_mouseUp[button];
 
         #region Host extras
         /// <summary>Presses or releases a key; a change counts as down/up until the current frame ends.</summary>
@@ -56,7 +53,10 @@ namespace UnityEngine
             if (s_mouseHeld[_button] != _pressed)
             {
                 s_mouseHeld[_button] = _pressed;
-                (_pressed ? s_mouseDown : s_mouseUp)[_button] = true;
+                if (_pressed)
+                {
+                    s_mouseDown[_button] = true;
+                }
             }
         }
 
@@ -77,7 +77,6 @@ namespace UnityEngine
             s_down.Clear();
             s_up.Clear();
             Array.Clear(s_mouseDown);
-            Array.Clear(s_mouseUp);
         }
 
         // Unity's key names: "a".."z", "0".."9", "up", "down", "left", "right", "space", "escape", "return".

@@ -55,22 +55,12 @@ namespace UnityEngine
             Data.floats[key] = value;
         }
 
-        public static void SetString(string key, string value)
-        {
-            DeleteKey(key);
-            Data.strings[key] = value ?? "";
-        }
-
-        public static bool HasKey(string key) => Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key);
-
         public static void DeleteKey(string key)
         {
             Data.ints.Remove(key);
             Data.floats.Remove(key);
             Data.strings.Remove(key);
         }
-
-        public static void DeleteAll() { s_store = new Store(); }
 
         /// <summary>Writes the keys to persistentDataPath/PlayerPrefs.json (nothing to write if they were never touched).</summary>
         public static void Save()

@@ -16,8 +16,6 @@ namespace UnityEngine
             this.normalizedTime = normalizedTime;
             this.length = length;
         }
-
-        public bool IsName(string name) => Animator.StringToHash(name) == shortNameHash;
     }
 
     public class Animator : Behaviour
@@ -38,9 +36,7 @@ namespace UnityEngine
         public void SetTrigger(string name) => m_bools[name] = true;
         public void SetFloat(string name, float value) => m_floats[name] = value;
         public void SetInteger(string name, int value) => m_ints[name] = value;
-        public bool GetBool(string name) => m_bools.TryGetValue(name, out bool value) && value;
         public float GetFloat(string name) => m_floats.TryGetValue(name, out float value) ? value : 0f;
-        public int GetInteger(string name) => m_ints.TryGetValue(name, out int value) ? value : 0;
 
         /// <summary>Replaying the current state without a time keeps its clock, as the engine does.</summary>
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)

@@ -35,11 +35,5 @@ namespace UnityEngine
             Vector3 eye = transform.position;
             return new Vector3(eye.x + (position.x - 0.5f) * ViewWidth, eye.y + (position.y - 0.5f) * ViewHeight, eye.z + position.z);
         }
-
-        /// <summary>Screen pixels (0..Screen.width, 0..Screen.height) to world; z is the depth in front of the camera.</summary>
-        public Vector3 ScreenToWorldPoint(Vector3 position)
-        {
-            return ViewportToWorldPoint(new Vector3(position.x / Screen.width, position.y / Screen.height, position.z));
-        }
     }
 }

@@ -52,8 +52,6 @@ namespace UnityEngine
         public void SetColor(string name, Color value) => m_colors[name] = value;
         public Color GetColor(string name) => m_colors.TryGetValue(name, out Color value) ? value : default;
         public void SetVector(string name, Vector4 value) => m_vectors[name] = value;
-        public Vector4 GetVector(string name) => m_vectors.TryGetValue(name, out Vector4 value) ? value : default;
         public void EnableKeyword(string keyword) => m_keywords.Add(keyword);
-        public bool IsKeywordEnabled(string keyword) => m_keywords.Contains(keyword);
     }
 }

@@ -21,11 +21,6 @@ namespace UnityEngine
             foreach (ParticleSystem system in Systems(withChildren)) system.particleCount = 0;
         }
 
-        public void Emit(int count)
-        {
-            particleCount += count;
-        }
-
         private ParticleSystem[] Systems(bool withChildren)
         {
             return withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this };

@@ -8,12 +8,6 @@ namespace UnityEngine.UI
     {
         public RectTransform content { get; set; }
         public Vector2 normalizedPosition { get; set; }
-
-        public float verticalNormalizedPosition
-        {
-            get { return normalizedPosition.y; }
-            set { normalizedPosition = new Vector2(normalizedPosition.x, value); }
-        }
     }
 
     public abstract class LayoutGroup : UIBehaviour { }

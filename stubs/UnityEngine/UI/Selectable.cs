@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.UI's Selectable and Navigation. Without a layout only explicit navigation
-// finds neighbours.
+// Stand-in for UnityEngine.UI's Selectable and Navigation (interactable, selection through the EventSystem; navigation kept).
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -38,11 +37,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public virtual bool IsInteractable()
-        {
-            return m_Interactable;
-        }
-
         public virtual void Select()
         {
             EventSystem eventSystem = EventSystem.current;
@@ -51,16 +45,6 @@ namespace UnityEngine.UI
                 return;
             }
             eventSystem.SetSelectedGameObject(gameObject);
-        }
-
-        public virtual Selectable FindSelectableOnUp() => Explicit(navigation.selectOnUp);
-        public virtual Selectable FindSelectableOnDown() => Explicit(navigation.selectOnDown);
-        public virtual Selectable FindSelectableOnLeft() => Explicit(navigation.selectOnLeft);
-        public virtual Selectable FindSelectableOnRight() => Explicit(navigation.selectOnRight);
-
-        private Selectable Explicit(Selectable _target)
-        {
-            return navigation.mode == Navigation.Mode.Explicit ? _target : null;
         }
     }
 }

@@ -15,36 +15,25 @@ namespace UnityEngine.UI
 
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
 
-        public float minValue
-        {
-            get { return m_MinValue; }
-            set { m_MinValue = value; Set(m_Value, true); }
-        }
-
         public float maxValue
         {
             get { return m_MaxValue; }
-            set { m_MaxValue = value; Set(m_Value, true); }
+            set { m_MaxValue = value; Set(m_Value); }
         }
 
         public bool wholeNumbers
         {
             get { return m_WholeNumbers; }
-            set { m_WholeNumbers = value; Set(m_Value, true); }
+            set { m_WholeNumbers = value; Set(m_Value); }
         }
 
         public float value
         {
             get { return m_Value; }
-            set { Set(value, true); }
+            set { Set(value); }
         }
 
-        public void SetValueWithoutNotify(float input)
-        {
-            Set(input, false);
-        }
-
-        private void Set(float _input, bool _sendCallback)
+        private void Set(float _input)
         {
             float newValue = Mathf.Clamp(_input, m_MinValue, m_MaxValue);
             if (m_WholeNumbers)
@@ -56,10 +45,7 @@ namespace UnityEngine.UI
                 return;
             }
             m_Value = newValue;
-            if (_sendCallback)
-            {
-                onValueChanged.Invoke(newValue);
-            }
+            onValueChanged.Invoke(newValue);
         }
     }
 }

@@ -14,25 +14,17 @@ namespace UnityEngine.UI
         public bool isOn
         {
             get { return m_IsOn; }
-            set { Set(value, true); }
+            set { Set(value); }
         }
 
-        public void SetIsOnWithoutNotify(bool value)
-        {
-            Set(value, false);
-        }
-
-        private void Set(bool _value, bool _sendCallback)
+        private void Set(bool _value)
         {
             if (m_IsOn == _value)
             {
                 return;
             }
             m_IsOn = _value;
-            if (_sendCallback)
-            {
-                onValueChanged.Invoke(_value);
-            }
+            onValueChanged.Invoke(_value);
         }
     }
 }
