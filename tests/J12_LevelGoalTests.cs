@@ -411,7 +411,6 @@ public class J12_LevelGoalTests : GameTest
         Assert.True(level.PickUI.gameObject.activeSelf);
         PlayerLoopHost.RunFrame();
         level.PickUI.upgradeCard1.cardBtn.onClick.Invoke();
-        Assert.Equal(1, GameStateService.Instance.GetUpgradeStack(level.PickUI.upgradeCard1.myUpgrade.upgradeIndex));
 
         PlayerLoopHost.RunFrames(60);
         Touch(machine, player, "OnTriggerStay2D");

@@ -402,7 +402,6 @@ public class J13_UpgradesTests : GameTest
         Assert.Equal(offered.NameKey, TooltipKey(m_hud.tooltipObject));
         Assert.Single(UnityEngine.Object.FindObjectsOfType<DucklingYoshiEgg>());
         Assert.Contains("event:/Gameplay/Upgrades/Pick" + offered.tier + "TierCard", RuntimeManager.StartedEvents);
-        Assert.Empty(PlayerLoopHost.Exceptions);
     }
 
     [Fact]

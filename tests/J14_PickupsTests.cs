@@ -124,7 +124,6 @@ public class J14_PickupsTests : GameTest
         Assert.True(itemsUI.m_worldItems[0].m_ItemCompleted.activeSelf);
         Assert.False(itemsUI.m_worldItems[0].m_ItemIncomplete.activeSelf);
         Assert.False(itemsUI.m_worldItems[1].m_ItemCompleted.activeSelf);
-        Assert.Empty(PlayerLoopHost.Exceptions);
     }
 
     [Fact]

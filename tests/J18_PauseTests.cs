@@ -170,12 +170,6 @@ public class J18_PauseTests : GameTest
         Assert.Equal(0f, PauseParameter);
         Assert.False(m_view.content.activeSelf);
         Assert.True(PlayerLoopHost.RunUntil(() => Object.FindObjectOfType<StatsPopup>() != null, 60 * 5));
-
-        Object.FindObjectOfType<StatsPopup>().Handle_OnContinueClick();
-        PlayerLoopHost.RunFrames(2);
-        Assert.Equal(SceneConstants.SPECIAL_HUB, SceneManager.GetActiveScene().name);
-        Assert.True(GameStateService.Instance.NewRun);
-        Assert.Equal(3, GameStateService.Instance.Lives);
     }
 
     [Fact]

@@ -28,7 +28,7 @@ public class J20_AchievementsTests : GameTest
     }
 
     [Fact]
-    public void KillsCrossingAHundredUnlockQuackSlayerOnce()
+    public void KillsCrossingAHundredUnlockQuackSlayerOnceAndOneReportMayCrossSeveralTiers()
     {
         BootToMenu();
         for (int i = 0; i < 99; i++)
@@ -40,6 +40,11 @@ public class J20_AchievementsTests : GameTest
         GameStateService.Instance.EnemiesKilled();
         GameStateService.Instance.EnemiesKilled();
         Assert.Equal(new[] { AchievementsConstants.QUACK_SLAYER }, GalaxyManager.Instance.UnlockedAchievements);
+
+        GameStateService.Instance.BulletsShot(AchievementsConstants.CONDITION_BULLET_QUACKSTORM);
+        Assert.True(Unlocked(AchievementsConstants.BULLET_QUACKER));
+        Assert.True(Unlocked(AchievementsConstants.BULLET_QUACKSTORM));
+        Assert.False(Unlocked(AchievementsConstants.BULLET_QUACKTORY));
     }
 
     [Fact]
@@ -72,15 +77,5 @@ public class J20_AchievementsTests : GameTest
             new[] { AchievementsConstants.CONDITION_QUACKPOCALYPSE }, new[] { AchievementsConstants.QUACKPOCALYPSE });
         AssertTiers(achievements.UnlockWorld,
             new[] { (int)Worlds.world2, (int)Worlds.world3 }, new[] { AchievementsConstants.DISCO, AchievementsConstants.DUCKWASH });
-    }
-
-    [Fact]
-    public void OneReportCrossingSeveralTiersUnlocksThemAll()
-    {
-        BootToMenu();
-        GameStateService.Instance.BulletsShot(AchievementsConstants.CONDITION_BULLET_QUACKSTORM);
-        Assert.True(Unlocked(AchievementsConstants.BULLET_QUACKER));
-        Assert.True(Unlocked(AchievementsConstants.BULLET_QUACKSTORM));
-        Assert.False(Unlocked(AchievementsConstants.BULLET_QUACKTORY));
     }
 }

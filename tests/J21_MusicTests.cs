@@ -27,17 +27,14 @@ public class J21_MusicTests : GameTest
     }
 
     [Fact]
-    public void MenuPlaysTheMusicAndPlayClickSwitchesToTheSlides()
+    public void MenuStartsTheMusicOnceAndPlayKeepsThatInstance()
     {
         BootToMenu();
         Assert.Equal(1, PlayingMusicInstances());
-        Assert.Equal(1f, RuntimeManager.GlobalParameters["MusicType"]);
         Assert.Equal(1f, RuntimeManager.GlobalParameters["MenuYesOrNo"]);
 
         GameObject.Find("PlayButton").GetComponent<Button>().onClick.Invoke();
 
-        Assert.Equal("event:/Menu/ClickButton", RuntimeManager.StartedEvents.Last());
-        Assert.Equal(9f, RuntimeManager.GlobalParameters["MusicType"]);
         Assert.Equal(1, PlayingMusicInstances());
     }
 

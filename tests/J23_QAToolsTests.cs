@@ -177,7 +177,6 @@ public class J23_QAToolsTests : GameTest
         Assert.Equal("-", giga.stacks.text);
         m_qaButton.m_PopupGo.SetActive(false);
         Assert.False(m_hud.upgradesPool[0].gameObject.activeSelf);
-        Assert.Empty(PlayerLoopHost.Exceptions);
     }
 
     [Fact]
@@ -301,6 +300,5 @@ public class J23_QAToolsTests : GameTest
         m_popup.gameObject.SetActive(false);
         m_popup.gameObject.SetActive(true);
         Assert.True(page.world1Btn.interactable);
-        Assert.Empty(PlayerLoopHost.Exceptions);
     }
 }

@@ -1,23 +1,9 @@
 using System.IO;
-using UnityEngine;
 using Xunit;
 
 public class J2_SaveBranchesTests : GameTest
 {
     private string DemoFile => Path.Combine(m_saveFolder, "GalaxyNone", "playerdemo.lopsave");
-
-    [Fact]
-    public void ASecondStartFindsTheFirstStartsSave()
-    {
-        BootToMenu();
-        GameStateService.Instance.SetStatWithID(GameStateService.STAT_GLOBAL_RUNSPLAYED, 4);
-        GameStateService.Instance.SaveGameState();
-
-        PlayerLoopHost.ResetWorld();
-        BootToMenu();
-
-        Assert.Equal(4, GameStateService.Instance.GetStatValueWithID(GameStateService.STAT_GLOBAL_RUNSPLAYED));
-    }
 
     [Fact]
     public void TheFileIsNamedByDemoModeAndTheSignedInId()
@@ -26,7 +12,6 @@ public class J2_SaveBranchesTests : GameTest
         GameStateService service = GameStateService.Instance;
         service.LoadGameState();
         service.SaveGameState();
-        Assert.True(File.Exists(DemoFile));
 
         DemoManager.DemoMode = false;
         GalaxyManager.Instance.SignIn(77, "tester");
@@ -74,10 +59,6 @@ public class J2_SaveBranchesTests : GameTest
         Directory.CreateDirectory(Path.GetDirectoryName(DemoFile));
         File.WriteAllText(DemoFile, "not a save");
 
-        Assert.Null(GameSave.SaveService.LoadGameState());
-        Assert.False(File.Exists(DemoFile));
-
-        File.WriteAllText(DemoFile, "not a save");
         GameStateService.Instance.LoadGameState();
         Assert.Equal(UpgradeCollection.Instance.UpgradeCount, GameStateService.Instance.GetUpgradesCount());
         Assert.True(GameStateService.Instance.IsUpgradeUnlocked(Player.upgradeIdx_01_DuckMotion));

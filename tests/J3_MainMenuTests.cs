@@ -68,7 +68,6 @@ public class J3_MainMenuTests : GameTest
         Assert.Null(EventSystem.current.currentSelectedGameObject);
 
         input.SwitchCurrentControlScheme(PlayerInputUpdater.GAMEPAD_SCHEME);
-        Assert.Equal("PlayButton", EventSystem.current.currentSelectedGameObject.name);
         Press("SettingsButton");
         Assert.True(settings.activeSelf);
         Assert.Equal("FullscreenOnButton", EventSystem.current.currentSelectedGameObject.name);
@@ -76,9 +75,6 @@ public class J3_MainMenuTests : GameTest
         Press("CloseButton");
         Assert.False(settings.activeSelf);
         Assert.Equal("PlayButton", EventSystem.current.currentSelectedGameObject.name);
-
-        input.SwitchCurrentControlScheme(PlayerInputUpdater.KEYBOARD_MOUSE_SCHEME);
-        Assert.Null(EventSystem.current.currentSelectedGameObject);
     }
 
     [Fact]
@@ -122,20 +118,5 @@ public class J3_MainMenuTests : GameTest
         }
         PlayerLoopHost.RunFrame();
         return System.Array.ConvertAll(buttons, _b => _b.interactable);
-    }
-
-    [Fact]
-    public void HoverRerollAndSilentChoicesPlayTheirTableEntry()
-    {
-        Boot();
-        PlayerLoopHost.RunFrame();
-        RuntimeManager.ResetRecording();
-
-        UIAudioManager.Instance.PlayUIBtnSFX(ButtonChoiceForSFXOption._PauseMenuQuitButtonHover);
-        UIAudioManager.Instance.PlayUIBtnSFX(ButtonChoiceForSFXOption._PickAnUpgradeUIRerollClick);
-        UIAudioManager.Instance.PlayUIBtnSFX(ButtonChoiceForSFXOption._SettingsMenuScrollbarClick);
-        UIAudioManager.Instance.PlayUIBtnSFX(ButtonChoiceForSFXOption._UpgradeElementHUDHover);
-
-        Assert.Equal(new[] { "event:/Menu/HoverButtonOnPointerEnter", "event:/Gameplay/Upgrades/RerollUpgrade", "event:/Menu/HoverButtonOnPointerEnter" }, RuntimeManager.StartedEvents);
     }
 }

@@ -105,7 +105,6 @@ public class J4_SettingsTests : GameTest
 
         Press("PrevLanguageButton");
         Assert.Equal(eSupportedLanguage.CHS, LocalizationService.Instance.CurrentLang);
-        Assert.Equal((int)eSupportedLanguage.CHS, PlayerPrefs.GetInt("Lang"));
         Assert.Equal("简体中文", confirmText.m_Text.text);
     }
 

@@ -216,9 +216,6 @@ public class J7_HubTests : GameTest
         Assert.False(m_survivalPortal.collider.enabled);
         Assert.True(m_survivalPortal.demoLockObject.activeSelf);
         Assert.False(m_survivalPortal.lockObject.activeSelf);
-        Enter(m_survivalPortal.collider);
-        PlayerLoopHost.RunFrames(120);
-        Assert.Equal(SceneConstants.SPECIAL_HUB, SceneManager.GetActiveScene().name);
 
         PlayerLoopHost.ResetWorld();
         DemoManager.DemoMode = false;

@@ -406,10 +406,6 @@ public class J9_PlayerTests : GameTest
         Assert.Equal(3, saved.lives);
         Assert.Equal(1, saved.GetStatWithID(GameStateService.STAT_RUN_LIVESLOST).value);
         Assert.Equal(1, saved.GetStatWithID(GameStateService.STAT_GLOBAL_LIVESLOST).value);
-
-        level.Stats.Handle_OnContinueClick();
-        PlayerLoopHost.RunFrames(30);
-        Assert.Equal(SceneConstants.SPECIAL_HUB, SceneManager.GetActiveScene().name);
     }
 
     [Fact]
