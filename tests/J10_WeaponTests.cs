@@ -14,20 +14,19 @@ public class J10_WeaponTests : GameTest
     /// A level of a run under way, the mouse to the right of the player and the first shot's
     /// cooldown over; _worldItems are complete.
     /// </summary>
-    private PlayerLevel LoadRun(params string[] _worldItems)
+    private Level LoadRun(params string[] _worldItems)
     {
-        PlayerLevel level = PlayerLevel.Load(m_saveFolder, _s =>
+        BootToMenu();
+        State.NewRun = false;
+        foreach (string id in _worldItems)
         {
-            _s.NewRun = false;
-            foreach (string id in _worldItems)
+            State.AddBossTokenForID(id);
+            for (int i = 0; i < 3; i++)
             {
-                _s.AddBossTokenForID(id);
-                for (int i = 0; i < 3; i++)
-                {
-                    _s.AddShardForID(id);
-                }
+                State.AddShardForID(id);
             }
-        });
+        }
+        Level level = Level.Load();
         Input.SetMousePosition(new Vector3(Screen.width, Screen.height / 2f, 0));
         PlayerLoopHost.RunFrames(30);
         return level;
@@ -35,8 +34,8 @@ public class J10_WeaponTests : GameTest
 
     private static void Fire()
     {
-        PlayerLevel.Press("Fire");
-        PlayerLevel.Release("Fire");
+        Level.Press("Fire");
+        Level.Release("Fire");
     }
 
     private static T[] Shots<T>() where T : Component => UnityEngine.Object.FindObjectsOfType<T>();
@@ -44,7 +43,7 @@ public class J10_WeaponTests : GameTest
     [Fact]
     public void ShotMakesABulletOwnedByThePlayerAndCountsIt()
     {
-        PlayerLevel level = LoadRun();
+        Level level = LoadRun();
 
         Fire();
         Fire();
@@ -60,11 +59,11 @@ public class J10_WeaponTests : GameTest
     [Fact]
     public void SlowMotionSwitchesToTheGigaLaserOnceAndBack()
     {
-        PlayerLevel level = LoadRun();
+        Level level = LoadRun();
         State.SetUpgradeStack(Player.upgradeIdx_07_GigaDuck, 1);
         RuntimeManager.ResetRecording();
 
-        PlayerLevel.Press("SlowDownTime");
+        Level.Press("SlowDownTime");
         PlayerLoopHost.RunFrames(10);
         Assert.Equal(1, level.Gun.bulletTypesIndex);
         Assert.Single(RuntimeManager.StartedEvents, WEAPON_SWITCH_SFX);
@@ -76,7 +75,7 @@ public class J10_WeaponTests : GameTest
         Assert.Equal("GigaLaser(Clone)", Assert.Single(Shots<BulletScript>()).name);
         Assert.Equal(fuel - level.Gun.gigaLaserCost, level.Player.fuelState.currentFuel);
 
-        PlayerLevel.Release("SlowDownTime");
+        Level.Release("SlowDownTime");
         PlayerLoopHost.RunFrames(10);
         Assert.Equal(0, level.Gun.bulletTypesIndex);
     }
@@ -84,7 +83,7 @@ public class J10_WeaponTests : GameTest
     [Fact]
     public void UpgradesLoadExplosiveChargesAndSpreadShots()
     {
-        PlayerLevel level = LoadRun();
+        Level level = LoadRun();
         State.SetUpgradeStack(Player.upgradeIdx_11_QuackBombs, 2);
         level.Player.ActivateShield();
         PlayerLoopHost.RunFrames(10);
@@ -106,7 +105,7 @@ public class J10_WeaponTests : GameTest
     [Fact]
     public void SwitchWeaponCyclesTheUnlockedWeaponsSkippingAnEmptyDiscoBall()
     {
-        PlayerLevel level = LoadRun(PlayerConstants.ID_WORLDITEM_MINIDISCOBALL, PlayerConstants.ID_WORLDITEM_POCKETDUCKINATOR);
+        Level level = LoadRun(PlayerConstants.ID_WORLDITEM_MINIDISCOBALL, PlayerConstants.ID_WORLDITEM_POCKETDUCKINATOR);
         Assert.Equal(WeaponType.Disco, level.Weapons.currentWeaponType);
 
         Fire();
@@ -114,10 +113,10 @@ public class J10_WeaponTests : GameTest
         Assert.Equal(new Vector2(15, 0), ball.GetComponent<Rigidbody2D>().velocity);
         Assert.Equal(WeaponType.Normal, level.Weapons.currentWeaponType);
 
-        PlayerLevel.Press("SwitchWeapon", 1f);
+        Level.Press("SwitchWeapon", 1f);
         Assert.Equal(WeaponType.Duckinator, level.Weapons.currentWeaponType);
         Assert.True(level.Gun.rootPocketDuckinatorBullet.activeSelf);
-        PlayerLevel.Press("SwitchWeapon", -1f);
+        Level.Press("SwitchWeapon", -1f);
         Assert.Equal(WeaponType.Normal, level.Weapons.currentWeaponType);
 
         // Picked up again once its safe time is over, the ball is the weapon again.
@@ -129,7 +128,7 @@ public class J10_WeaponTests : GameTest
     [Fact]
     public void PocketDuckinatorTurnsThePlayerIntoADuckAndBack()
     {
-        PlayerLevel level = LoadRun(PlayerConstants.ID_WORLDITEM_POCKETDUCKINATOR);
+        Level level = LoadRun(PlayerConstants.ID_WORLDITEM_POCKETDUCKINATOR);
         Assert.Equal(WeaponType.Duckinator, level.Weapons.currentWeaponType);
 
         Fire();
@@ -147,7 +146,7 @@ public class J10_WeaponTests : GameTest
     [Fact]
     public void RiftSlasherCompletedInTheLevelDashesOnFire()
     {
-        PlayerLevel level = LoadRun();
+        Level level = LoadRun();
         State.AddBossTokenForID(PlayerConstants.ID_WORLDITEM_RIFTSLASHER);
         for (int i = 0; i < 3; i++)
         {
@@ -160,7 +159,7 @@ public class J10_WeaponTests : GameTest
         PauseMenu.GameIsPaused = false;
         PauseMenu.pickingUpgrade = false;
 
-        PlayerLevel.Press("Fire");
+        Level.Press("Fire");
         Assert.True(PlayerModeDefault.isDashing);
         Assert.True(level.Player.pmDefault.IsImmune);
         Assert.True(level.Player.lightsaber.activeSelf);

@@ -11,20 +11,20 @@ using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
 
 /// <summary>
-/// Enemies and hazards in the level scene of the J12 tests (GoalLevel); their prefabs are built
+/// Enemies and hazards in a level scene with its goal (Level); their prefabs are built
 /// under its prefab holder. Bullets are the player's gun prefab; contacts are reported by the
 /// host as the physics would.
 /// </summary>
 public class J11_EnemyTests : GameTest
 {
-    private GoalLevel m_level;
+    private Level m_level;
 
     private static int RunKills => GameStateService.Instance.GetStatValueWithID(GameStateService.STAT_RUN_ENEMIESKILLED);
 
     private void LoadLevel()
     {
         BootToMenu();
-        m_level = GoalLevel.Load();
+        m_level = Level.Run();
         PlayerLoopHost.RunFrames(100);
     }
 
@@ -35,50 +35,50 @@ public class J11_EnemyTests : GameTest
 
     private T EnemyPrefab<T>(int _health = 1, Type _path = null) where T : Enemy
     {
-        GameObject go = m_level.Prefab(typeof(T).Name, _path ?? typeof(AIPath), typeof(CircleCollider2D));
+        GameObject go = Level.Prefab(typeof(T).Name, _path ?? typeof(AIPath), typeof(CircleCollider2D));
         go.tag = TagsConstants.ENEMY_TAG;
         T enemy = go.AddComponent<T>();
         enemy.health = enemy.maxHealth = _health;
         enemy.aiPath = go.GetComponent<AIPath>();
-        enemy.deathEffect = m_level.Prefab("DeathEffect");
-        enemy.shield = GoalLevel.Child(go.transform, "Shield");
+        enemy.deathEffect = Level.Prefab("DeathEffect");
+        enemy.shield = Level.Child(go.transform, "Shield");
         enemy.shield.SetActive(false);
-        enemy.shieldParticles = m_level.Prefab("ShieldParticles");
+        enemy.shieldParticles = Level.Prefab("ShieldParticles");
         return enemy;
     }
 
     private Egg EggPrefab(float _timeToHatch)
     {
-        GameObject go = m_level.Prefab("Egg", typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(SpriteRenderer), typeof(Egg));
+        GameObject go = Level.Prefab("Egg", typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(SpriteRenderer), typeof(Egg));
         go.tag = TagsConstants.EGG_TAG;
         Egg egg = go.GetComponent<Egg>();
         egg.timeToHatch = _timeToHatch;
-        egg.spawneeToHatch = m_level.Prefab("Chick");
-        egg.deathEffect = m_level.Prefab("EggShards");
+        egg.spawneeToHatch = Level.Prefab("Chick");
+        egg.deathEffect = Level.Prefab("EggShards");
         egg.mySpriteRenderer = go.GetComponent<SpriteRenderer>();
         egg.myCircleCollider2D = go.GetComponent<CircleCollider2D>();
-        egg.crackparticles = GoalLevel.Child(go.transform, "Crack", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        egg.crackparticles = Level.Child(go.transform, "Crack", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
         egg.objectForSound = go;
         return egg;
     }
 
     private Cannon CannonPrefab()
     {
-        GameObject go = m_level.Prefab("Cannon", typeof(CircleCollider2D), typeof(Cannon));
+        GameObject go = Level.Prefab("Cannon", typeof(CircleCollider2D), typeof(Cannon));
         Cannon cannon = go.GetComponent<Cannon>();
-        cannon.ActiveBullet = m_level.Prefab("CannonBullet", typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(BulletScript));
+        cannon.ActiveBullet = Level.Prefab("CannonBullet", typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(BulletScript));
         cannon.ActiveBullet.tag = TagsConstants.BULLET_TAG;
         cannon.ActiveBullet.GetComponent<BulletScript>().canKillPlayer = true;
         cannon.distanceToStartShooting = 10;
         cannon.shootingCooldown = 1;
         cannon.windUpDuration = 0.5f;
-        cannon.aimTransform = GoalLevel.Child(go.transform, "Aim").transform;
-        cannon.aimGunEndPointTransform = GoalLevel.Child(cannon.aimTransform, "GunEnd").transform;
-        cannon.gunTrail = GoalLevel.Child(cannon.aimTransform, "GunTrail");
-        cannon.aimLaserLineRenderer = GoalLevel.Child(cannon.aimTransform, "AimLaser");
-        cannon.shootingParticles = m_level.Prefab("ShootingParticles");
-        cannon.windUpParticles = m_level.Prefab("WindUpParticles");
-        cannon.deathEffect = m_level.Prefab("CannonExplosion");
+        cannon.aimTransform = Level.Child(go.transform, "Aim").transform;
+        cannon.aimGunEndPointTransform = Level.Child(cannon.aimTransform, "GunEnd").transform;
+        cannon.gunTrail = Level.Child(cannon.aimTransform, "GunTrail");
+        cannon.aimLaserLineRenderer = Level.Child(cannon.aimTransform, "AimLaser");
+        cannon.shootingParticles = Level.Prefab("ShootingParticles");
+        cannon.windUpParticles = Level.Prefab("WindUpParticles");
+        cannon.deathEffect = Level.Prefab("CannonExplosion");
         Scenes.Set(cannon, "owner", go.transform);
         return cannon;
     }
@@ -120,7 +120,7 @@ public class J11_EnemyTests : GameTest
         prefab.dropKronobit = true;
         prefab.kronosObject = m_level.Kronit;
         prefab.chanceToDropLife = 1000;
-        prefab.extraLifeGameObject = m_level.Prefab("Heart");
+        prefab.extraLifeGameObject = Level.Prefab("Heart");
         Enemy enemy = Spawn(prefab, NearPlayer(-8));
         Assert.Equal(1, m_level.Counter.currentNumberOfEnemies);
 
@@ -176,14 +176,14 @@ public class J11_EnemyTests : GameTest
         GameStateService.Instance.SetUpgradeStack((int)Upgrades.PocketDucky, 1);
         Enemy prefab = EnemyPrefab<Enemy>();
         prefab.aiPath.maxSpeed = 4;
-        prefab.blackHole = m_level.Prefab("BlackHole", typeof(CircleCollider2D), typeof(BlackHole));
+        prefab.blackHole = Level.Prefab("BlackHole", typeof(CircleCollider2D), typeof(BlackHole));
         prefab.blackHole.tag = TagsConstants.BLACK_HOLE_TAG;
-        prefab.pocketDuck = m_level.Prefab("PocketDuck");
+        prefab.pocketDuck = Level.Prefab("PocketDuck");
         prefab.basechanceToDropPocketDucky = 1;
         prefab.EnemyCloudy = true;
-        prefab.cloudPlatform = m_level.Prefab("Cloud", typeof(CloudPlatform));
+        prefab.cloudPlatform = Level.Prefab("Cloud", typeof(CloudPlatform));
         prefab.cloudPlatform.GetComponent<CloudPlatform>().cloudDuration = 1;
-        GoalLevel.Child(prefab.cloudPlatform.transform, "Sprite", typeof(SpriteRenderer));
+        Level.Child(prefab.cloudPlatform.transform, "Sprite", typeof(SpriteRenderer));
         Enemy[] enemies = Enumerable.Range(0, 7).Select(i => Object.Instantiate(prefab, NearPlayer(-8 - i), Quaternion.identity)).ToArray();
         PlayerLoopHost.RunFrame();
         Vector3 fifth = enemies[4].transform.position;
@@ -226,15 +226,15 @@ public class J11_EnemyTests : GameTest
         prefab.attackTime = 4;
         prefab.shootingDelay = 0.5f;
         prefab.deathDelay = 0.5f;
-        prefab.bulletPrefab = m_level.Prefab("DemonBullet", typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(BulletDemon));
-        prefab.windUpParticles = m_level.Prefab("WindUpParticles");
-        prefab.damageEffect = m_level.Prefab("DamageEffect");
-        prefab.shootPos = prefab.windUpParticlesPos = prefab.rotationAnchor = GoalLevel.Child(go.transform, "ShootPos").transform;
-        prefab.sr = GoalLevel.Child(go.transform, "Sprite", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+        prefab.bulletPrefab = Level.Prefab("DemonBullet", typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(BulletDemon));
+        prefab.windUpParticles = Level.Prefab("WindUpParticles");
+        prefab.damageEffect = Level.Prefab("DamageEffect");
+        prefab.shootPos = prefab.windUpParticlesPos = prefab.rotationAnchor = Level.Child(go.transform, "ShootPos").transform;
+        prefab.sr = Level.Child(go.transform, "Sprite", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
         prefab.animator = go.AddComponent<Animator>();
         prefab.deactivateOnDeath = new Component[] { go.GetComponent<CircleCollider2D>() };
         prefab.demonEggGameObject = EggPrefab(5).gameObject;
-        Scenes.Set(prefab, "demonDuckWindUpSFXGO", GoalLevel.Child(go.transform, "WindUpSFX", typeof(StudioEventEmitter)));
+        Scenes.Set(prefab, "demonDuckWindUpSFXGO", Level.Child(go.transform, "WindUpSFX", typeof(StudioEventEmitter)));
         EnemyDemon demon = Spawn(prefab, NearPlayer(5));
 
         PlayerLoopHost.RunFrames(2);
@@ -328,12 +328,12 @@ public class J11_EnemyTests : GameTest
     {
         Random.InitState(3);
         LoadLevel();
-        GameObject blast = m_level.Prefab("MegaExplosion", typeof(SpriteRenderer), typeof(CircleCollider2D), typeof(MegaExplosionChain));
+        GameObject blast = Level.Prefab("MegaExplosion", typeof(SpriteRenderer), typeof(CircleCollider2D), typeof(MegaExplosionChain));
         blast.tag = TagsConstants.MEGA_EXPLOSION_TAG;
         MegaExplosionChain chain = blast.GetComponent<MegaExplosionChain>();
         chain.SecondsToWait = 0.5f;
         chain.disableCollDelay = 0.1f;
-        chain.particlesPrefab = m_level.Prefab("ExplosionParticles");
+        chain.particlesPrefab = Level.Prefab("ExplosionParticles");
         chain.TintColors = new List<Color> { Color.red };
         Enemy prefab = EnemyPrefab<Enemy>();
         prefab.chainDelay = 0.1f;
@@ -344,7 +344,7 @@ public class J11_EnemyTests : GameTest
         shielded.ActivateShield();
 
         // An explosive bullet kills the first enemy; its blast reaches the others.
-        GameObject bullet = m_level.Prefab("ExplosiveBullet", typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(BulletScript));
+        GameObject bullet = Level.Prefab("ExplosiveBullet", typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(BulletScript));
         bullet.GetComponent<BulletScript>().explosionOnImpact = blast;
         Shoot(first, bullet);
         PlayerLoopHost.RunFrame();

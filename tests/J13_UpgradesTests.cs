@@ -8,326 +8,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>
-/// A level as the scene would hold it for the upgrade, pickup and QA jobs: the player with its
-/// modes, gun and HUDs, the pause menu, the "LevelLoader" with the pick screen.
-/// </summary>
-internal static class UpgradeLevel
-{
-    public static GameObject Child(Transform _parent, string _name, bool _active = true)
-    {
-        GameObject go = new GameObject(_name);
-        go.transform.SetParent(_parent);
-        go.SetActive(_active);
-        return go;
-    }
-
-    /// <summary>
-    /// A prefab: active itself (so its copies are) under a parked, inactive holder.
-    /// </summary>
-    public static GameObject Prefab(string _name)
-    {
-        GameObject holder = new GameObject("Prefabs");
-        holder.SetActive(false);
-        return Child(holder.transform, _name);
-    }
-
-    public static SpriteRenderer Sprite(GameObject _go)
-    {
-        SpriteRenderer sprite = _go.AddComponent<SpriteRenderer>();
-        sprite.sharedMaterial = new Material((Shader)null);
-        return sprite;
-    }
-
-    /// <summary>
-    /// What a fresh start of the level holds: no eggs grabbed in an earlier level, a fixed seed,
-    /// and the upgrade assets' duckling frames (art the data has no place for).
-    /// </summary>
-    public static void Prepare()
-    {
-        UnityEngine.Random.InitState(7);
-        TimeMachine.grabbedEggs.Clear();
-        foreach (Upgrade upgrade in UpgradeCollection.Instance.upgrades)
-        {
-            upgrade.ducklingSprites = Enumerable.Range(0, 4).Select(i => NewSprite(upgrade.uniqueID + i)).ToArray();
-        }
-    }
-
-    public static string Errors()
-    {
-        return string.Join("\n----\n", PlayerLoopHost.Exceptions.Select(e => string.Join("\n", e.ToString().Split('\n').Take(4))));
-    }
-
-    /// <summary>
-    /// The player and what its start looks for: camera, A*, off-screen target, timer, pickup
-    /// tracker, frame stop, lives UI, weapon HUD, pause menu (with the world item row) and the
-    /// upgrade HUD.
-    /// </summary>
-    public static Player BuildPlayer()
-    {
-        GameObject camera = new GameObject("MainCamera");
-        camera.tag = "MainCamera";
-        camera.AddComponent<cameraShake>();
-        camera.AddComponent<Camera>();
-        new GameObject("Astar").AddComponent<AstarPath>();
-        OffScreenTarget offScreen = new GameObject("OffScreenTarget").AddComponent<OffScreenTarget>();
-        offScreen.duckTarget = new Targets();
-        offScreen.portalTarget = new Targets();
-        new GameObject("TimerSystem").AddComponent<TimerSystem>();
-        new GameObject("PickupTrackerService").AddComponent<PickupTrackerService>();
-
-        GameObject bullet = Prefab("Bullet");
-        bullet.AddComponent<BulletScript>();
-
-        GameObject go = new GameObject("Player");
-        go.SetActive(false);
-        go.tag = TagsConstants.PLAYER_TAG;
-        go.AddComponent<Rigidbody2D>();
-        go.AddComponent<CircleCollider2D>();
-        Player player = go.AddComponent<Player>();
-        go.AddComponent<restartSceneScript>();
-        PlayerAimGun gun = go.AddComponent<PlayerAimGun>();
-        gun.bulletTypes = new[] { bullet, bullet, bullet };
-        gun.rootPocketDuckinatorBullet = Child(go.transform, "DuckinatorRoot");
-        gun.rootDefaultWeapon = Child(go.transform, "DefaultWeaponRoot");
-        gun.riftWeapon = Child(go.transform, "RiftWeapon");
-        gun.rootMiniDiscoBall = Child(go.transform, "DiscoRoot");
-        Child(go.transform, "Aim");
-        Sprite(Child(go.transform, "GunTransform"));
-        Scenes.Set(gun, "GamepadAimCursor", Child(go.transform, "AimCursor"));
-
-        player.pmDefault = Child(go.transform, "ModeDefault").AddComponent<PlayerModeDefault>();
-        player.pmDefault.visuals = Child(go.transform, "Visuals");
-        player.pmDefault.playerAimGunGameObject = Child(go.transform, "AimGunObject");
-        player.pmDefault.groundedComp = Child(go.transform, "Grounded").AddComponent<groundedScript>();
-        player.pmDefault.animator = player.pmDefault.visuals.AddComponent<Animator>();
-        player.pmDefault.m_spriteRenderer = Sprite(player.pmDefault.visuals);
-        player.pmDuck = Child(go.transform, "ModeDuck").AddComponent<PlayerModeDuck>();
-        player.pmDuck.animator = player.pmDuck.gameObject.AddComponent<Animator>();
-        player.pmDuck.m_spriteRenderer = Sprite(player.pmDuck.gameObject);
-        player.pocketDuckComponent = Child(go.transform, "PocketDuck").AddComponent<PocketDuckComponent>();
-        player.playerVisualsObject = player.pmDefault.visuals;
-        player.deathFilter = Child(go.transform, "DeathFilter");
-        player.teleportTrailGO = Child(go.transform, "TeleportTrail");
-        player.introTeleportVFX = Child(go.transform, "IntroTeleport");
-        player.outroTeleportVFX = Child(go.transform, "OutroTeleport");
-        player.targetUpgradeFollow = Child(go.transform, "UpgradeFollow").transform;
-        player.shieldSprite = Child(go.transform, "Shield", false);
-        player.energyNumbersVFX = Child(go.transform, "EnergyNumbers").AddComponent<EnergyNumbersEffect>();
-        Scenes.Set(player.energyNumbersVFX, "spawnPosition", player.energyNumbersVFX.transform);
-        player.energyNumbersVFX.numberPlusPrefab = player.energyNumbersVFX.numberMinusPrefab = Prefab("EnergyNumber").AddComponent<DamageNumbersPro.DamageNumber>();
-        player.energyNumbersVFX.numberPlusBigPrefab = player.energyNumbersVFX.numberMinusBigPrefab = player.energyNumbersVFX.numberPlusPrefab;
-        player.PickUpShieldParticles = Child(go.transform, "ShieldParticles").AddComponent<ParticleSystem>();
-
-        GameObject duckling = Prefab("Duckling");
-        DucklingYoshiEgg ducklingEgg = duckling.AddComponent<DucklingYoshiEgg>();
-        RendererSpriteAnimation ducklingAnimation = duckling.AddComponent<RendererSpriteAnimation>();
-        ducklingAnimation.renderer = duckling.AddComponent<SpriteRenderer>();
-        ducklingAnimation.sprites = new UnityEngine.Sprite[4];
-        Scenes.Set(ducklingEgg, "ducklingSprite", ducklingAnimation.renderer);
-        Scenes.Set(ducklingEgg, "animator", ducklingAnimation);
-        player.duckling = duckling;
-
-        go.SetActive(true);
-
-        new GameObject("FrameStopManager").AddComponent<FrameStopManager>();
-        GameObject lives = new GameObject("PlayerLivesUI");
-        lives.SetActive(false);
-        PlayerLivesUI livesUI = lives.AddComponent<PlayerLivesUI>();
-        livesUI.entireHeartsUI = Child(lives.transform, "Hearts");
-        livesUI.multipleHeartsUI = Child(lives.transform, "MultipleHearts", false);
-        livesUI.livesText = livesUI.multipleHeartsUI.AddComponent<TextMeshProUGUI>();
-        livesUI.multipleHeart = livesUI.multipleHeartsUI.AddComponent<HeartView>();
-        livesUI.heartMultipleContainerView = livesUI.multipleHeartsUI.AddComponent<HeartContainerView>();
-        livesUI.heartContainerView = livesUI.entireHeartsUI.AddComponent<HeartContainerView>();
-        livesUI.heartArray = new HeartView[0];
-        lives.SetActive(true);
-        GameObject weapons = new GameObject("WeaponHUD");
-        weapons.SetActive(false);
-        WeaponView weaponView = weapons.AddComponent<WeaponView>();
-        weaponView.glitchableImage = weapons.AddComponent<Image>();
-        WeaponElementView normal = Child(weapons.transform, "Normal").AddComponent<WeaponElementView>();
-        normal.weaponObject = normal.gameObject;
-        normal.bullets = new BulletView[0];
-        normal.weaponStates = new WeaponState[0];
-        weaponView.weaponElements = new[] { normal };
-        weapons.AddComponent<WeaponSwitchComponent>().weaponView = weaponView;
-        weapons.SetActive(true);
-
-        GameObject pause = new GameObject("PauseMenu");
-        pause.SetActive(false);
-        PauseMenu menu = pause.AddComponent<PauseMenu>();
-        menu.pauseMenuView = pause.AddComponent<PauseMenuView>();
-        menu.pauseMenuView.content = Child(pause.transform, "Content", false);
-        menu.pauseMenuView.levelProgressView = Child(pause.transform, "LevelProgress", false);
-        menu.pauseMenuView.settings = Child(pause.transform, "Settings", false).AddComponent<SettingsController>();
-        BuildWorldItemsUI(menu.pauseMenuView.content.transform);
-        pause.SetActive(true);
-
-        BuildHud();
-        return player;
-    }
-
-    /// <summary>
-    /// The pause menu's row of world items, a finished and an unfinished look with piece icons
-    /// per world.
-    /// </summary>
-    public static WorldItemsUI BuildWorldItemsUI(Transform _parent)
-    {
-        GameObject go = Child(_parent, "WorldItemsUI", false);
-        WorldItemsUI ui = go.AddComponent<WorldItemsUI>();
-        ui.m_worldItems = Enumerable.Range(1, 3).Select(w => new WorldItemsUIElement
-        {
-            m_ItemCompleted = Child(go.transform, "Complete" + w),
-            m_ItemIncomplete = Child(go.transform, "Incomplete" + w),
-            m_Shards = Enumerable.Range(0, 3).Select(i => Child(go.transform, "Shard" + w + i)).ToArray(),
-            m_BossTokens = new[] { Child(go.transform, "Token" + w) }
-        }).ToArray();
-        go.SetActive(true);
-        return ui;
-    }
-
-    public static UnityEngine.Sprite NewSprite(string _name)
-    {
-        UnityEngine.Sprite sprite = UnityEngine.Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
-        sprite.name = _name;
-        return sprite;
-    }
-
-    public static LocalizationComponent Text(Transform _parent, string _name)
-    {
-        GameObject go = Child(_parent, _name);
-        LocalizationComponent text = go.AddComponent<LocalizationComponent>();
-        text.m_Text = go.AddComponent<TextMeshProUGUI>();
-        text.m_FontKey = LocalizationGlobals.FONT_NORMAL;
-        return text;
-    }
-
-    /// <summary>
-    /// The upgrade HUD with its pool of elements and the tooltip it shares with the pick screen.
-    /// </summary>
-    public static CanvasUpgradeHUD BuildHud()
-    {
-        GameObject canvas = new GameObject("CanvasUpgradeHUD");
-        canvas.SetActive(false);
-        CanvasUpgradeHUD hud = canvas.AddComponent<CanvasUpgradeHUD>();
-        hud.curve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
-        hud.layoutGroup = canvas.AddComponent<GridLayoutGroup>();
-        hud.menuOptions = new List<OnSelectableElement>();
-        hud.upgradesPool = new List<UpgradeElementHUD>();
-
-        GameObject tooltip = Child(canvas.transform, "Tooltip", false);
-        hud.tooltipObject = tooltip.AddComponent<Tooltip>();
-        Scenes.Set(hud.tooltipObject, "m_nameComp", Text(tooltip.transform, "Name"));
-        Scenes.Set(hud.tooltipObject, "m_descriptionComp", Text(tooltip.transform, "Description"));
-        Scenes.Set(hud.tooltipObject, "m_background", tooltip.AddComponent<Image>());
-
-        TierElement[] tiers = Enum.GetValues<UpgradeTier>().Select(t => new TierElement { tier = t, sprite = NewSprite(t.ToString()) }).ToArray();
-        for (int i = 0; i < UpgradeCollection.Instance.upgrades.Count; i++)
-        {
-            GameObject element = Child(canvas.transform, "Element" + i, false);
-            UpgradeElementHUD hudElement = element.AddComponent<UpgradeElementHUD>();
-            hudElement.stacks = element.AddComponent<TextMeshProUGUI>();
-            hudElement.icon = element.AddComponent<Image>();
-            hudElement.background = Child(element.transform, "Background").AddComponent<Image>();
-            hudElement.button = element.AddComponent<Button>();
-            hudElement.tierElements = tiers;
-            hud.upgradesPool.Add(hudElement);
-        }
-        canvas.SetActive(true);
-        return hud;
-    }
-
-    /// <summary>
-    /// The "LevelLoader" with the manager, and the pick screen (two upgrade cards, the world
-    /// card, the reroll button) whose card buttons click through to the card and its sound.
-    /// </summary>
-    public static PickAnUpgradeUI BuildPickScreen()
-    {
-        GameObject loader = new GameObject("LevelLoader");
-        loader.tag = "LevelLoader";
-        loader.AddComponent<RandomUpgradesManager>();
-        RandomUpgradeSFX sfx = loader.AddComponent<RandomUpgradeSFX>();
-
-        ShowTooltipForSeconds after = new GameObject("TooltipAfterPick").AddComponent<ShowTooltipForSeconds>();
-        after.tooltipObject = UnityEngine.Object.FindObjectOfType<Tooltip>(true).gameObject;
-
-        GameObject screen = new GameObject("PickAnUpgradeUI");
-        screen.SetActive(false);
-        PickAnUpgradeUI ui = screen.AddComponent<PickAnUpgradeUI>();
-        ui.showTooltipForSeconds = after;
-        ui.AmountRolls = Child(screen.transform, "Rolls").AddComponent<TextMeshProUGUI>();
-        ui.rerollButton = Child(screen.transform, "Reroll");
-        Button reroll = ui.rerollButton.AddComponent<Button>();
-        reroll.onClick.AddListener(ui.Reroll);
-        ui.rerollBtn = reroll;
-        ui.upgradeCard1 = Card(screen.transform, "Card1", sfx);
-        ui.upgradeCard2 = Card(screen.transform, "Card2", sfx);
-        ui.worldCard = Card(screen.transform, "WorldCard", sfx);
-        ui.upgradeCards = new[] { ui.upgradeCard1, ui.upgradeCard2 };
-        ui.firstSelectedButton = ui.upgradeCard1.cardBtn.gameObject;
-        return ui;
-    }
-
-    private static UpgradeCard Card(Transform _parent, string _name, RandomUpgradeSFX _sfx)
-    {
-        GameObject go = Child(_parent, _name);
-        UpgradeCard card = go.AddComponent<UpgradeCard>();
-        card.nameComp = Text(go.transform, "Name");
-        card.descriptionComp = Text(go.transform, "Description");
-        card.tier = Child(go.transform, "Tier").AddComponent<TextMeshProUGUI>();
-        card.upgradeIcon = Child(go.transform, "Icon").AddComponent<Image>();
-        card.worldItemIcon = Child(go.transform, "WorldItemIcon").AddComponent<Image>();
-        card.BorderSpriteAnimator = Child(go.transform, "Border").AddComponent<Animator>();
-        card.cardAnimator = go.AddComponent<Animator>();
-        GameObject button = Child(go.transform, "Button");
-        card.cardBtn = button.AddComponent<Button>();
-        button.AddComponent<UpgradeCardButton>().upgradeCard = card;
-        card.cardBtn.onClick.AddListener(() => _sfx.PlayTierSoundEffect(card));
-        card.cardBtn.onClick.AddListener(card.OnCardClick);
-        return card;
-    }
-
-    /// <summary>
-    /// The world-1 card asset: its three pieces, offered for the world-1 boss tier.
-    /// </summary>
-    public static CardWorldItem WorldCard()
-    {
-        CardWorldItem card = ScriptableObject.CreateInstance<CardWorldItem>();
-        card.world = Worlds.world1;
-        card.pickupTier = PickupTier.upgradeB1;
-        card.itemCards = Enumerable.Range(0, 3).Select(i => new ItemCard { sprite = NewSprite("piece" + i), hasAnim = i == 2 }).ToArray();
-        return card;
-    }
-
-    /// <summary>
-    /// An upgrade egg on the ground, as the egg prefab holds it.
-    /// </summary>
-    public static WeaponPickUp BuildEgg(Vector3 _position, bool _prefab = false)
-    {
-        GameObject go = _prefab ? Prefab("Egg") : new GameObject("Egg");
-        go.SetActive(false);
-        go.tag = TagsConstants.WEAPON_PICKUP_TAG;
-        go.transform.position = _position;
-        WeaponPickUp egg = go.AddComponent<WeaponPickUp>();
-        egg.rb = go.AddComponent<Rigidbody2D>();
-        egg.circleCollider = go.AddComponent<CapsuleCollider2D>();
-        egg.triggerCollider = go.AddComponent<CapsuleCollider2D>();
-        egg.sprite = Sprite(Child(go.transform, "Visual"));
-        egg.sprite.gameObject.AddComponent<Animator>();
-        egg.pickMeUpIndicator = Child(go.transform, "PickMeUp");
-        egg.sparkles = Child(go.transform, "Sparkles");
-        egg.lockObject = Child(go.transform, "Lock", false);
-        egg.petrifiedParticles = Child(go.transform, "Petrified", false);
-        egg.eggWithLegs = go.AddComponent<EggWithLegs>();
-        egg.eggWithLegs.sprite = egg.sprite;
-        egg.eggWithLegs.followSpeed = 2f;
-        Scenes.Set(egg, "objectForSound", go);
-        go.SetActive(true);
-        return egg;
-    }
-}
-
 public class J13_UpgradesTests : GameTest
 {
     private Player m_player;
@@ -342,13 +22,22 @@ public class J13_UpgradesTests : GameTest
     private void BootToLevel(Action _beforeLevel = null)
     {
         BootToMenu();
-        UpgradeLevel.Prepare();
+        UnityEngine.Random.InitState(7);
         _beforeLevel?.Invoke();
-        m_player = UpgradeLevel.BuildPlayer();
-        m_hud = UnityEngine.Object.FindObjectOfType<CanvasUpgradeHUD>();
-        m_pick = UpgradeLevel.BuildPickScreen();
-        m_manager = UnityEngine.Object.FindObjectOfType<RandomUpgradesManager>();
-        PlayerLoopHost.RunFrames(3);
+        Level level = Level.Load();
+        (m_player, m_hud, m_pick, m_manager) = (level.Player, level.Hud, level.PickUI, level.Manager);
+    }
+
+    /// <summary>
+    /// The world-1 card asset: its three pieces, offered for the world-1 boss tier.
+    /// </summary>
+    private static CardWorldItem WorldCard()
+    {
+        CardWorldItem card = ScriptableObject.CreateInstance<CardWorldItem>();
+        card.world = Worlds.world1;
+        card.pickupTier = PickupTier.upgradeB1;
+        card.itemCards = Enumerable.Range(0, 3).Select(i => new ItemCard { sprite = Level.NewSprite("piece" + i), hasAnim = i == 2 }).ToArray();
+        return card;
     }
 
     private static void Touch(Component _receiver, Component _other)
@@ -370,7 +59,7 @@ public class J13_UpgradesTests : GameTest
     public void EggGrabbedAtLevelEndOffersCardsAndThePickedOneIsStackedAndShown()
     {
         BootToLevel();
-        WeaponPickUp egg = UpgradeLevel.BuildEgg(m_player.transform.position + Vector3.right);
+        WeaponPickUp egg = Level.Egg(m_player.transform.position + Vector3.right);
         PlayerLoopHost.RunFrame();
 
         Touch(m_player, egg.triggerCollider);
@@ -378,10 +67,10 @@ public class J13_UpgradesTests : GameTest
         Assert.False(egg.triggerCollider.enabled);
 
         WeaponPickUp.levelCompleted = true;
-        Assert.True(PlayerLoopHost.RunUntil(() => egg.triggerCollider.enabled, 60), UpgradeLevel.Errors());
+        Assert.True(PlayerLoopHost.RunUntil(() => egg.triggerCollider.enabled, 60), Level.Errors());
         Touch(m_player, egg.triggerCollider);
 
-        Assert.True(m_pick.gameObject.activeSelf, UpgradeLevel.Errors());
+        Assert.True(m_pick.gameObject.activeSelf, Level.Errors());
         Assert.Equal(0f, Time.timeScale);
         Assert.True(PauseMenu.GameIsPaused);
         Upgrade offered = m_pick.upgradeCard1.myUpgrade;
@@ -408,8 +97,8 @@ public class J13_UpgradesTests : GameTest
     public void EggLeftBehindLocksAtLevelEndAndAFollowingEggFadesNearEnemies()
     {
         BootToLevel();
-        WeaponPickUp left = UpgradeLevel.BuildEgg(m_player.transform.position + Vector3.left * 5);
-        WeaponPickUp follower = UpgradeLevel.BuildEgg(m_player.transform.position + Vector3.right);
+        WeaponPickUp left = Level.Egg(m_player.transform.position + Vector3.left * 5);
+        WeaponPickUp follower = Level.Egg(m_player.transform.position + Vector3.right);
         PlayerLoopHost.RunFrame();
         Touch(m_player, follower.triggerCollider);
 
@@ -498,7 +187,7 @@ public class J13_UpgradesTests : GameTest
     public void BossTierOffersTheWorldCardWhoseShardIsGivenAndImpossibleModeOffersOnlyIt()
     {
         BootToLevel();
-        UpgradeCollection.Instance.worldCards = new[] { UpgradeLevel.WorldCard() };
+        UpgradeCollection.Instance.worldCards = new[] { WorldCard() };
         GameStateService.Instance.AddShardForID("world1");
 
         m_manager.RequestUpgrade(PickupTier.upgradeB1);
@@ -564,10 +253,10 @@ public class J13_UpgradesTests : GameTest
         points.scoreValue = 200;
         Guck guck = new GameObject("Guck").AddComponent<Guck>();
         guck.price = 100;
-        guck.priceText = UpgradeLevel.Child(guck.transform, "Price").AddComponent<TextMeshProUGUI>();
-        guck.spawnPos = UpgradeLevel.Child(guck.transform, "SpawnPos");
-        guck.buyingParticles = UpgradeLevel.Prefab("BuyingParticles");
-        guck.dropCollection = new[] { new DropData { prefab = UpgradeLevel.BuildEgg(Vector3.zero, true).gameObject, probsWeight = 1 } };
+        guck.priceText = Level.Child(guck.transform, "Price").AddComponent<TextMeshProUGUI>();
+        guck.spawnPos = Level.Child(guck.transform, "SpawnPos");
+        guck.buyingParticles = Level.Prefab("BuyingParticles");
+        guck.dropCollection = new[] { new DropData { prefab = Level.Egg(Vector3.zero, true).gameObject, probsWeight = 1 } };
         PlayerLoopHost.RunFrame();
 
         Touch(guck, m_player);
@@ -603,15 +292,15 @@ public class J13_UpgradesTests : GameTest
         screen.SetActive(false);
         DucklingProgressView progress = screen.AddComponent<DucklingProgressView>();
         DucklingsPathContainer path = screen.AddComponent<DucklingsPathContainer>();
-        path.nodes = new List<DucklingPathNode> { UpgradeLevel.Child(screen.transform, "Node").AddComponent<DucklingPathNode>() };
+        path.nodes = new List<DucklingPathNode> { Level.Child(screen.transform, "Node").AddComponent<DucklingPathNode>() };
         progress.pathContainerA = progress.pathContainerB = progress.pathContainerS = path;
         List<DucklingNest> Nests(UpgradeTier _tier) => UpgradeCollection.Instance.upgrades.Where(u => u.tier == _tier).Select(u =>
         {
-            DucklingNest nest = UpgradeLevel.Child(screen.transform, "Nest" + u.uniqueID).AddComponent<DucklingNest>();
-            nest.activeGO = UpgradeLevel.Child(nest.transform, "Active", false);
-            nest.inactiveGO = UpgradeLevel.Child(nest.transform, "Inactive");
-            nest.animIdle = UpgradeLevel.Child(nest.activeGO.transform, "Idle").AddComponent<RendererSpriteAnimation>();
-            nest.animFlying = UpgradeLevel.Child(nest.activeGO.transform, "Flying").AddComponent<RendererSpriteAnimation>();
+            DucklingNest nest = Level.Child(screen.transform, "Nest" + u.uniqueID).AddComponent<DucklingNest>();
+            nest.activeGO = Level.Child(nest.transform, "Active", false);
+            nest.inactiveGO = Level.Child(nest.transform, "Inactive");
+            nest.animIdle = Level.Child(nest.activeGO.transform, "Idle").AddComponent<RendererSpriteAnimation>();
+            nest.animFlying = Level.Child(nest.activeGO.transform, "Flying").AddComponent<RendererSpriteAnimation>();
             nest.animFlying.renderer = nest.animFlying.gameObject.AddComponent<SpriteRenderer>();
             nest.movablePivot = nest.activeGO.transform;
             return nest;
@@ -621,7 +310,7 @@ public class J13_UpgradesTests : GameTest
         progress.ducklingsS = Nests(UpgradeTier.S);
         DucklingTierView[] tiers = new[] { UpgradeTier.S, UpgradeTier.B }.Select(t =>
         {
-            DucklingTierView view = UpgradeLevel.Child(screen.transform, "Tier" + t).AddComponent<DucklingTierView>();
+            DucklingTierView view = Level.Child(screen.transform, "Tier" + t).AddComponent<DucklingTierView>();
             view.tier = t;
             view.progress = view.gameObject.AddComponent<TextMeshProUGUI>();
             view.filler = view.gameObject.AddComponent<Image>();

@@ -1,10 +1,8 @@
-using System;
 using System.Linq;
 using FMODUnity;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
-using UnityEngine.Video;
 using Xunit;
 
 public class J14_PickupsTests : GameTest
@@ -14,9 +12,8 @@ public class J14_PickupsTests : GameTest
     private void BootToLevel()
     {
         BootToMenu();
-        UpgradeLevel.Prepare();
-        m_player = UpgradeLevel.BuildPlayer();
-        PlayerLoopHost.RunFrames(3);
+        UnityEngine.Random.InitState(7);
+        m_player = Level.Load().Player;
     }
 
     private PickUpOneUse Pickup(string _name, PickUpOneUse.VisibilityMode _mode = PickUpOneUse.VisibilityMode.Both)
@@ -24,7 +21,7 @@ public class J14_PickupsTests : GameTest
         GameObject go = new GameObject(_name);
         go.SetActive(false);
         PickUpOneUse pickup = go.AddComponent<PickUpOneUse>();
-        pickup.mySprite = UpgradeLevel.Sprite(UpgradeLevel.Child(go.transform, "Sprite"));
+        pickup.mySprite = Level.Sprite(Level.Child(go.transform, "Sprite"));
         pickup.myCollider = go.AddComponent<CircleCollider2D>();
         pickup.mode = _mode;
         pickup.interactableOnStart = true;
@@ -55,30 +52,19 @@ public class J14_PickupsTests : GameTest
         root.SetActive(false);
         WorldItemViewController view = root.AddComponent<WorldItemViewController>();
         view.root = root;
-        view.flash = UpgradeLevel.Child(root.transform, "Flash", false);
-        view.spawnUnderCurtains = new[] { UpgradeLevel.Child(root.transform, "UnderCurtain", false) };
-        view.complete = UpgradeLevel.Child(root.transform, "Complete", false).AddComponent<WorldItemCompleteView>();
+        view.flash = Level.Child(root.transform, "Flash", false);
+        view.spawnUnderCurtains = new[] { Level.Child(root.transform, "UnderCurtain", false) };
+        view.complete = Level.Child(root.transform, "Complete", false).AddComponent<WorldItemCompleteView>();
         view.pieces = Enumerable.Range(0, 3).Select(i =>
         {
-            WorldItemPieceView piece = UpgradeLevel.Child(root.transform, "Piece" + i).AddComponent<WorldItemPieceView>();
+            WorldItemPieceView piece = Level.Child(root.transform, "Piece" + i).AddComponent<WorldItemPieceView>();
             piece.transform.localPosition = new Vector3(i * 2 - 2, 3, 0);
             Scenes.Set(piece, "m_target", view.complete.transform);
             return piece;
         }).ToArray();
         view.tutoStatKey = "tutoRiftSlasher";
 
-        GameObject popupObject = UpgradeLevel.Child(root.transform, "VideoPopup", false);
-        VideoPlayerPopup popup = popupObject.AddComponent<VideoPlayerPopup>();
-        popup.context = UpgradeLevel.Child(popupObject.transform, "Context", false);
-        popup.animTutoIntro = UpgradeLevel.Child(popup.context.transform, "Intro").AddComponent<ScaleAnimation>();
-        popup.animTutoOutro = UpgradeLevel.Child(popup.context.transform, "Outro").AddComponent<ScaleAnimation>();
-        popup.vPlayer = UpgradeLevel.Child(popup.context.transform, "Video", false).AddComponent<VideoPlayer>();
-        popup.vPlayer.clip = new VideoClip { name = "RiftSlasher", length = 5 };
-        popup.closeBtnGO = UpgradeLevel.Child(popup.context.transform, "Close", false);
-        popup.closeBtnGO.AddComponent<Button>().onClick.AddListener(popup.OnCloseButtonClick);
-        popup.gamePadControls = UpgradeLevel.Child(popup.context.transform, "Gamepad");
-        popup.pcControls = UpgradeLevel.Child(popup.context.transform, "PC");
-        view.vPlayerPopup = popup;
+        view.vPlayerPopup = Level.VideoPopup(root, "VideoPopup");
 
         UnityEngine.Object.FindObjectOfType<PauseMenu>().worldItemRiftSlasher = root;
         return view;
@@ -103,13 +89,13 @@ public class J14_PickupsTests : GameTest
 
         Assert.True(GameStateService.Instance.IsWorldItemCompleteForID("world1"));
         Assert.Equal(1, GameStateService.Instance.GetStatValueWithID(GameStateService.STAT_GLOBAL_BOSSTOKENW1));
-        Assert.True(view.root.activeSelf, UpgradeLevel.Errors());
+        Assert.True(view.root.activeSelf, Level.Errors());
         Assert.True(m_player.CinematicInputBlocked);
         Assert.Contains("event:/Gameplay/SFX/WorldItems/WorldItem_UnlockAnimation_RiftSlasher", RuntimeManager.StartedEvents);
         PlayerLoopHost.RunFrames(2);
         Assert.Equal(0f, Time.timeScale);
 
-        Assert.True(PlayerLoopHost.RunUntil(() => !view.root.activeSelf, 600), UpgradeLevel.Errors());
+        Assert.True(PlayerLoopHost.RunUntil(() => !view.root.activeSelf, 600), Level.Errors());
         Assert.All(view.pieces, p => Assert.False(p.gameObject.activeSelf));
         Assert.Equal(new Vector3(1.5f, 1.5f, 1f), view.complete.transform.localScale);
         Assert.True(view.flash.activeSelf);
@@ -130,14 +116,14 @@ public class J14_PickupsTests : GameTest
     public void HeartShieldAndPocketDuckPickupsGiveOnceAndThePocketDuckRunsOut()
     {
         BootToLevel();
-        PocketDuckView view = UpgradeLevel.Child(m_player.transform, "PocketDuckView").AddComponent<PocketDuckView>();
-        view.pocketDuckFilter = UpgradeLevel.Child(view.transform, "Filter", false);
-        view.progressBar = UpgradeLevel.Child(view.transform, "Progress", false);
+        PocketDuckView view = Level.Child(m_player.transform, "PocketDuckView").AddComponent<PocketDuckView>();
+        view.pocketDuckFilter = Level.Child(view.transform, "Filter", false);
+        view.progressBar = Level.Child(view.transform, "Progress", false);
         view.rainbowComps = new RainbowColorChanger[0];
-        view.defaultRenderer = UpgradeLevel.Sprite(UpgradeLevel.Child(view.transform, "Default"));
-        view.duckRenderer = UpgradeLevel.Sprite(UpgradeLevel.Child(view.transform, "Duck"));
+        view.defaultRenderer = Level.Sprite(Level.Child(view.transform, "Default"));
+        view.duckRenderer = Level.Sprite(Level.Child(view.transform, "Duck"));
         view.slider = view.gameObject.AddComponent<Image>();
-        UpgradeLevel.Child(m_player.transform, "PocketDuckSFX").AddComponent<PocketDuckSFX>();
+        Level.Child(m_player.transform, "PocketDuckSFX").AddComponent<PocketDuckSFX>();
         int lives = GameStateService.Instance.Lives;
         PickUpOneUse heart = Pickup("Heart");
         heart.heart = true;
@@ -218,8 +204,8 @@ public class J14_PickupsTests : GameTest
         }).ToArray();
         PickUpOneUse untracked = Pickup("Untracked");
         untracked.SelfSubscribe = untracked.ReportCollection = true;
-        PickAnUpgradeUI pick = UpgradeLevel.BuildPickScreen();
-        WeaponPickUp egg = UpgradeLevel.BuildEgg(m_player.transform.position);
+        PickAnUpgradeUI pick = Level.Current.PickUI;
+        WeaponPickUp egg = Level.Egg(m_player.transform.position);
         egg.PickupTier = PickupTier.upgradeB2;
         egg.SelfSubscribe = egg.ReportCollection = true;
         PlayerLoopHost.RunFrame();
@@ -246,7 +232,7 @@ public class J14_PickupsTests : GameTest
         go.SetActive(false);
         go.tag = TagsConstants.SHIELD_PICKUP_TAG;
         shieldPickUp pickup = go.AddComponent<shieldPickUp>();
-        pickup.shieldVisuals = UpgradeLevel.Child(go.transform, "Visuals", false);
+        pickup.shieldVisuals = Level.Child(go.transform, "Visuals", false);
         go.AddComponent<CircleCollider2D>();
         pickup.cooldown = 2;
         go.SetActive(true);
@@ -274,7 +260,7 @@ public class J14_PickupsTests : GameTest
         GameStateService.Instance.SetStatWithID(view.tutoStatKey, 1);
         view.root.SetActive(true);
 
-        Assert.True(PlayerLoopHost.RunUntil(() => view.vPlayerPopup.vPlayer.isPlaying, 600), UpgradeLevel.Errors());
+        Assert.True(PlayerLoopHost.RunUntil(() => view.vPlayerPopup.vPlayer.isPlaying, 600), Level.Errors());
         Assert.False(view.complete.gameObject.activeSelf);
         Assert.True(view.vPlayerPopup.context.activeSelf);
         Assert.Equal(Vector3.one, view.vPlayerPopup.animTutoIntro.transform.localScale);
@@ -300,15 +286,15 @@ public class J14_PickupsTests : GameTest
         }
         GameStateService.Instance.AddBossTokenForID("world2");
         GameStateService.Instance.AddShardForID("world2");
-        GameObject blueEgg = UpgradeLevel.Prefab("BlueEgg");
+        GameObject blueEgg = Level.Prefab("BlueEgg");
         PickUpOneUse shard = WorldItemPickup("world1", true);
         Scenes.Set(shard, "blueEgg", blueEgg);
         shard.transform.position = new Vector3(4, 2, 0);
         PickUpOneUse token = WorldItemPickup("world2", false);
         ShardIconSetter icon = new GameObject("ShardIcon").AddComponent<ShardIconSetter>();
         icon.worldItemKey = "world1";
-        icon.spriteRenderer = UpgradeLevel.Sprite(icon.gameObject);
-        icon.sprites = Enumerable.Range(1, 3).Select(i => UpgradeLevel.NewSprite("shards" + i)).ToArray();
+        icon.spriteRenderer = Level.Sprite(icon.gameObject);
+        icon.sprites = Enumerable.Range(1, 3).Select(i => Level.NewSprite("shards" + i)).ToArray();
         PlayerLoopHost.RunFrame();
 
         Assert.False(shard.gameObject.activeSelf);

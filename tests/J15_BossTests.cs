@@ -4,135 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>
-/// What a level scene holds around the bosses, the duck mode and the camera rig (J15, J16, J22
-/// tests): the camera, the frame-stop manager, the path graph, the HUD pieces and pause menu the
-/// player looks up and the player itself with both modes, its gun and its weapon switch, wired as
-/// the inspector wires them.
-/// </summary>
-public static class LevelScene
-{
-    private static GameObject s_prefabs;
-
-    public static Player Build()
-    {
-        GameObject camera = new GameObject("Main Camera") { tag = TagsConstants.MAIN_CAMERA_TAG };
-        camera.AddComponent<Camera>();
-        camera.AddComponent<cameraShake>().camAnim = camera.AddComponent<Animator>();
-        new GameObject("FrameStopManager").AddComponent<FrameStopManager>();
-        new GameObject("AstarPath").AddComponent<AstarPath>();
-        OffScreenTarget.Instance.duckTarget = new Targets { targetParticles = Child(camera, "DuckHint").AddComponent<ParticleSystem>() };
-        OffScreenTarget.Instance.portalTarget = new Targets { targetParticles = Child(camera, "PortalHint").AddComponent<ParticleSystem>() };
-        GameObject hudObject = new GameObject("CanvasUpgradeHUD");
-        hudObject.SetActive(false);
-        CanvasUpgradeHUD hud = hudObject.AddComponent<CanvasUpgradeHUD>();
-        hud.upgradesPool = new List<UpgradeElementHUD>();
-        hud.tooltipObject = new GameObject("Tooltip").AddComponent<Tooltip>();
-
-        GameObject go = new GameObject("Player");
-        go.SetActive(false);
-        go.tag = TagsConstants.PLAYER_TAG;
-        go.AddComponent<Rigidbody2D>();
-        go.AddComponent<CircleCollider2D>();
-        Player player = go.AddComponent<Player>();
-        player.pmDefault = go.AddComponent<PlayerModeDefault>();
-        player.pmDuck = go.AddComponent<PlayerModeDuck>();
-        player.pocketDuckComponent = go.AddComponent<PocketDuckComponent>();
-        go.AddComponent<restartSceneScript>();
-        player.playerVisualsObject = Child(go, "Visuals");
-        AddSprite(player.playerVisualsObject);
-        AddSprite(Child(go, "GunTransform"));
-        player.teleportTrailGO = Child(go, "TeleportTrail");
-        player.introTeleportVFX = Child(go, "IntroTeleport");
-        player.outroTeleportVFX = Child(go, "OutroTeleport");
-        player.deathFilter = Child(go, "DeathFilter");
-        player.godModeShield = Child(go, "GodModeShield");
-        player.shieldSprite = Child(go, "ShieldSprite");
-        player.energyNumbersVFX = Child(go, "EnergyNumbers").AddComponent<EnergyNumbersEffect>();
-        Scenes.Set(player.energyNumbersVFX, "spawnPosition", go.transform);
-        DamageNumbersPro.DamageNumber number = Child(go, "Number").AddComponent<DamageNumbersPro.DamageNumber>();
-        player.energyNumbersVFX.numberPlusPrefab = player.energyNumbersVFX.numberMinusPrefab = number;
-        player.energyNumbersVFX.numberPlusBigPrefab = player.energyNumbersVFX.numberMinusBigPrefab = number;
-
-        PlayerModeDefault pmDefault = player.pmDefault;
-        pmDefault.visuals = Child(go, "DefaultVisuals");
-        pmDefault.animator = pmDefault.visuals.AddComponent<Animator>();
-        pmDefault.m_spriteRenderer = AddSprite(pmDefault.visuals);
-        pmDefault.groundedComp = pmDefault.visuals.AddComponent<groundedScript>();
-        pmDefault.playerAimGunGameObject = Child(go, "Aim");
-
-        PlayerModeDuck pmDuck = player.pmDuck;
-        pmDuck.visuals = Child(go, "DuckVisuals");
-        pmDuck.animator = pmDuck.visuals.AddComponent<Animator>();
-        pmDuck.m_spriteRenderer = AddSprite(pmDuck.visuals);
-        pmDuck.groundedComp = pmDuck.visuals.AddComponent<groundedScript>();
-        pmDuck.kronoGlitchFilter = Child(go, "KronoGlitchFilter");
-        pmDuck.timeMachineDragCurve = new AnimationCurve(new Keyframe(0, 0, 1, 1), new Keyframe(1, 1, 1, 1));
-
-        PlayerAimGun gun = go.AddComponent<PlayerAimGun>();
-        GameObject bullet = Prefab("Bullet");
-        bullet.AddComponent<BulletScript>();
-        gun.bulletTypes = new[] { bullet };
-        gun.gunAnimator = pmDefault.visuals.GetComponent<Animator>();
-        gun.aimGunEndPointTransform = pmDefault.playerAimGunGameObject.transform;
-        gun.rootDefaultWeapon = Child(go, "RootDefaultWeapon");
-        gun.rootMiniDiscoBall = Child(go, "RootMiniDiscoBall");
-        gun.rootPocketDuckinatorBullet = Child(go, "RootPocketDuckinator");
-        gun.riftWeapon = Child(go, "RiftWeapon");
-        Scenes.Set(gun, "GamepadAimCursor", Child(go, "GamepadAimCursor"));
-
-        GameObject weapons = new GameObject("WeaponSwitch");
-        weapons.SetActive(false);
-        WeaponView view = weapons.AddComponent<WeaponView>();
-        view.glitchableImage = weapons.AddComponent<Image>();
-        WeaponElementView normal = Child(weapons, "Normal").AddComponent<WeaponElementView>();
-        normal.weaponObject = normal.gameObject;
-        normal.bullets = new BulletView[0];
-        normal.weaponStates = new WeaponState[0];
-        view.weaponElements = new[] { normal };
-        weapons.AddComponent<WeaponSwitchComponent>().weaponView = view;
-
-        GameObject pause = new GameObject("PauseMenu");
-        pause.SetActive(false);
-        PauseMenu pauseMenu = pause.AddComponent<PauseMenu>();
-        GameObject pauseView = Child(pause, "PauseMenuView");
-        pauseView.SetActive(false);
-        pauseMenu.pauseMenuView = pauseView.AddComponent<PauseMenuView>();
-
-        go.SetActive(true);
-        weapons.SetActive(true);
-        pause.SetActive(true);
-        return player;
-    }
-
-    public static SpriteRenderer AddSprite(GameObject _go)
-    {
-        SpriteRenderer renderer = _go.AddComponent<SpriteRenderer>();
-        renderer.sharedMaterial = new Material(Shader.Find("Sprites/Default"));
-        return renderer;
-    }
-
-    /// <summary>
-    /// A prefab: active itself, kept out of play under an inactive holder, as assets are.
-    /// </summary>
-    public static GameObject Prefab(string _name)
-    {
-        if (s_prefabs == null)
-        {
-            s_prefabs = new GameObject("Prefabs");
-            s_prefabs.SetActive(false);
-        }
-        return Child(s_prefabs, _name);
-    }
-
-    public static GameObject Child(GameObject _parent, string _name)
-    {
-        GameObject child = new GameObject(_name);
-        child.transform.SetParent(_parent.transform);
-        return child;
-    }
-}
-
 public class J15_BossTests : GameTest
 {
     private Player m_player;
@@ -141,7 +12,7 @@ public class J15_BossTests : GameTest
     {
         BootToMenu();
         JourneyProgressionService.Instance.WorldIdentifier = _world;
-        m_player = LevelScene.Build();
+        m_player = Level.Load().Player;
     }
 
     private static T Boss<T>(out GameObject _go, int _baseHP) where T : Component
@@ -152,7 +23,7 @@ public class J15_BossTests : GameTest
         Scenes.Set(hp, "m_baseHP", _baseHP);
         T boss = _go.AddComponent<T>();
         typeof(T).GetField("hpComponent").SetValue(boss, hp);
-        HPView view = LevelScene.Child(_go, "HPView").AddComponent<HPView>();
+        HPView view = Level.Child(_go, "HPView").AddComponent<HPView>();
         Scenes.Set(view, "m_fill", view.gameObject.AddComponent<Image>());
         typeof(T).GetField("hpView").SetValue(boss, view);
         return boss;
@@ -168,16 +39,16 @@ public class J15_BossTests : GameTest
         boss.recoveryTime = 5f;
         boss.eggSpawnRate = 4f;
         boss.biteAttackCooldown = 2f;
-        boss.deathEffect = LevelScene.Prefab("DeathEffect");
-        boss.damageEffect = LevelScene.Prefab("DamageEffect");
-        boss.bossReward = LevelScene.Prefab("BossReward");
+        boss.deathEffect = Level.Prefab("DeathEffect");
+        boss.damageEffect = Level.Prefab("DamageEffect");
+        boss.bossReward = Level.Prefab("BossReward");
         boss.DeathEffectTransform = boss.transformEyeAux = boss.eggSpawnTransform = go.transform;
         boss.objectForSound = go;
 
-        EnemyPortal spawner = LevelScene.Child(go, "EggPortal").AddComponent<EnemyPortal>();
+        EnemyPortal spawner = Level.Child(go, "EggPortal").AddComponent<EnemyPortal>();
         spawner.enabled = false;
-        spawner.spawnee = LevelScene.Prefab("Egg");
-        spawner.spawnParticles = LevelScene.Prefab("SpawnParticles");
+        spawner.spawnee = Level.Prefab("Egg");
+        spawner.spawnParticles = Level.Prefab("SpawnParticles");
         spawner.rayParticle = spawner.gameObject.AddComponent<ParticleSystem>();
         spawner.sprite = spawner.gameObject.AddComponent<SpriteRenderer>();
         spawner.detectionRadiusCenterPoint = spawner.transform;
@@ -187,7 +58,7 @@ public class J15_BossTests : GameTest
         EnemyPortal.levelCompleted = false;
         Scenes.Set(boss, "bossAttackSound", EventReference.Find("event:/Boss/DiscoBite"));
 
-        boss.bossDiscoBeak = LevelScene.Child(go, "Beak").AddComponent<BossDiscoBeak>();
+        boss.bossDiscoBeak = Level.Child(go, "Beak").AddComponent<BossDiscoBeak>();
         Scenes.Set(boss.bossDiscoBeak, "m_hitsToBreak", 3);
         boss.breakableBeak = boss.bossDiscoBeak.gameObject;
         go.SetActive(true);
@@ -301,14 +172,14 @@ public class J15_BossTests : GameTest
         boss.lowSpeed = 1f;
         boss.range = 5f;
         boss.damageCooldown = 0.5f;
-        boss.deathEffect = boss.damageEffect = LevelScene.Prefab("Effect");
-        boss.enemySpawnee = LevelScene.Prefab("Spawnee");
-        boss.bossReward = LevelScene.Prefab("BossReward");
+        boss.deathEffect = boss.damageEffect = Level.Prefab("Effect");
+        boss.enemySpawnee = Level.Prefab("Spawnee");
+        boss.bossReward = Level.Prefab("BossReward");
         boss.DeathEffectTransform = go.transform;
         boss.objectForSound = go;
-        boss.spawner1 = LevelScene.Child(go, "Spawner1");
-        boss.spawner2 = LevelScene.Child(go, "Spawner2");
-        boss.spawner3 = LevelScene.Child(go, "Spawner3");
+        boss.spawner1 = Level.Child(go, "Spawner1");
+        boss.spawner2 = Level.Child(go, "Spawner2");
+        boss.spawner3 = Level.Child(go, "Spawner3");
         GameObject waypoint = new GameObject("Waypoint");
         waypoint.transform.position = new Vector3(10f, 10f, 0f);
         boss.waypoints = new[] { waypoint };
@@ -350,14 +221,14 @@ public class J15_BossTests : GameTest
         new GameObject("HydraInstanceController").AddComponent<HydraInstanceController>();
         HydraBoss boss = Boss<HydraBoss>(out GameObject go, 3);
         boss.hpView.gameObject.SetActive(false);
-        boss.deathEffect = LevelScene.Prefab("DeathEffect");
-        boss.bossReward = LevelScene.Prefab("BossReward");
+        boss.deathEffect = Level.Prefab("DeathEffect");
+        boss.bossReward = Level.Prefab("BossReward");
         boss.DeathEffectTransform = boss.spawnPosition = go.transform;
         Scenes.Set(boss, "objectForSound", go);
-        boss.vCamIntro = LevelScene.Child(go, "VCamIntro");
-        boss.flashCanvas = LevelScene.Child(go, "Flash");
-        boss.glitchedDuckAnim = LevelScene.Child(go, "GlitchedDuck").AddComponent<RendererSpriteAnimation>();
-        boss.glitchedRiftAnim = LevelScene.Child(go, "GlitchedRift").AddComponent<RendererSpriteAnimation>();
+        boss.vCamIntro = Level.Child(go, "VCamIntro");
+        boss.flashCanvas = Level.Child(go, "Flash");
+        boss.glitchedDuckAnim = Level.Child(go, "GlitchedDuck").AddComponent<RendererSpriteAnimation>();
+        boss.glitchedRiftAnim = Level.Child(go, "GlitchedRift").AddComponent<RendererSpriteAnimation>();
         foreach (RendererSpriteAnimation anim in new[] { boss.glitchedDuckAnim, boss.glitchedRiftAnim })
         {
             anim.renderer = anim.gameObject.AddComponent<SpriteRenderer>();
@@ -366,11 +237,11 @@ public class J15_BossTests : GameTest
         }
         boss.vCamIntro.SetActive(false);
         boss.flashCanvas.SetActive(false);
-        boss.moveAnim = LevelScene.Child(go, "GlitchMove").AddComponent<LocalMoveAnimation>();
+        boss.moveAnim = Level.Child(go, "GlitchMove").AddComponent<LocalMoveAnimation>();
         GameObject duck = new GameObject("Duck");
         duck.SetActive(false);
         boss.duck = duck.AddComponent<Duck>();
-        GameObject hydraSpawn = LevelScene.Prefab("HydraSpawn");
+        GameObject hydraSpawn = Level.Prefab("HydraSpawn");
         RendererSpriteAnimationWithEvents spawnAnim = hydraSpawn.AddComponent<RendererSpriteAnimationWithEvents>();
         spawnAnim.spriteRenderer = hydraSpawn.AddComponent<SpriteRenderer>();
         spawnAnim.frames = new[] { new SpriteAnimFrame { frameDuration = 0.5f } };

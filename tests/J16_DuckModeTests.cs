@@ -24,91 +24,90 @@ public class J16_DuckModeTests : GameTest
     {
         BootToMenu();
         JourneyProgressionService.Instance.WorldIdentifier = 3;
-        m_player = LevelScene.Build();
-        m_player.transform.position = new Vector3(-10f, 0f, 0f);
-
-        GameObject portal = new GameObject("TimeMachine") { tag = TagsConstants.TIME_MACHINE_TAG };
-        portal.transform.position = new Vector3(30f, 0f, 0f);
-        m_timeMachine = portal.AddComponent<TimeMachine>();
-        m_timeMachine.enabled = false;
-        m_timeMachine.animator = portal.AddComponent<Animator>();
-        m_timeMachine.dropsAI = new[] { LevelScene.Prefab("AIEgg") };
-
-        GameObject duckinator = new GameObject("Duckinator") { tag = TagsConstants.DUCKINATOR_TAG };
-        duckinator.SetActive(false);
-        duckinator.AddComponent<CircleCollider2D>();
-        m_duckinator = duckinator.AddComponent<Duckinator>();
-        m_duckinator.animator = duckinator.AddComponent<Animator>();
-        m_duckinator.animator_curtains = LevelScene.Child(duckinator, "Curtains").AddComponent<Animator>();
-        m_duckinator.visualsCurtains = LevelScene.Child(duckinator, "CurtainsVisuals").AddComponent<SpriteRenderer>();
-        m_duckinator.animator_vfx = LevelScene.Child(duckinator, "VFX").AddComponent<Animator>();
-        m_duckinator.dragAnimCurve = new AnimationCurve(new Keyframe(0, 0, 1, 1), new Keyframe(1, 1, 1, 1));
-        m_duckinator.conversionPivot = LevelScene.Child(duckinator, "Pivot").transform;
-        m_duckinator.chargedExplosion = LevelScene.Prefab("ChargedExplosion");
-        m_duckinator.silouetteDrParadox = LevelScene.Child(duckinator, "Silhouette");
-        m_duckinator.silouetteDrParadox.SetActive(false);
-        m_duckToSpawn = m_duckinator.duckToSpawn = new GameObject("DuckToSpawn");
-        m_duckToSpawn.SetActive(false);
-        GameObject sound = LevelScene.Child(duckinator, "Sound");
-        sound.AddComponent<StudioEventEmitter>();
-        Scenes.Set(m_duckinator, "objectForSound", sound);
-
-        GameObject spawner = new GameObject("DrParaducksSpawner");
-        spawner.SetActive(false);
-        DrParaducksIAControllerManual controller = spawner.AddComponent<DrParaducksIAControllerManual>();
-        GameObject bot = LevelScene.Child(spawner, "DrParaducks");
-        bot.AddComponent<Rigidbody2D>();
-        m_bot = bot.AddComponent<PrilavelParaducksIAObject>();
-        m_bot.dragPlayerRange = 8f;
-        m_bot.stopDistance = 2f;
-        Scenes.Set(m_bot, "animator", bot.AddComponent<Animator>());
-        Scenes.Set(m_bot, "explosionParticles", bot.AddComponent<ParticleSystem>());
-        groundedScript grounded = LevelScene.Child(bot, "Grounded").AddComponent<groundedScript>();
-        grounded.platformsLayerMask = 1 << GROUND_LAYER;
-        Scenes.Set(m_bot, "groundedScript", grounded);
-        Scenes.Set(m_bot, "container", LevelScene.Child(bot, "Container"));
-        Scenes.Set(m_bot, "visual", LevelScene.Child(bot, "Visual"));
-        GameObject aim = LevelScene.Child(bot, "Aim");
-        Scenes.Set(m_bot, "aim", aim);
-        Scenes.Set(m_bot, "shield", LevelScene.Child(bot, "Shield"));
-        Scenes.Set(m_bot, "auxJump", bot.transform);
-        Scenes.Set(m_bot, "objectForSound", bot);
-        Scenes.Set(m_bot, "ducklings", new[] { LevelScene.Child(bot, "Duckling") });
-        FindClosestTarget finder = aim.AddComponent<FindClosestTarget>();
-        Scenes.Set(finder, "ia", m_bot);
-        ShootingSystem gun = aim.AddComponent<ShootingSystem>();
-        Scenes.Set(gun, "origin", aim.transform);
-        Scenes.Set(gun, "m_IAObject", m_bot);
-        Scenes.Set(gun, "m_findClosestTarget", finder);
-        GameObject bullet = LevelScene.Prefab("BotBullet");
-        bullet.AddComponent<Rigidbody2D>();
-        bullet.AddComponent<CircleCollider2D>();
-        bullet.AddComponent<BulletScript>().canKillPlayer = true;
-        Scenes.Set(gun, "bullet", bullet);
-        Scenes.Set(controller, "IAGameObject", bot);
-        Scenes.Set(controller, "focusCamera", LevelScene.Child(spawner, "FocusCamera"));
-        Scenes.Set(controller, "prilavelParaducksIA", m_bot);
-        controller.attractorPivot = bot.transform;
-
-        m_chain = new GameObject("AIChain").AddComponent<AIChain>();
-        m_chain.pivot = bot.transform;
-        m_chain.links = new List<Transform>();
-        for (int i = 0; i < 6; i++)
+        m_player = Level.Load(Level.NAME, false, l =>
         {
-            GameObject link = LevelScene.Child(m_chain.gameObject, "Link" + i);
-            link.AddComponent<SpriteRenderer>();
-            m_chain.links.Add(link.transform);
-        }
-        m_chain.targetSpear = LevelScene.Child(m_chain.gameObject, "Spear");
-        m_chain.targetBubble = LevelScene.Child(m_chain.gameObject, "Bubble");
-        m_chain.collapseMaxDistance = 3f;
-        Scenes.Set(m_chain, "simData", new ChainSimDataV1());
-        Scenes.Set(m_chain, "objectForChainSound", m_chain.gameObject);
+            GameObject portal = l.Root("TimeMachine");
+            portal.tag = TagsConstants.TIME_MACHINE_TAG;
+            portal.transform.position = new Vector3(30f, 0f, 0f);
+            m_timeMachine = portal.AddComponent<TimeMachine>();
+            m_timeMachine.enabled = false;
+            m_timeMachine.animator = portal.AddComponent<Animator>();
+            m_timeMachine.dropsAI = new[] { Level.Prefab("AIEgg") };
 
-        GameObject ground = new GameObject("Ground") { layer = GROUND_LAYER };
-        m_ground = ground.AddComponent<BoxCollider2D>();
-        spawner.SetActive(true);
-        duckinator.SetActive(true);
+            GameObject duckinator = l.Root("Duckinator");
+            duckinator.tag = TagsConstants.DUCKINATOR_TAG;
+            duckinator.AddComponent<CircleCollider2D>();
+            m_duckinator = duckinator.AddComponent<Duckinator>();
+            m_duckinator.animator = duckinator.AddComponent<Animator>();
+            m_duckinator.animator_curtains = Level.Child(duckinator, "Curtains").AddComponent<Animator>();
+            m_duckinator.visualsCurtains = Level.Child(duckinator, "CurtainsVisuals").AddComponent<SpriteRenderer>();
+            m_duckinator.animator_vfx = Level.Child(duckinator, "VFX").AddComponent<Animator>();
+            m_duckinator.dragAnimCurve = new AnimationCurve(new Keyframe(0, 0, 1, 1), new Keyframe(1, 1, 1, 1));
+            m_duckinator.conversionPivot = Level.Child(duckinator, "Pivot").transform;
+            m_duckinator.chargedExplosion = Level.Prefab("ChargedExplosion");
+            m_duckinator.silouetteDrParadox = Level.Child(duckinator, "Silhouette");
+            m_duckinator.silouetteDrParadox.SetActive(false);
+            m_duckToSpawn = m_duckinator.duckToSpawn = new GameObject("DuckToSpawn");
+            m_duckToSpawn.SetActive(false);
+            GameObject sound = Level.Child(duckinator, "Sound");
+            sound.AddComponent<StudioEventEmitter>();
+            Scenes.Set(m_duckinator, "objectForSound", sound);
+
+            GameObject spawner = l.Root("DrParaducksSpawner");
+            DrParaducksIAControllerManual controller = spawner.AddComponent<DrParaducksIAControllerManual>();
+            GameObject bot = Level.Child(spawner, "DrParaducks");
+            bot.AddComponent<Rigidbody2D>();
+            m_bot = bot.AddComponent<PrilavelParaducksIAObject>();
+            m_bot.dragPlayerRange = 8f;
+            m_bot.stopDistance = 2f;
+            Scenes.Set(m_bot, "animator", bot.AddComponent<Animator>());
+            Scenes.Set(m_bot, "explosionParticles", bot.AddComponent<ParticleSystem>());
+            groundedScript grounded = Level.Child(bot, "Grounded").AddComponent<groundedScript>();
+            grounded.platformsLayerMask = 1 << GROUND_LAYER;
+            Scenes.Set(m_bot, "groundedScript", grounded);
+            Scenes.Set(m_bot, "container", Level.Child(bot, "Container"));
+            Scenes.Set(m_bot, "visual", Level.Child(bot, "Visual"));
+            GameObject aim = Level.Child(bot, "Aim");
+            Scenes.Set(m_bot, "aim", aim);
+            Scenes.Set(m_bot, "shield", Level.Child(bot, "Shield"));
+            Scenes.Set(m_bot, "auxJump", bot.transform);
+            Scenes.Set(m_bot, "objectForSound", bot);
+            Scenes.Set(m_bot, "ducklings", new[] { Level.Child(bot, "Duckling") });
+            FindClosestTarget finder = aim.AddComponent<FindClosestTarget>();
+            Scenes.Set(finder, "ia", m_bot);
+            ShootingSystem gun = aim.AddComponent<ShootingSystem>();
+            Scenes.Set(gun, "origin", aim.transform);
+            Scenes.Set(gun, "m_IAObject", m_bot);
+            Scenes.Set(gun, "m_findClosestTarget", finder);
+            GameObject bullet = Level.Prefab("BotBullet");
+            bullet.AddComponent<Rigidbody2D>();
+            bullet.AddComponent<CircleCollider2D>();
+            bullet.AddComponent<BulletScript>().canKillPlayer = true;
+            Scenes.Set(gun, "bullet", bullet);
+            Scenes.Set(controller, "IAGameObject", bot);
+            Scenes.Set(controller, "focusCamera", Level.Child(spawner, "FocusCamera"));
+            Scenes.Set(controller, "prilavelParaducksIA", m_bot);
+            controller.attractorPivot = bot.transform;
+
+            m_chain = new GameObject("AIChain").AddComponent<AIChain>();
+            m_chain.pivot = bot.transform;
+            m_chain.links = new List<Transform>();
+            for (int i = 0; i < 6; i++)
+            {
+                GameObject link = Level.Child(m_chain.gameObject, "Link" + i);
+                link.AddComponent<SpriteRenderer>();
+                m_chain.links.Add(link.transform);
+            }
+            m_chain.targetSpear = Level.Child(m_chain.gameObject, "Spear");
+            m_chain.targetBubble = Level.Child(m_chain.gameObject, "Bubble");
+            m_chain.collapseMaxDistance = 3f;
+            Scenes.Set(m_chain, "simData", new ChainSimDataV1());
+            Scenes.Set(m_chain, "objectForChainSound", m_chain.gameObject);
+
+            GameObject ground = new GameObject("Ground") { layer = GROUND_LAYER };
+            m_ground = ground.AddComponent<BoxCollider2D>();
+        }).Player;
+        m_player.transform.position = new Vector3(-10f, 0f, 0f);
         PlayerLoopHost.RunFrames(60);
     }
 

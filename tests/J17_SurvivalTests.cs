@@ -17,7 +17,6 @@ public class J17_SurvivalTests : GameTest
     public J17_SurvivalTests()
     {
         PlayerLoopHost.SceneLoaded += m_loads.Add;
-        RunScene.ResetStatics();
     }
 
     /// <summary>
@@ -27,7 +26,7 @@ public class J17_SurvivalTests : GameTest
     {
         BootToMenu();
         PlayerLoopHost.RegisterSceneHook(SceneConstants.SPECIAL_HUB, BuildHubBoard);
-        m_player = RunScene.LoadLevel(true);
+        m_player = Level.Load(SceneConstants.SPECIAL_SURVIVAL).Player;
         m_rounds = Object.FindObjectOfType<endlessModeRounds>();
         m_points = Object.FindObjectOfType<PointsScript>();
     }
@@ -40,10 +39,10 @@ public class J17_SurvivalTests : GameTest
         view.m_Entries = new List<LeaderboardEntry>();
         for (int i = 0; i < 10; i++)
         {
-            LeaderboardEntry entry = RunScene.Child(go, "Entry" + i).AddComponent<LeaderboardEntry>();
-            entry.m_Rank = RunScene.Child(entry.gameObject, "Rank").AddComponent<TextMeshProUGUI>();
-            entry.m_Username = RunScene.Child(entry.gameObject, "Name").AddComponent<TextMeshProUGUI>();
-            entry.m_Score = RunScene.Child(entry.gameObject, "Score").AddComponent<TextMeshProUGUI>();
+            LeaderboardEntry entry = Level.Child(go, "Entry" + i).AddComponent<LeaderboardEntry>();
+            entry.m_Rank = Level.Child(entry.gameObject, "Rank").AddComponent<TextMeshProUGUI>();
+            entry.m_Username = Level.Child(entry.gameObject, "Name").AddComponent<TextMeshProUGUI>();
+            entry.m_Score = Level.Child(entry.gameObject, "Score").AddComponent<TextMeshProUGUI>();
             entry.m_Rank.text = "stale";
             view.m_Entries.Add(entry);
         }
@@ -119,7 +118,7 @@ public class J17_SurvivalTests : GameTest
         StartSurvival();
         GameObject pointsPrefab = new GameObject("Points");
         pointsPrefab.SetActive(false);
-        RunScene.Child(pointsPrefab, "+50").AddComponent<pointsAdder>();
+        Level.Child(pointsPrefab, "+50").AddComponent<pointsAdder>();
         ExplosionSurvivalMode explosion = new GameObject("Explosion").AddComponent<ExplosionSurvivalMode>();
         explosion.PointsPrefab = pointsPrefab.transform.GetChild(0).gameObject;
         explosion.SecondsToWait = 0.5f;
@@ -184,16 +183,16 @@ public class J17_SurvivalTests : GameTest
     public void SpawnerOpenedByTheDuckRunsItsCooldownCutShortWhenItsEnemiesAreDead()
     {
         BootToMenu();
-        GoalLevel level = GoalLevel.Load();
+        Level level = Level.Run();
         endlessSpawner prefab = level.Duck.EnemySpawner.GetComponent<endlessSpawner>();
         prefab.portalSpawnedLimit = 5;
         prefab.SpawnPortalEveryXSeconds = 5;
         EnemyPortal portal = prefab.Portalspawnee.AddComponent<EnemyPortal>();
-        portal.spawnee = level.Prefab("Enemy");
-        portal.spawnParticles = level.Prefab("SpawnParticles");
+        portal.spawnee = Level.Prefab("Enemy");
+        portal.spawnParticles = Level.Prefab("SpawnParticles");
         portal.rayParticle = portal.gameObject.AddComponent<ParticleSystem>();
         portal.sprite = portal.gameObject.AddComponent<SpriteRenderer>();
-        portal.detectionRadiusCenterPoint = GoalLevel.Child(portal.transform, "RadiusCenter").transform;
+        portal.detectionRadiusCenterPoint = Level.Child(portal.transform, "RadiusCenter").transform;
         portal.distanceToStartSpawning = 50;
         // A wave every 8 s: the first portal's second wave comes after the regular cooldown.
         portal.spawnDelay = 8;

@@ -7,11 +7,6 @@ public class J19_StatsPopupTests : GameTest
 {
     private Player m_player;
 
-    public J19_StatsPopupTests()
-    {
-        RunScene.ResetStatics();
-    }
-
     /// <summary>
     /// Boots, points the game's data folder at this test's folder (the capture is written there)
     /// and starts a run in a level.
@@ -20,7 +15,7 @@ public class J19_StatsPopupTests : GameTest
     {
         BootToMenu();
         Application.SetDataPath(m_saveFolder);
-        m_player = RunScene.LoadLevel(false);
+        m_player = Level.Load().Player;
     }
 
     private StatsPopup DieOnLastLife(int _lives = 1)

@@ -13,7 +13,7 @@ public class J22_CameraVisualsTests : GameTest
 
     private static GameObject Marker(GameObject _parent, string _name)
     {
-        GameObject marker = LevelScene.Child(_parent, _name);
+        GameObject marker = Level.Child(_parent, _name);
         marker.AddComponent<SpriteRenderer>();
         return marker;
     }
@@ -25,7 +25,7 @@ public class J22_CameraVisualsTests : GameTest
     private CinemachineVirtualCamera BuildCameraRig()
     {
         BootToMenu();
-        m_player = LevelScene.Build();
+        m_player = Level.Load().Player;
         CinemachineVirtualCamera vCam = Camera.main.gameObject.AddComponent<CinemachineVirtualCamera>();
         GameObject rig = new GameObject("CameraRig");
         BoundariesController bounds = rig.AddComponent<BoundariesController>();
@@ -148,7 +148,7 @@ public class J22_CameraVisualsTests : GameTest
         Assert.True(PlayerLoopHost.RunUntil(() => !vCamObject.activeSelf, 70));
 
         CinemachineVirtualCamera shakeCam = new GameObject("ShakeCam").AddComponent<CinemachineVirtualCamera>();
-        CinemachineBasicMultiChannelPerlin noise = LevelScene.Child(shakeCam.gameObject, "Noise").AddComponent<CinemachineBasicMultiChannelPerlin>();
+        CinemachineBasicMultiChannelPerlin noise = Level.Child(shakeCam.gameObject, "Noise").AddComponent<CinemachineBasicMultiChannelPerlin>();
         CinemachineShake shake = shakeCam.gameObject.AddComponent<CinemachineShake>();
         Assert.Same(shake, CinemachineShake.Instance);
         shake.ShakeCamera(3f, 0.5f);
@@ -282,7 +282,7 @@ public class J22_CameraVisualsTests : GameTest
     {
         GameObject backgroundObject = new GameObject("Background");
         backgroundObject.SetActive(false);
-        SpriteRenderer[] tiles = { LevelScene.Child(backgroundObject, "Tile0").AddComponent<SpriteRenderer>(), LevelScene.Child(backgroundObject, "Tile1").AddComponent<SpriteRenderer>() };
+        SpriteRenderer[] tiles = { Level.Child(backgroundObject, "Tile0").AddComponent<SpriteRenderer>(), Level.Child(backgroundObject, "Tile1").AddComponent<SpriteRenderer>() };
         ManualSpriteController sprites = new ManualSpriteController();
         Scenes.Set(sprites, "m_tiles", tiles);
         Scenes.Set(sprites, "m_frames", _frames);
@@ -359,7 +359,7 @@ public class J22_CameraVisualsTests : GameTest
         GameObject cloudsObject = new GameObject("Clouds");
         SaturationClouds clouds = cloudsObject.AddComponent<SaturationClouds>();
         clouds.firstNodeIndex = 2;
-        SpriteRenderer cloud = LevelScene.AddSprite(LevelScene.Child(cloudsObject, "Cloud"));
+        SpriteRenderer cloud = Level.Sprite(Level.Child(cloudsObject, "Cloud"));
         PlayerLoopHost.RunFrame();
         Assert.Equal(0f, cloud.material.GetFloat("_saturation"));
         Assert.Equal(0.1f, cloud.material.GetFloat("_brightness"));

@@ -23,24 +23,21 @@ public class J23_QAToolsTests : GameTest
     private void BootToLevelWithQA()
     {
         BootToMenu();
-        UpgradeLevel.Prepare();
+        UnityEngine.Random.InitState(7);
         TimeMachine.cheatsEnabled = true;
-        m_player = UpgradeLevel.BuildPlayer();
-        m_hud = UnityEngine.Object.FindObjectOfType<CanvasUpgradeHUD>();
-        PlayerAimGun gun = m_player.GetComponent<PlayerAimGun>();
-        gun.pocketDuckinatorEmpty = UpgradeLevel.Child(m_player.transform, "DuckinatorEmpty");
-        gun.pocketDuckinatorFull = UpgradeLevel.Child(m_player.transform, "DuckinatorFull");
+        Level level = Level.Load();
+        (m_player, m_hud) = (level.Player, level.Hud);
 
         GameObject qa = new GameObject("QA");
         qa.SetActive(false);
         m_qaButton = qa.AddComponent<QAToolButton>();
-        m_qaButton.m_Button = UpgradeLevel.Child(qa.transform, "QAButton");
+        m_qaButton.m_Button = Level.Child(qa.transform, "QAButton");
         m_qaButton.m_Button.AddComponent<Button>().onClick.AddListener(m_qaButton.Handle_OnClick);
-        m_qaButton.m_PopupGo = UpgradeLevel.Child(qa.transform, "Popup");
+        m_qaButton.m_PopupGo = Level.Child(qa.transform, "Popup");
         m_popup = m_qaButton.m_PopupGo.AddComponent<QAToolPopup>();
         m_back = Button(m_popup.transform, "Back", m_popup.Handle_BackClick);
 
-        GameObject main = UpgradeLevel.Child(m_popup.transform, "Main", false);
+        GameObject main = Level.Child(m_popup.transform, "Main", false);
         QAToolContextMain contextMain = main.AddComponent<QAToolContextMain>();
         contextMain.worldButtons = Enumerable.Range(1, 3).Select(w => Button(main.transform, "World" + w, null)).ToArray();
         contextMain.upgradesButton = Button(main.transform, "Upgrades", null);
@@ -52,14 +49,14 @@ public class J23_QAToolsTests : GameTest
 
         m_popup.contextWorlds = Enumerable.Range(1, 3).Select(w =>
         {
-            GameObject page = UpgradeLevel.Child(m_popup.transform, "World" + w, false);
+            GameObject page = Level.Child(m_popup.transform, "World" + w, false);
             QAToolContextWorldLevels levels = page.AddComponent<QAToolContextWorldLevels>();
             levels.world = w;
             levels.preview = page.AddComponent<Image>();
-            levels.defaultSprite = UpgradeLevel.NewSprite("NoPreview");
+            levels.defaultSprite = Level.NewSprite("NoPreview");
             levels.buttons = new[] { (1, 2, "Level_world1_phase1_2"), (0, -1, "Level_world1_BOSS") }.Select(l =>
             {
-                QAToolLevelButton level = UpgradeLevel.Child(page.transform, l.Item3).AddComponent<QAToolLevelButton>();
+                QAToolLevelButton level = Level.Child(page.transform, l.Item3).AddComponent<QAToolLevelButton>();
                 level.phase = l.Item1;
                 level.level = l.Item2;
                 level.assetName = l.Item3;
@@ -69,20 +66,20 @@ public class J23_QAToolsTests : GameTest
             return page;
         }).ToArray();
 
-        GameObject upgradesPage = UpgradeLevel.Child(m_popup.transform, "Upgrades", false);
+        GameObject upgradesPage = Level.Child(m_popup.transform, "Upgrades", false);
         QAToolContextUpgrades upgrades = upgradesPage.AddComponent<QAToolContextUpgrades>();
         upgrades.icon = upgradesPage.AddComponent<Image>();
-        upgrades.background = UpgradeLevel.Child(upgradesPage.transform, "Background").AddComponent<Image>();
-        upgrades.header = UpgradeLevel.Text(upgradesPage.transform, "Header");
-        upgrades.description = UpgradeLevel.Text(upgradesPage.transform, "Description");
+        upgrades.background = Level.Child(upgradesPage.transform, "Background").AddComponent<Image>();
+        upgrades.header = Level.Text(upgradesPage, "Header");
+        upgrades.description = Level.Text(upgradesPage, "Description");
         upgrades.tierData = Enum.GetValues<UpgradeTier>().Select(t => new QAToolContextUpgrades.TierData { tier = t, color = Color.red }).ToArray();
         upgrades.upgrades = UpgradeCollection.Instance.upgrades.Select(u =>
         {
-            QAToolUpgradeButton button = UpgradeLevel.Child(upgradesPage.transform, "Upgrade" + u.uniqueID).AddComponent<QAToolUpgradeButton>();
+            QAToolUpgradeButton button = Level.Child(upgradesPage.transform, "Upgrade" + u.uniqueID).AddComponent<QAToolUpgradeButton>();
             button.icon = button.gameObject.AddComponent<Image>();
-            button.background = UpgradeLevel.Child(button.transform, "Background").AddComponent<Image>();
-            button.stacks = UpgradeLevel.Child(button.transform, "Stacks").AddComponent<TextMeshProUGUI>();
-            button.tierElements = Enum.GetValues<UpgradeTier>().Select(t => new TierElement { tier = t, sprite = UpgradeLevel.NewSprite(t.ToString()) }).ToArray();
+            button.background = Level.Child(button.transform, "Background").AddComponent<Image>();
+            button.stacks = Level.Child(button.transform, "Stacks").AddComponent<TextMeshProUGUI>();
+            button.tierElements = Enum.GetValues<UpgradeTier>().Select(t => new TierElement { tier = t, sprite = Level.NewSprite(t.ToString()) }).ToArray();
             button.gameObject.AddComponent<Button>().onClick.AddListener(button.Handle_OnClick);
             return button;
         }).ToList();
@@ -95,7 +92,7 @@ public class J23_QAToolsTests : GameTest
 
     private static Button Button(Transform _parent, string _name, UnityEngine.Events.UnityAction _onClick)
     {
-        Button button = UpgradeLevel.Child(_parent, _name).AddComponent<Button>();
+        Button button = Level.Child(_parent, _name).AddComponent<Button>();
         if (_onClick != null)
         {
             button.onClick.AddListener(_onClick);
@@ -105,37 +102,37 @@ public class J23_QAToolsTests : GameTest
 
     private QAToolIngame BuildIngamePage()
     {
-        QAToolIngame page = UpgradeLevel.Child(m_popup.transform, "Ingame", false).AddComponent<QAToolIngame>();
+        QAToolIngame page = Level.Child(m_popup.transform, "Ingame", false).AddComponent<QAToolIngame>();
         Transform t = page.transform;
-        page.shieldOn = UpgradeLevel.Child(t, "ShieldOn");
-        page.shieldOff = UpgradeLevel.Child(t, "ShieldOff");
-        page.energyOn = UpgradeLevel.Child(t, "EnergyOn");
-        page.energyOff = UpgradeLevel.Child(t, "EnergyOff");
-        page.immortalOn = UpgradeLevel.Child(t, "ImmortalOn");
-        page.immortalOff = UpgradeLevel.Child(t, "ImmortalOff");
-        page.pocketOn = UpgradeLevel.Child(t, "PocketOn");
-        page.pocketOff = UpgradeLevel.Child(t, "PocketOff");
-        page.world1On = UpgradeLevel.Child(t, "World1On");
-        page.world1Off = UpgradeLevel.Child(t, "World1Off");
+        page.shieldOn = Level.Child(t, "ShieldOn");
+        page.shieldOff = Level.Child(t, "ShieldOff");
+        page.energyOn = Level.Child(t, "EnergyOn");
+        page.energyOff = Level.Child(t, "EnergyOff");
+        page.immortalOn = Level.Child(t, "ImmortalOn");
+        page.immortalOff = Level.Child(t, "ImmortalOff");
+        page.pocketOn = Level.Child(t, "PocketOn");
+        page.pocketOff = Level.Child(t, "PocketOff");
+        page.world1On = Level.Child(t, "World1On");
+        page.world1Off = Level.Child(t, "World1Off");
         page.world1Btn = Button(t, "World1Button", page.Handle_OnWorldItem1Click);
-        page.world2On = UpgradeLevel.Child(t, "World2On");
-        page.world2Off = UpgradeLevel.Child(t, "World2Off");
+        page.world2On = Level.Child(t, "World2On");
+        page.world2Off = Level.Child(t, "World2Off");
         page.world2Btn = Button(t, "World2Button", page.Handle_OnWorldItem2Click);
-        page.world3On = UpgradeLevel.Child(t, "World3On");
-        page.world3Off = UpgradeLevel.Child(t, "World3Off");
+        page.world3On = Level.Child(t, "World3On");
+        page.world3Off = Level.Child(t, "World3Off");
         page.world3Btn = Button(t, "World3Button", page.Handle_OnWorldItem3Click);
-        page.hpCount = UpgradeLevel.Child(t, "HP").AddComponent<TextMeshProUGUI>();
-        page.energyCount = UpgradeLevel.Child(t, "Energy").AddComponent<TextMeshProUGUI>();
-        page.prefabDiscoFlower = UpgradeLevel.Prefab("DiscoFlower");
+        page.hpCount = Level.Child(t, "HP").AddComponent<TextMeshProUGUI>();
+        page.energyCount = Level.Child(t, "Energy").AddComponent<TextMeshProUGUI>();
+        page.prefabDiscoFlower = Level.Prefab("DiscoFlower");
         page.prefabDiscoFlower.AddComponent<DuckConverter>();
-        page.prefabWashFlower = UpgradeLevel.Prefab("WashFlower");
+        page.prefabWashFlower = Level.Prefab("WashFlower");
         Scenes.Set(page.prefabWashFlower.AddComponent<DuckConverter>(), "quarkType", Duck.QuarkType.Rubber);
-        Scenes.Set(page, "megaExplosion", UpgradeLevel.Prefab("MegaExplosion"));
-        Scenes.Set(page, "megaDuck", UpgradeLevel.Prefab("MegaDuck"));
-        page.worldItem1Parts = new[] { UpgradeLevel.Prefab("W1Shard"), UpgradeLevel.Prefab("W1Token") };
-        page.worldItem2Parts = new[] { UpgradeLevel.Prefab("W2Shard") };
-        page.worldItem3Parts = new[] { UpgradeLevel.Prefab("W3Shard") };
-        page.kronoShardW1 = UpgradeLevel.Prefab("KronoShard");
+        Scenes.Set(page, "megaExplosion", Level.Prefab("MegaExplosion"));
+        Scenes.Set(page, "megaDuck", Level.Prefab("MegaDuck"));
+        page.worldItem1Parts = new[] { Level.Prefab("W1Shard"), Level.Prefab("W1Token") };
+        page.worldItem2Parts = new[] { Level.Prefab("W2Shard") };
+        page.worldItem3Parts = new[] { Level.Prefab("W3Shard") };
+        page.kronoShardW1 = Level.Prefab("KronoShard");
         return page;
     }
 
