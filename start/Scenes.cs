@@ -122,7 +122,8 @@ public static class Scenes
         popUpObject.SetActive(false);
         SettingsConfirmPopUp popUp = popUpObject.AddComponent<SettingsConfirmPopUp>();
         AddButton(popUpObject.transform, "ConfirmButton", "STG_Yes", popUp.OnConfirmClick);
-        popUp.m_firstButton = AddButton(popUpObject.transform, "DeclineButton", "STG_No", popUp.OnDeclineClick);
+        popUp.m_firstButton = AddButton(popUpObject.transform, "DeclineButton", "STG_No", popUp.ClosePopUp);
+        popUp.ButtonSFX = ButtonChoiceForSFXOption._SettingsMenuResetUserDataClick;
         Set(settings, "confirmationTexts", new[] { AddText(popUpObject.transform, "ConfirmText", "STG_ResetConfirm") });
         Set(settings, "m_confirmationPopUp", popUp);
         Set(menu, "settings", settings);
