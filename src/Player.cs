@@ -1399,13 +1399,18 @@ public class Player : MonoBehaviour
             {
                 for (var j = 0; j < upgrade; j++)
                 {
-                    duckCounter++;
-                    Vector2 location = new Vector2(transform.position.x + (i * 0.1f), transform.position.y);
-                    GameObject temp = Instantiate(duckling, location, Quaternion.identity);
-                    temp.GetComponent<DucklingYoshiEgg>().Initialize(UpgradeCollection.Instance.upgrades[i], duckCounter, i);
+                    SpawnDuckling(UpgradeCollection.Instance.upgrades[i], i);
                 }
             }
         }
+    }
+
+    public void SpawnDuckling(Upgrade _upgrade, int _index)
+    {
+        duckCounter++;
+        Vector2 location = new Vector2(transform.position.x + (_index * 0.1f), transform.position.y);
+        GameObject temp = Instantiate(duckling, location, Quaternion.identity);
+        temp.GetComponent<DucklingYoshiEgg>().Initialize(_upgrade, duckCounter, _index);
     }
 
     /// <summary>

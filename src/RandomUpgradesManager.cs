@@ -276,10 +276,7 @@ public class RandomUpgradesManager : MonoBehaviour
 
         if (player.duckling != null)
         {
-            player.duckCounter++;
-            Vector3 position = player.transform.position + new Vector3(_upgrade.upgradeIndex * 0.1f, 0f, 0f);
-            GameObject duckling = Instantiate(player.duckling, position, Quaternion.identity);
-            duckling.GetComponent<DucklingYoshiEgg>().Initialize(_upgrade, player.duckCounter, _upgrade.upgradeIndex);
+            player.SpawnDuckling(_upgrade, _upgrade.upgradeIndex);
         }
     }
     #endregion
