@@ -25,16 +25,24 @@ public abstract class CurveAnimation : MonoBehaviour
     /// </summary>
     public void PlayAnimation(Action _onComplete)
     {
-        if (m_playing != null)
-        {
-            StopCoroutine(m_playing);
-        }
-
+        StopAnimation();
         m_playing = StartCoroutine(DoPlay(_onComplete));
     }
     #endregion
 
     #region Private
+    /// <summary>
+    /// Drops a play in progress; its callback never runs.
+    /// </summary>
+    protected void StopAnimation()
+    {
+        if (m_playing != null)
+        {
+            StopCoroutine(m_playing);
+            m_playing = null;
+        }
+    }
+
     /// <summary>
     /// _progress is 0 at the start and 1 at the end.
     /// </summary>

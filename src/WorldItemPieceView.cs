@@ -1,17 +1,14 @@
 using System;
-using System.Collections;
 using UnityEngine;
 
 /// <summary>
 /// One piece of the world item cinematic: spawned at its place, flown to the item, then fused into
 /// it. Unscaled time, since the cinematic runs with timeScale 0.
 /// </summary>
-public class WorldItemPieceView : MonoBehaviour
+public class WorldItemPieceView : CurveAnimation
 {
     #region Inspector
     [SerializeField] private Transform m_target;
-    [SerializeField] private float m_duration = 0.5f;
-    [SerializeField] private AnimationCurve m_curve = AnimationCurve.EaseInOut(0, 0, 1, 1);
     // Piece graphic, hidden on fusion (the whole object when empty).
     [SerializeField] private GameObject m_visual;
     [SerializeField] private GameObject m_fusionEffect;
@@ -20,7 +17,8 @@ public class WorldItemPieceView : MonoBehaviour
     #region Private
     private bool m_hasSpawnPosition;
     private Vector3 m_spawnPosition;
-    private Coroutine m_moving;
+    private Vector3 m_from;
+    private Vector3 m_to;
     #endregion
 
     #region Public
@@ -31,7 +29,7 @@ public class WorldItemPieceView : MonoBehaviour
     public void Spawn()
     {
         gameObject.SetActive(true);
-        StopMove();
+        StopAnimation();
 
         if (!m_hasSpawnPosition)
         {
@@ -49,44 +47,23 @@ public class WorldItemPieceView : MonoBehaviour
     /// </summary>
     public void MoveToTarget(Action _onArrived)
     {
-        StopMove();
-        m_moving = StartCoroutine(DoMove(_onArrived));
+        m_from = transform.position;
+        m_to = m_target != null ? m_target.position : m_from;
+        PlayAnimation(_onArrived);
     }
 
     public void Fusion()
     {
-        StopMove();
+        StopAnimation();
         ShowVisual(false);
         SetEffect(true);
     }
     #endregion
 
     #region Private
-    private IEnumerator DoMove(Action _onArrived)
+    protected override void Apply(float _progress)
     {
-        Vector3 from = transform.position;
-        Vector3 to = m_target != null ? m_target.position : from;
-        float time = 0f;
-
-        while (time < m_duration)
-        {
-            yield return null;
-            time += Time.unscaledDeltaTime;
-            transform.position = Vector3.Lerp(from, to, m_curve.Evaluate(Mathf.Clamp01(time / m_duration)));
-        }
-
-        transform.position = to;
-        m_moving = null;
-        _onArrived?.Invoke();
-    }
-
-    private void StopMove()
-    {
-        if (m_moving != null)
-        {
-            StopCoroutine(m_moving);
-            m_moving = null;
-        }
+        transform.position = Vector3.Lerp(m_from, m_to, _progress);
     }
 
     private void ShowVisual(bool _show)
