@@ -182,12 +182,13 @@ public static class Scenes
     /// </summary>
     public static void Set(object _target, string _field, object _value)
     {
-        Type type = _target.GetType();
-        while (type.GetField(_field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) == null)
+        const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+        System.Reflection.FieldInfo field = null;
+        for (Type type = _target.GetType(); field == null; type = type.BaseType)
         {
-            type = type.BaseType;
+            field = type.GetField(_field, flags);
         }
-        type.GetField(_field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).SetValue(_target, _value);
+        field.SetValue(_target, _value);
     }
 
     public static T LoadAsset<T>() where T : ScriptableObject
