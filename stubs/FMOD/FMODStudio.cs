@@ -164,8 +164,8 @@ namespace FMOD.Studio
     /// <summary>The Studio system: global parameters, each with an id that stays the same for its name.</summary>
     public struct System
     {
-        private static readonly Dictionary<string, PARAMETER_ID> s_IdsByName = new Dictionary<string, PARAMETER_ID>();
-        private static readonly Dictionary<uint, string> s_NamesById = new Dictionary<uint, string>();
+        /// <summary>The names given an id so far; a name's id is its place here plus one.</summary>
+        private static readonly List<string> s_ParameterNames = new List<string>();
 
         internal static readonly Dictionary<string, float> s_Globals = new Dictionary<string, float>();
 
@@ -178,8 +178,8 @@ namespace FMOD.Studio
 
         public RESULT setParameterByID(PARAMETER_ID id, float value, bool ignoreseekspeed = false)
         {
-            if (!s_NamesById.TryGetValue(id.data1, out string name)) return RESULT.ERR_INVALID_PARAM;
-            s_Globals[name] = value;
+            if (id.data1 == 0 || id.data1 > s_ParameterNames.Count) return RESULT.ERR_INVALID_PARAM;
+            s_Globals[s_ParameterNames[(int)id.data1 - 1]] = value;
             return RESULT.OK;
         }
 
@@ -195,13 +195,13 @@ namespace FMOD.Studio
         {
             parameter = default;
             if (string.IsNullOrEmpty(name)) return RESULT.ERR_EVENT_NOTFOUND;
-            if (!s_IdsByName.TryGetValue(name, out PARAMETER_ID id))
+            int index = s_ParameterNames.IndexOf(name);
+            if (index < 0)
             {
-                id = new PARAMETER_ID { data1 = (uint)s_IdsByName.Count + 1 };
-                s_IdsByName[name] = id;
-                s_NamesById[id.data1] = name;
+                index = s_ParameterNames.Count;
+                s_ParameterNames.Add(name);
             }
-            parameter = new PARAMETER_DESCRIPTION { name = name, id = id };
+            parameter = new PARAMETER_DESCRIPTION { name = name, id = new PARAMETER_ID { data1 = (uint)index + 1 } };
             return RESULT.OK;
         }
     }

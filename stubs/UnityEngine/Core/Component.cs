@@ -102,7 +102,7 @@ namespace UnityEngine
             {
                 return;
             }
-            bool active = m_gameObject.activeInHierarchy && !m_gameObject.m_destroying && !m_destroying;
+            bool active = IsLive();
             if (active && !m_awoken)
             {
                 m_awoken = true;
@@ -111,7 +111,7 @@ namespace UnityEngine
                 {
                     return;
                 }
-                active = m_gameObject.activeInHierarchy && !m_gameObject.m_destroying && !m_destroying;
+                active = IsLive();
             }
             bool on = active && m_enabled;
             if (on != m_onState)
@@ -134,6 +134,8 @@ namespace UnityEngine
             {
                 mono.StopAllCoroutines();
             }
+
+            bool IsLive() => m_gameObject.activeInHierarchy && !m_gameObject.m_destroying && !m_destroying;
         }
     }
 }

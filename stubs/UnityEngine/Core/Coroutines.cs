@@ -91,11 +91,10 @@ namespace UnityEngine
         private double m_resumeTime;
         internal bool m_done;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             m_owner = owner;
             m_root = routine;
-            m_methodName = methodName;
             m_stack.Push(routine);
         }
 

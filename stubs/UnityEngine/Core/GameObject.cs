@@ -232,7 +232,7 @@ namespace UnityEngine
             {
                 if (c is Behaviour && !c.m_destroyed)
                 {
-                    received |= PlayerLoopHost.Send(c, methodName, value, value != null);
+                    received |= PlayerLoopHost.Send(c, methodName, value);
                 }
             }
             if (!received && options == SendMessageOptions.RequireReceiver)

@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine's MonoBehaviour (real work: coroutines and Invoke on the simulated loop).
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -29,20 +28,20 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
                 return null;
             }
-            var coroutine = new Coroutine(this, routine, null);
+            var coroutine = new Coroutine(this, routine);
             Coroutine.Start(coroutine);
             return coroutine;
         }
 
         public Coroutine StartCoroutine(string methodName, object value = null)
         {
-            MethodInfo method = PlayerLoopHost.FindMessage(GetType(), methodName, value != null);
-            if (method == null || !typeof(IEnumerator).IsAssignableFrom(method.ReturnType))
+            PlayerLoopHost.Message message = PlayerLoopHost.FindMessage(GetType(), methodName, value != null);
+            if (message == null || !typeof(IEnumerator).IsAssignableFrom(message.Method.ReturnType))
             {
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
                 return null;
             }
-            var routine = (IEnumerator)method.Invoke(this, method.GetParameters().Length == 0 ? null : new[] { value });
+            var routine = (IEnumerator)message.Invoke(this, value);
             Coroutine coroutine = StartCoroutine(routine);
             if (coroutine != null)
             {

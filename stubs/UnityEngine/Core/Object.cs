@@ -59,14 +59,15 @@ namespace UnityEngine
         /// <summary>Runs the destroys that are due (end of frame). Destroys queued by OnDestroy are run too.</summary>
         internal static void ProcessPendingDestroys()
         {
+            Predicate<(Object target, double due)> isDue = p => p.due <= Time.timeAsDoubleInternal + 1e-6;
             for (int guard = 0; guard < 100; guard++)
             {
-                var due = s_pendingDestroys.FindAll(p => p.due <= Time.timeAsDoubleInternal + 1e-6);
+                var due = s_pendingDestroys.FindAll(isDue);
                 if (due.Count == 0)
                 {
                     return;
                 }
-                s_pendingDestroys.RemoveAll(p => p.due <= Time.timeAsDoubleInternal + 1e-6);
+                s_pendingDestroys.RemoveAll(isDue);
                 foreach (var p in due)
                 {
                     if (p.target != null)

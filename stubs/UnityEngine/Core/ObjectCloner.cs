@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using UnityEngine.Events;
 
 namespace UnityEngine
@@ -33,7 +32,7 @@ namespace UnityEngine
             if (!(original is GameObject) && !(original is Component))
             {
                 // An asset (ScriptableObject, Material, ...): a field copy of its own.
-                var copy = (Object)CreateInstance(original.GetType());
+                var copy = (Object)EngineSerialization.NewInstance(original.GetType());
                 map[original] = copy;
                 CopyFields(original, copy, map);
                 copy.name = original.name + "(Clone)";
@@ -120,7 +119,7 @@ namespace UnityEngine
                     {
                         continue;
                     }
-                    bool serialized = !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && IsSerializable(f.FieldType);
+                    bool serialized = EngineSerialization.IsSerializedField(f) && IsSerializable(f.FieldType);
                     if (t.Assembly == s_engine || serialized)
                     {
                         fields.Add(f);
@@ -211,18 +210,10 @@ namespace UnityEngine
                 }
                 return value;
             }
-            object copy = CreateInstance(type);
+            object copy = EngineSerialization.NewInstance(type);
             map[value] = copy;
             CopyFields(value, copy, map);
             return copy;
-        }
-
-        /// <summary>A new instance through the parameterless constructor when there is one (initialisers run).</summary>
-        private static object CreateInstance(Type type)
-        {
-            return type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
-                ? Activator.CreateInstance(type, true)
-                : RuntimeHelpers.GetUninitializedObject(type);
         }
     }
 }

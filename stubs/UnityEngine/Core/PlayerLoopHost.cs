@@ -12,7 +12,7 @@ namespace UnityEngine
     {
         private const BindingFlags k_instanceMembers = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        private static readonly Dictionary<(Type, string, bool), MethodInfo> s_messageCache = new Dictionary<(Type, string, bool), MethodInfo>();
+        private static readonly Dictionary<(Type, string, bool), Message> s_messageCache = new Dictionary<(Type, string, bool), Message>();
         private static readonly List<Behaviour> s_behaviours = new List<Behaviour>();
         private static readonly List<Behaviour> s_startQueue = new List<Behaviour>();
         internal static readonly Dictionary<string, Action> s_sceneHooks = new Dictionary<string, Action>();
@@ -171,7 +171,7 @@ namespace UnityEngine
         {
             foreach (Behaviour b in s_behaviours.ToArray())
             {
-                if (b.m_started && b.m_onState && !b.m_destroyed && FindMessage(b.GetType(), message, false) != null)
+                if (b.m_started && b.m_onState && !b.m_destroyed)
                 {
                     Send(b, message);
                 }
@@ -180,14 +180,29 @@ namespace UnityEngine
         #endregion
 
         #region Messages
+        /// <summary>A message method found on a type, with whether it takes the argument (read once, not per call).</summary>
+        internal sealed class Message
+        {
+            public readonly MethodInfo Method;
+            private readonly bool m_takesArgument;
+
+            public Message(MethodInfo method)
+            {
+                Method = method;
+                m_takesArgument = method.GetParameters().Length == 1;
+            }
+
+            public object Invoke(object target, object argument) => Method.Invoke(target, m_takesArgument ? new[] { argument } : null);
+        }
+
         /// <summary>
         /// The method named <paramref name="name"/> on the type or its bases, private ones too; one taking no
         /// argument or one argument (preferred when an argument is given). Cached per type.
         /// </summary>
-        internal static MethodInfo FindMessage(Type type, string name, bool withArgument)
+        internal static Message FindMessage(Type type, string name, bool withArgument)
         {
             var key = (type, name, withArgument);
-            if (s_messageCache.TryGetValue(key, out MethodInfo cached))
+            if (s_messageCache.TryGetValue(key, out Message cached))
             {
                 return cached;
             }
@@ -203,22 +218,26 @@ namespace UnityEngine
                     }
                 }
             }
-            s_messageCache[key] = found;
-            return found;
+            Message message = found == null ? null : new Message(found);
+            s_messageCache[key] = message;
+            return message;
         }
 
-        /// <summary>Calls a message on the target if it has one; a returned IEnumerator runs as a coroutine. True if found.</summary>
-        internal static bool Send(Object target, string name, object argument = null, bool withArgument = false)
+        /// <summary>
+        /// Calls a message on the target if it has one (one taking the argument preferred when one is given);
+        /// a returned IEnumerator runs as a coroutine. True if found.
+        /// </summary>
+        internal static bool Send(Object target, string name, object argument = null)
         {
-            MethodInfo method = FindMessage(target.GetType(), name, withArgument);
-            if (method == null)
+            Message message = FindMessage(target.GetType(), name, argument != null);
+            if (message == null)
             {
                 return false;
             }
             object result;
             try
             {
-                result = method.Invoke(target, method.GetParameters().Length == 0 ? null : new[] { argument });
+                result = message.Invoke(target, argument);
             }
             catch (TargetInvocationException e)
             {

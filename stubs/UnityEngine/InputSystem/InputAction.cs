@@ -118,5 +118,6 @@ namespace UnityEngine.InputSystem
                 return (TValue)Convert.ChangeType(_value, typeof(TValue), CultureInfo.InvariantCulture);
             }
             throw new InvalidOperationException("Cannot read value of type " + typeof(TValue).Name + " from " + _value.GetType().Name);
-        }    }
+        }
+    }
 }

@@ -1,7 +1,6 @@
 // Stand-in for the Input System's PlayerInput: holds the actions and the control scheme and raises
 // its C# events; the host switches schemes, reports lost/regained devices and triggers the actions.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine.InputSystem
 {
@@ -9,12 +8,10 @@ namespace UnityEngine.InputSystem
     {
         private InputActionAsset m_Actions;
         private InputActionMap m_CurrentActionMap;
-        private InputDevice[] m_Devices = new InputDevice[0];
 
         public string defaultControlScheme { get; set; }
         public string defaultActionMap { get; set; }
         public string currentControlScheme { get; private set; }
-        public IReadOnlyList<InputDevice> devices => m_Devices;
 
         /// <summary>Every started/performed/canceled of an action of <see cref="actions"/>.</summary>
         public event Action<InputAction.CallbackContext> onActionTriggered;
@@ -51,9 +48,8 @@ namespace UnityEngine.InputSystem
         }
 
         /// <summary>Raises onControlsChanged when the scheme differs from the current one.</summary>
-        public bool SwitchCurrentControlScheme(string controlScheme, params InputDevice[] devices)
+        public bool SwitchCurrentControlScheme(string controlScheme)
         {
-            m_Devices = devices ?? new InputDevice[0];
             if (currentControlScheme == controlScheme)
             {
                 return true;

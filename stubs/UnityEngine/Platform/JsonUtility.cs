@@ -95,8 +95,7 @@ namespace UnityEngine
                 chain.Insert(0, t);
             }
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-            return chain.SelectMany(t => t.GetFields(flags)).Where(f =>
-                !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && IsSupported(f.FieldType));
+            return chain.SelectMany(t => t.GetFields(flags)).Where(f => EngineSerialization.IsSerializedField(f) && IsSupported(f.FieldType));
         }
 
         private static bool IsLeaf(Type _t) => _t.IsPrimitive || _t.IsEnum || _t == typeof(string);
@@ -116,9 +115,7 @@ namespace UnityEngine
             return (IsLeaf(item) || IsComposite(item)) && (element == null || ElementType(element) == null);
         }
 
-        // As the engine does, a class without a parameterless constructor is made without running one.
-        private static object NewInstance(Type _t) => _t == typeof(string) ? "" : _t.IsValueType || _t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-            ? Activator.CreateInstance(_t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(_t);
+        private static object NewInstance(Type _t) => _t == typeof(string) ? "" : EngineSerialization.NewInstance(_t);
         #endregion
 
         #region Writing

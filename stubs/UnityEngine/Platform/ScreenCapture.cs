@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine's ScreenCapture (no renderer: writes a valid blank black PNG of the screen's size, at once).
 using System;
+using System.Buffers.Binary;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
@@ -13,7 +14,7 @@ namespace UnityEngine
         {
             int scale = Math.Max(1, superSize);
             string path = Path.GetFullPath(filename);
-            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllBytes(path, BlankPng(Screen.width * scale, Screen.height * scale));
         }
 
@@ -35,7 +36,7 @@ namespace UnityEngine
             return table;
         }
 
-        private static uint Crc32(byte[] _data)
+        private static uint Crc32(ReadOnlySpan<byte> _data)
         {
             uint c = 0xFFFFFFFFu;
             foreach (byte b in _data)
@@ -45,31 +46,25 @@ namespace UnityEngine
             return c ^ 0xFFFFFFFFu;
         }
 
-        private static void WriteUInt(Stream _s, uint _v)
-        {
-            _s.WriteByte((byte)(_v >> 24));
-            _s.WriteByte((byte)(_v >> 16));
-            _s.WriteByte((byte)(_v >> 8));
-            _s.WriteByte((byte)_v);
-        }
-
+        /// <summary>Length, type, data, then the CRC of type and data; numbers big-endian.</summary>
         private static void WriteChunk(Stream _s, string _type, byte[] _data)
         {
-            byte[] typed = new byte[4 + _data.Length];
-            Encoding.ASCII.GetBytes(_type).CopyTo(typed, 0);
-            _data.CopyTo(typed, 4);
-            WriteUInt(_s, (uint)_data.Length);
-            _s.Write(typed);
-            WriteUInt(_s, Crc32(typed));
+            byte[] chunk = new byte[12 + _data.Length];
+            BinaryPrimitives.WriteUInt32BigEndian(chunk, (uint)_data.Length);
+            Encoding.ASCII.GetBytes(_type, 0, 4, chunk, 4);
+            _data.CopyTo(chunk, 8);
+            BinaryPrimitives.WriteUInt32BigEndian(chunk.AsSpan(8 + _data.Length), Crc32(chunk.AsSpan(4, 4 + _data.Length)));
+            _s.Write(chunk);
         }
 
         /// <summary>8-bit RGB, every row filter 0 and every pixel black.</summary>
-        internal static byte[] BlankPng(int _width, int _height)
+        private static byte[] BlankPng(int _width, int _height)
         {
-            var header = new MemoryStream();
-            WriteUInt(header, (uint)_width);
-            WriteUInt(header, (uint)_height);
-            header.Write(new byte[] { 8, 2, 0, 0, 0 });
+            byte[] header = new byte[13];
+            BinaryPrimitives.WriteUInt32BigEndian(header, (uint)_width);
+            BinaryPrimitives.WriteUInt32BigEndian(header.AsSpan(4), (uint)_height);
+            header[8] = 8; // bit depth
+            header[9] = 2; // colour type: RGB
 
             var pixels = new MemoryStream();
             using (var z = new ZLibStream(pixels, CompressionLevel.Optimal, true))
@@ -83,7 +78,7 @@ namespace UnityEngine
 
             var png = new MemoryStream();
             png.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A });
-            WriteChunk(png, "IHDR", header.ToArray());
+            WriteChunk(png, "IHDR", header);
             WriteChunk(png, "IDAT", pixels.ToArray());
             WriteChunk(png, "IEND", Array.Empty<byte>());
             return png.ToArray();
