@@ -81,12 +81,13 @@ public class Conductor : MonoBehaviour
     }
 
     /// <summary>
-    /// Reached either by the video ending or by a skip; the scene is only loaded once game state
-    /// initialization calls back.
+    /// Reached either by the video ending or by a skip, whichever comes first; the scene is only
+    /// loaded once game state initialization calls back.
     /// </summary>
     void EndReached(VideoPlayer vp)
     {
         canCancelVideo = false;
+        vp.loopPointReached -= EndReached;
         splashScreenAudioInstance.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
 
         GameStateService.Instance.Initialize(() =>

@@ -41,9 +41,11 @@ public class BootTests : GameTest
         cancel.Trigger(InputActionPhase.Performed);
         cancel.Trigger(InputActionPhase.Performed);
         PlayerLoopHost.RunUntil(() => SceneManager.GetActiveScene().name == SceneConstants.SPECIAL_MENU, 60 * 60);
+        float menuTime = Time.time;
+        PlayerLoopHost.RunUntil(() => Time.time > Scenes.INTRO_CLIP_LENGTH + 12f, 60 * 60);
 
         Assert.Equal(new[] { SceneConstants.SPECIAL_MENU }, m_loads);
-        Assert.True(Time.time < Scenes.INTRO_CLIP_LENGTH + 10f);
+        Assert.True(menuTime < Scenes.INTRO_CLIP_LENGTH + 10f);
         Assert.Equal(5, GameStateService.Instance.GetStatValueWithID(GameStateService.STAT_GLOBAL_RUNSPLAYED));
     }
 }
