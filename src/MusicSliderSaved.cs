@@ -8,7 +8,7 @@ public class MusicSliderSaved : MonoBehaviour
      
     void Start()
     {
-        
+        slider.value = PlayerPrefs.GetFloat("musicSlider", slider.value);
     }
     
     void Update()

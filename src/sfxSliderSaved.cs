@@ -7,6 +7,7 @@ public class sfxSliderSaved : MonoBehaviour
 
     void Start()
     {
+        slider.value = PlayerPrefs.GetFloat("sfxSlider", slider.value);
     }
 
     void Update()

@@ -114,6 +114,8 @@ public static class Scenes
         AddButton(settingsObject.transform, "CreditsButton", "STG_Credits", settings.Handle_OnCreditsButtonPressed);
         AddButton(settingsObject.transform, "LegalButton", "STG_Legal", settings.Handle_OnLegalButtonPressed);
         settings.m_CloseButton = AddButton(settingsObject.transform, "CloseButton", "STG_Back", settings.CloseSettings);
+        AddVolumeSlider<MusicSliderSaved>(settingsObject.transform, "MusicSlider", _saved => _saved.musicSliderChanged);
+        AddVolumeSlider<sfxSliderSaved>(settingsObject.transform, "SfxSlider", _saved => _saved.sfxSliderChanged);
         Set(settings, "m_resetBtn", AddButton(settingsObject.transform, "ResetButton", "STG_ResetData", settings.Handle_OnResetDataPressed).GetComponent<Button>());
         Set(settings, "fullscreenStatus", AddText(settingsObject.transform, "FullscreenStatus", "STG_On"));
         Set(settings, "languageComp", AddText(settingsObject.transform, "Language", "STG_LanguageOptions"));
@@ -129,6 +131,20 @@ public static class Scenes
         Set(menu, "settings", settings);
 
         Activate(roots);
+    }
+
+    /// <summary>
+    /// A volume slider at full volume with its saving component, which hears every change.
+    /// </summary>
+    private static void AddVolumeSlider<T>(Transform _parent, string _name, Func<T, UnityEngine.Events.UnityAction> _onChanged) where T : MonoBehaviour
+    {
+        GameObject go = new GameObject(_name);
+        go.transform.SetParent(_parent);
+        Slider slider = go.AddComponent<Slider>();
+        slider.value = 1f;
+        T saved = go.AddComponent<T>();
+        Set(saved, "slider", slider);
+        slider.onValueChanged.AddListener(_ => _onChanged(saved)());
     }
 
     private static GameObject AddButton(Transform _parent, string _name, string _key, UnityEngine.Events.UnityAction _onClick)

@@ -27,6 +27,14 @@ public abstract class GameTest : IDisposable
 
     protected GameTest()
     {
+        NewProgram();
+    }
+
+    /// <summary>
+    /// An empty engine and the game's statics as a new program starts with them.
+    /// </summary>
+    protected static void NewProgram()
+    {
         PlayerLoopHost.ResetWorld();
         s_statics.ForEach(s => s.field.SetValue(null, s.value));
         RuntimeManager.ResetRecording();

@@ -153,15 +153,18 @@ public class J4_SettingsTests : GameTest
     [Fact]
     public void TheVolumeSlidersAreKeptForTheNextStart()
     {
-        Boot();
-        AddSlider<MusicSliderSaved>("musicSliderChanged").value = 0.25f;
-        AddSlider<sfxSliderSaved>("sfxSliderChanged").value = 0.75f;
-
+        BootToMenu();
+        OpenSettings();
+        GameObject.Find("MusicSlider").GetComponent<Slider>().value = 0.25f;
+        GameObject.Find("SfxSlider").GetComponent<Slider>().value = 0.75f;
         PlayerLoopHost.Shutdown();
-        Application.SetPersistentDataPath(m_saveFolder);
 
-        Assert.Equal(0.25f, PlayerPrefs.GetFloat("musicSlider"));
-        Assert.Equal(0.75f, PlayerPrefs.GetFloat("sfxSlider"));
+        NewProgram();
+        BootToMenu();
+        OpenSettings();
+
+        Assert.Equal(0.25f, GameObject.Find("MusicSlider").GetComponent<Slider>().value);
+        Assert.Equal(0.75f, GameObject.Find("SfxSlider").GetComponent<Slider>().value);
     }
 
     /// <summary>
@@ -183,15 +186,5 @@ public class J4_SettingsTests : GameTest
         Scenes.Set(toggle, "OnToggleOff", off);
         go.SetActive(true);
         return toggle;
-    }
-
-    private static Slider AddSlider<T>(string _handler) where T : MonoBehaviour
-    {
-        GameObject go = new GameObject(typeof(T).Name);
-        Slider slider = go.AddComponent<Slider>();
-        T saved = go.AddComponent<T>();
-        Scenes.Set(saved, "slider", slider);
-        slider.onValueChanged.AddListener(_ => typeof(T).GetMethod(_handler).Invoke(saved, null));
-        return slider;
     }
 }
