@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Plays nodes in order. nodeData is read by the same index, so it needs at least nodes.Count
@@ -189,6 +190,14 @@ public class CinematicController : MonoBehaviour
 
         complete = true;
         transitioning = false;
+
+        // The cinematic of the active scene counts as seen from now on.
+        string sceneName = SceneManager.GetActiveScene().name;
+        GameState gameState = GameStateService.Instance.GameState;
+        gameState.seenCinematicOpening |= sceneName == SceneConstants.SLIDES_OPENING;
+        gameState.seenCinematicEnding |= sceneName == SceneConstants.SLIDES_ENDING;
+        gameState.seenCinematicEndingSecret |= sceneName == SceneConstants.SLIDES_ENDINGSECRET;
+        GameStateService.Instance.SaveGameState();
 
         // With complete set and initialized cleared, later advances are ignored until Initialize
         // runs again.

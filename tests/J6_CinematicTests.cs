@@ -158,10 +158,16 @@ public class J6_CinematicTests : GameTest
     }
 
     [Fact]
-    public void SkipEndsASeenOpeningAtOnceAndOnlyOnce()
+    public void AWatchedOpeningIsSavedAsSeenAndItsNextSkipEndsItAtOnceAndOnlyOnce()
     {
         OpenTheSlides();
-        GameStateService.Instance.GameState.seenCinematicOpening = true;
+        Assert.True(PlayerLoopHost.RunUntil(() => { m_mainButton.onClick.Invoke(); return m_completed == 1; }, 3000));
+        Assert.True(GameSave.SaveService.LoadGameState().seenCinematicOpening);
+        m_cinematic = null;
+        m_entered.Clear();
+        m_completed = 0;
+        SceneManager.LoadScene(SceneConstants.SLIDES_OPENING);
+        Assert.True(PlayerLoopHost.RunUntil(() => m_cinematic != null && m_entered.Count == 1, 300));
 
         Press(PlayerInputUpdater.CANCEL_ACTION);
         Assert.True(m_cinematic.curtainsOut.activeSelf);
