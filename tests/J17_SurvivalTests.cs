@@ -58,13 +58,18 @@ public class J17_SurvivalTests : GameTest
         PlayerLoopHost.RunFrame();
     }
 
-    [Fact]
-    public void RunToDeathKeepsBestRoundAndTheBoardListsIt()
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void RunToDeathKeepsBestRoundAndTheBoardListsASignedInPlayer(bool _signedIn)
     {
         StartSurvival();
-        GalaxyManager.Instance.SignIn(1, "Rival");
-        GalaxyManager.Instance.SetLeaderboardScore("SurvivalMode", 1, null);
-        GalaxyManager.Instance.SignIn(7, "Tester");
+        if (_signedIn)
+        {
+            GalaxyManager.Instance.SignIn(1, "Rival");
+            GalaxyManager.Instance.SetLeaderboardScore("SurvivalMode", 1, null);
+            GalaxyManager.Instance.SignIn(7, "Tester");
+        }
 
         Assert.True(PlayerLoopHost.RunUntil(() => m_rounds.currentRound == 2, 60 * 30));
         Die();
@@ -80,9 +85,7 @@ public class J17_SurvivalTests : GameTest
         Assert.Equal(SceneConstants.SPECIAL_HUB, SceneManager.GetActiveScene().name);
         Assert.Equal(6f, RuntimeManager.GlobalParameters["MusicType"]);
         List<LeaderboardEntry> rows = Object.FindObjectOfType<LeaderboardView>().m_Entries;
-        Assert.Equal("1 Tester 2", Row(rows[0]));
-        Assert.Equal("2 Rival 1", Row(rows[1]));
-        Assert.All(rows.Skip(2), _row => Assert.Equal("  ", Row(_row)));
+        Assert.Equal(_signedIn ? new[] { "1 Tester 2", "2 Rival 1" } : new string[0], rows.Select(Row).Where(_row => _row != "  "));
     }
 
     [Fact]

@@ -77,18 +77,18 @@ public class GalaxyManager : MonoBehaviour
         _onDone?.Invoke();
     }
 
-    /// <summary>Keeps the current user's best score.</summary>
+    /// <summary>Keeps the signed-in user's best score; nothing is kept while signed out.</summary>
     public void SetLeaderboardScore(string _name, int _score, Action _onDone)
     {
         Dictionary<ulong, GalaxyLeaderboardEntry> board = GetLeaderboard(_name);
-        if (!board.TryGetValue(MyGalaxyID, out GalaxyLeaderboardEntry entry))
+        if (m_SignedIn && !board.TryGetValue(MyGalaxyID, out GalaxyLeaderboardEntry entry))
         {
             board[MyGalaxyID] = new GalaxyLeaderboardEntry { UserName = m_UserName, Score = _score };
         }
-        else if (_score > entry.Score)
+        else if (m_SignedIn && _score > board[MyGalaxyID].Score)
         {
-            entry.Score = _score;
-            entry.UserName = m_UserName;
+            board[MyGalaxyID].Score = _score;
+            board[MyGalaxyID].UserName = m_UserName;
         }
         _onDone?.Invoke();
     }
