@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Cinemachine;
 
@@ -22,6 +23,7 @@ public class CameraTargetAim : MonoBehaviour
 
     #region Private Members
     private CameraFollowConfig config;
+    private ICameraModifier[] modifiers;
 
     /*Character*/
     [SerializeField] private Transform m_AuxPlayer;
@@ -50,17 +52,38 @@ public class CameraTargetAim : MonoBehaviour
     {
         player = FindObjectOfType<Player>();
         boundariesController = FindObjectOfType<BoundariesController>();
-        // Any serialized m_AuxPlayer is replaced by the found player's transform.
-        m_AuxPlayer = player.transform;
+        // The serialized m_AuxPlayer is the follow target: it starts on the player and Update offsets it.
+        m_AuxPlayer.position = player.transform.position;
         cam = Camera.main as Camera;
         rigidBody2D = player.GetComponent<Rigidbody2D>();
         cmCamera = cam.GetComponent<CinemachineVirtualCamera>();
         config = ConfigService.Instance.GetCameraFollowConfog();
+        modifiers = GetComponentsInChildren<ICameraModifier>();
+        foreach (ICameraModifier modifier in modifiers)
+        {
+            modifier.InjectTracker(GetComponentInChildren<PlayerMovementTracker>());
+            modifier.ShowVisualComponent(config.enableVisualComps);
+        }
         // This must run after cmCamera is fetched, since it sets cmCamera.Follow.
         ActivateFollowMode(FollowMode.Player);
 
         manualMode = true;
         ShowVisibleComponents(false);
+    }
+
+    private void Update()
+    {
+        if (!manualMode)
+        {
+            return;
+        }
+
+        Vector3 offset = Vector3.zero;
+        foreach (ICameraModifier modifier in modifiers.Where(x => x.IsActive))
+        {
+            offset += modifier.GetOffset(Time.deltaTime) * modifier.Intensity;
+        }
+        m_AuxPlayer.position = player.transform.position + offset;
     }
 
     /// <summary>

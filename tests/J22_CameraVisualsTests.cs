@@ -35,15 +35,15 @@ public class J22_CameraVisualsTests : GameTest
         bounds.m_AuxRight = Marker(rig, "Right").transform;
         CameraTargetAim aim = rig.AddComponent<CameraTargetAim>();
         Scenes.Set(aim, "m_AuxBoundaries", Marker(rig, "AuxBoundaries").transform);
+        Scenes.Set(aim, "m_AuxPlayer", Level.Child(rig, "AuxPlayer").transform);
         m_tracker = rig.AddComponent<PlayerMovementTracker>();
         return vCam;
     }
 
     private T Modifier<T>(params (string field, object value)[] _values) where T : CamModifier
     {
-        T modifier = new GameObject(typeof(T).Name).AddComponent<T>();
+        T modifier = Level.Child(m_tracker.gameObject, typeof(T).Name).AddComponent<T>();
         modifier.m_AuxVisual = Marker(modifier.gameObject, "AuxVisual").transform;
-        Scenes.Set(modifier, "tracker", m_tracker);
         foreach ((string field, object value) in _values)
         {
             Scenes.Set(modifier, field, value);
@@ -65,7 +65,8 @@ public class J22_CameraVisualsTests : GameTest
         CamMod_VMovementOffset vertical = Modifier<CamMod_VMovementOffset>(("m_OffsetMagnitudeUp", 1f), ("m_OffsetMagnitudeDown", 3f), ("m_SmoothFactor", 1f));
         PlayerLoopHost.RunFrames(2);
 
-        Assert.Same(m_player.transform, vCam.Follow);
+        Assert.Equal(m_player.transform.position, vCam.Follow.position);
+        Assert.False(horizontal.m_AuxVisual.GetComponent<SpriteRenderer>().enabled);
         Assert.False(Object.FindObjectOfType<BoundariesController>().m_AuxTop.GetComponent<SpriteRenderer>().enabled);
         MovePlayer(new Vector3(0.3f, -0.4f, 0f));
         MovePlayer(new Vector3(0.3f, -0.4f, 0f));
@@ -83,6 +84,25 @@ public class J22_CameraVisualsTests : GameTest
         Assert.Equal(Vector3.zero, horizontal.GetOffset(Time.deltaTime));
         Assert.Equal(Vector3.zero, vertical.GetOffset(Time.deltaTime));
         Assert.Equal(m_player.transform.position, horizontal.m_AuxVisual.position);
+    }
+
+    [Fact]
+    public void AimingAndCrouchingOffsetTheFollowTargetByTheRigsActiveModifiers()
+    {
+        CinemachineVirtualCamera vCam = BuildCameraRig();
+        ConfigService.Instance.cameraFollowConfig.enableVisualComps = true;
+        CamMod_AimOffset aim = Modifier<CamMod_AimOffset>(("m_IsActive", true), ("m_Intensity", 1f), ("m_OffsetMagnitude", 2f), ("m_SmoothFactor", 1f));
+        Modifier<CamMod_CrouchOffset>(("m_IsActive", true), ("m_Intensity", 0.5f), ("m_OffsetMagnitude", 2f), ("m_SmoothFactor", 1f));
+        PlayerInput input = Object.FindObjectOfType<PlayerInput>();
+        input.SwitchCurrentControlScheme(PlayerInputUpdater.GAMEPAD_SCHEME);
+        PlayerLoopHost.RunFrame();
+        input.actions.FindAction("Aim").Trigger(InputActionPhase.Performed, Vector2.right);
+        input.actions.FindAction("Crouch").Trigger(InputActionPhase.Started);
+        m_player.pmDefault.groundedComp.isGrounded = true;
+        PlayerLoopHost.RunFrames(3);
+
+        Assert.True(aim.m_AuxVisual.GetComponent<SpriteRenderer>().enabled);
+        Assert.Equal(m_player.transform.position + new Vector3(2f, -1f, 0f), vCam.Follow.position);
     }
 
     [Fact]
