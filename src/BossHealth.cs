@@ -26,11 +26,6 @@ public class BossHealth : MonoBehaviour
         get { return m_killed; }
     }
 
-    public int CurrentHP
-    {
-        get { return m_currentHP; }
-    }
-
     /// <summary>
     /// 1 at full health, 0 once dead.
     /// </summary>

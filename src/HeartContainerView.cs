@@ -11,11 +11,6 @@ public class HeartContainerView : MonoBehaviour
     #endregion
 
     #region Public
-    public bool ShieldShown
-    {
-        get { return m_shield != null && m_shield.activeSelf; }
-    }
-
     public void ShowBox()
     {
         if (m_box != null)

@@ -22,11 +22,6 @@ public class HeartView : MonoBehaviour
     #endregion
 
     #region Public
-    public bool IsFull
-    {
-        get { return m_isFull; }
-    }
-
     /// <summary>
     /// Shows the heart full or empty for the current lives. Without _simpleAnim a heart that
     /// changes state animates (lose or fill); the first show never animates.

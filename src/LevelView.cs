@@ -23,16 +23,7 @@ public class LevelView : MonoBehaviour
     [SerializeField] private ParticleSystem m_unlockParticles;
     #endregion
 
-    #region Private
-    private EState m_state = EState.Rift;
-    #endregion
-
     #region Public
-    public EState State
-    {
-        get { return m_state; }
-    }
-
     public void ChangeToPortal()
     {
         Apply(EState.Portal);
@@ -65,8 +56,6 @@ public class LevelView : MonoBehaviour
     #region Private
     private void Apply(EState _state)
     {
-        m_state = _state;
-
         if (m_rifts != null)
         {
             foreach (GameObject rift in m_rifts)

@@ -7,30 +7,23 @@ using UnityEngine.InputSystem;
 /// </summary>
 public class PlayerControls
 {
-    public const string GAMEPLAY_MAP = "Gameplay";
-    public const string UI_MAP = "UI";
-
     private static readonly string[] GAMEPLAY_ACTIONS = { "Fire", "Jump", "SlowDownTime", "PauseTheGame", "Dash", "Crouch", "Aim", "DuckMove", "SwitchWeapon" };
     private static readonly string[] UI_ACTIONS = { "Navigate", "Submit", "Cancel" };
 
     #region Fields
     private readonly InputActionAsset m_asset;
-    private readonly InputActionMap m_gameplay;
-    private readonly InputActionMap m_ui;
     #endregion
 
     #region Properties
     public InputActionAsset asset => m_asset;
-    public InputActionMap Gameplay => m_gameplay;
-    public InputActionMap UI => m_ui;
     #endregion
 
     public PlayerControls()
     {
         m_asset = ScriptableObject.CreateInstance<InputActionAsset>();
         m_asset.name = nameof(PlayerControls);
-        m_gameplay = AddMap(GAMEPLAY_MAP, GAMEPLAY_ACTIONS);
-        m_ui = AddMap(UI_MAP, UI_ACTIONS);
+        AddMap("Gameplay", GAMEPLAY_ACTIONS);
+        AddMap("UI", UI_ACTIONS);
     }
 
     #region Public
@@ -46,14 +39,13 @@ public class PlayerControls
     #endregion
 
     #region Private
-    private InputActionMap AddMap(string _mapName, string[] _actionNames)
+    private void AddMap(string _mapName, string[] _actionNames)
     {
         InputActionMap map = m_asset.AddActionMap(_mapName);
         foreach (string actionName in _actionNames)
         {
             map.AddAction(actionName);
         }
-        return map;
     }
     #endregion
 }

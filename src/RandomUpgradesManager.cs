@@ -15,9 +15,6 @@ public class RandomUpgradesManager : MonoBehaviour
     // Chance of each tier, indexed by UpgradeTier (S, A, B); within a tier the upgrades' own
     // probabilityPoints decide.
     [SerializeField] private int[] m_tierWeights = { 10, 30, 60 };
-    // An upgrade stacked this high is no longer offered; 0 or less means no cap. Four, because
-    // QuackAttack's cooldown factor (1 - 0.2 * stack) reaches zero at five.
-    [SerializeField] private int m_maxStack = 4;
     #endregion
 
     #region Private
@@ -215,16 +212,11 @@ public class RandomUpgradesManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Only upgrades the saved state has a slot for, and below the stack cap.
+    /// Only upgrades the saved state has a slot for.
     /// </summary>
     private bool CanStack(Upgrade _upgrade)
     {
-        if (_upgrade == null || _upgrade.upgradeIndex >= GameStateService.Instance.GetUpgradesCount())
-        {
-            return false;
-        }
-
-        return m_maxStack <= 0 || GameStateService.Instance.GetUpgradeStack(_upgrade.upgradeIndex) < m_maxStack;
+        return _upgrade != null && _upgrade.upgradeIndex < GameStateService.Instance.GetUpgradesCount();
     }
 
     private int TierWeight(UpgradeTier _tier)

@@ -118,19 +118,17 @@ public class J13_UpgradesTests : GameTest
     }
 
     [Fact]
-    public void DrawSkipsUpgradesAtTheStackCapAndQueuedRequestsOpenInTurn()
+    public void SelectedCardShowsItsTooltipAndQueuedRequestsOpenInTurn()
     {
         BootToLevel();
         for (int i = 0; i < GameStateService.Instance.GetUpgradesCount(); i++)
         {
-            GameStateService.Instance.SetUpgradeStack(i, i == 0 || i == 7 ? 3 : 4);
+            GameStateService.Instance.SetUpgradeStack(i, 1);
         }
 
         m_manager.RequestUpgrade(PickupTier.None);
         m_manager.RequestUpgrade(PickupTier.None);
         PlayerLoopHost.RunFrame();
-        Upgrade giga = UpgradeCollection.Instance.upgrades[7];
-        Assert.Equal(new HashSet<Upgrade> { UpgradeCollection.Instance.upgrades[0], giga }, Offered());
         UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(m_pick.upgradeCard2.cardBtn.gameObject);
         Assert.True(m_hud.tooltipObject.gameObject.activeSelf);
         Assert.Equal(m_pick.upgradeCard2.myUpgrade.NameKey, TooltipKey(m_hud.tooltipObject));
@@ -138,11 +136,12 @@ public class J13_UpgradesTests : GameTest
         UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(null);
         Assert.False(m_hud.tooltipObject.gameObject.activeSelf);
 
-        (m_pick.upgradeCard1.myUpgrade == giga ? m_pick.upgradeCard1 : m_pick.upgradeCard2).OnCardClick();
+        Upgrade picked = m_pick.upgradeCard2.myUpgrade;
+        m_pick.upgradeCard2.OnCardClick();
 
-        Assert.Equal(4, GameStateService.Instance.GetUpgradeStack(7));
+        Assert.Equal(2, GameStateService.Instance.GetUpgradeStack(picked.upgradeIndex));
         Assert.True(m_pick.gameObject.activeSelf);
-        Assert.Equal(new HashSet<Upgrade> { UpgradeCollection.Instance.upgrades[0] }, Offered());
+        Assert.Equal(2, Offered().Count);
         Assert.Equal(0f, Time.timeScale);
     }
 

@@ -73,6 +73,11 @@ public class J15_BossTests : GameTest
         _target.SendMessage("OnCollisionEnter2D", new Collision2D { collider = bullet.AddComponent<CircleCollider2D>() });
     }
 
+    private static float Bar(HPView _view)
+    {
+        return _view.GetComponent<Image>().fillAmount;
+    }
+
     private static int Count(string _name)
     {
         return System.Array.FindAll(Object.FindObjectsOfType<Transform>(true), t => t.name == _name).Length;
@@ -120,7 +125,7 @@ public class J15_BossTests : GameTest
         PlayerLoopHost.RunFrames(130);
         Assert.Equal(1, Bites());
         Shoot(boss);
-        Assert.Equal(19, boss.hpComponent.CurrentHP);
+        Assert.Equal(0.95f, Bar(boss.hpView), 3);
         Shoot(boss.bossDiscoBeak);
         Shoot(boss.bossDiscoBeak);
         Assert.False(boss.vulnerable);
@@ -129,8 +134,7 @@ public class J15_BossTests : GameTest
         Assert.False(boss.bossDiscoBeak.GetComponent<Collider2D>() != null && boss.bossDiscoBeak.GetComponent<Collider2D>().enabled);
         PlayerLoopHost.RunFrames(10);
         Shoot(boss);
-        Assert.Equal(16, boss.hpComponent.CurrentHP);
-        Assert.Equal(0.8f, boss.hpView.GetComponent<Image>().fillAmount, 3);
+        Assert.Equal(0.8f, Bar(boss.hpView), 3);
 
         PlayerLoopHost.RunFrames(60 * 5);
         Assert.False(boss.vulnerable);
@@ -138,7 +142,7 @@ public class J15_BossTests : GameTest
         PlayerLoopHost.RunFrames(130);
         Assert.Equal(2, Bites());
         Shoot(boss);
-        Assert.Equal(15, boss.hpComponent.CurrentHP);
+        Assert.Equal(0.75f, Bar(boss.hpView), 3);
     }
 
     [Fact]
@@ -147,7 +151,6 @@ public class J15_BossTests : GameTest
         BuildLevel(2);
         Scenes.Set(JourneyProgressionService.Instance, "loop", 2);
         BossDisco boss = BuildDiscoBoss();
-        Assert.Equal(32, boss.hpComponent.CurrentHP);
 
         for (int i = 0; i < 3; i++)
         {
@@ -158,7 +161,7 @@ public class J15_BossTests : GameTest
 
         Shoot(boss);
         Shoot(boss);
-        Assert.Equal(31, boss.hpComponent.CurrentHP);
+        Assert.Equal(31 / 32f, Bar(boss.hpView), 3);
     }
 
     [Fact]
@@ -189,20 +192,20 @@ public class J15_BossTests : GameTest
 
         Assert.Equal(1f, boss.transform.position.y, 1);
         Assert.Equal(1f, boss.transform.localScale.x);
-        List<(int hp, int phase, bool s1, bool s2, bool s3)> seen = new List<(int, int, bool, bool, bool)>();
+        List<(float hp, int phase, bool s1, bool s2, bool s3)> seen = new List<(float, int, bool, bool, bool)>();
         while (!boss.dead)
         {
             Shoot(boss, 2);
             Shoot(boss, 2);
-            seen.Add((boss.hpComponent.CurrentHP, boss.phase, boss.spawner1.activeSelf, boss.spawner2.activeSelf, boss.spawner3.activeSelf));
+            seen.Add((Bar(boss.hpView), boss.phase, boss.spawner1.activeSelf, boss.spawner2.activeSelf, boss.spawner3.activeSelf));
             PlayerLoopHost.RunFrames(31);
         }
 
         Assert.Equal(10, seen.Count);
-        Assert.Equal((18, 1, true, false, false), seen[0]);
-        Assert.Equal((12, 2, false, true, false), seen[3]);
-        Assert.Equal((6, 3, false, false, true), seen[6]);
-        Assert.Equal((2, 4, true, false, true), seen[8]);
+        Assert.Equal((0.9f, 1, true, false, false), seen[0]);
+        Assert.Equal((0.6f, 2, false, true, false), seen[3]);
+        Assert.Equal((0.3f, 3, false, false, true), seen[6]);
+        Assert.Equal((0.1f, 4, true, false, true), seen[8]);
         Assert.Equal(1f + 10 * 0.02f, boss.lowSpeed, 3);
         Assert.Equal(20, Count("Spawnee(Clone)"));
         Assert.Equal(1, GameStateService.Instance.GetStatValueWithID(GameStateService.STAT_GLOBAL_KILLBOSSW1));

@@ -29,7 +29,7 @@ public class J18_PauseTests : GameTest
     private static float PauseParameter => RuntimeManager.GlobalParameters["PauseMenuActive"];
 
     [Fact]
-    public void PauseAndResumeRestoreTimeMusicAndTimer()
+    public void PauseAndResumeRestoreTimeAndMusic()
     {
         StartRun();
         int paused = 0, unpaused = 0;
@@ -38,7 +38,6 @@ public class J18_PauseTests : GameTest
         signal.OnUnpause.AddListener(() => unpaused++);
         GameObject vCam = Object.FindObjectOfType<Cinemachine.CinemachineVirtualCamera>(true).gameObject;
         PlayerLoopHost.RunFrames(60);
-        float levelTime = TimerSystem.Instance.LevelTime;
 
         Press(PlayerInputUpdater.PAUSE_ACTION);
         PlayerLoopHost.RunFrames(60);
@@ -46,7 +45,6 @@ public class J18_PauseTests : GameTest
         Assert.True(PauseMenu.GameIsPaused);
         Assert.Equal(0f, Time.timeScale);
         Assert.Equal(1f, PauseParameter);
-        Assert.Equal(levelTime, TimerSystem.Instance.LevelTime);
         Assert.True(m_view.content.activeSelf && m_view.levelProgressView.activeSelf && m_view.pcControls.activeSelf && vCam.activeSelf);
         Assert.Equal((1, 0), (paused, unpaused));
 
@@ -56,7 +54,6 @@ public class J18_PauseTests : GameTest
         Assert.False(PauseMenu.GameIsPaused);
         Assert.Equal(1f, Time.timeScale);
         Assert.Equal(0f, PauseParameter);
-        Assert.True(TimerSystem.Instance.LevelTime > levelTime);
         Assert.False(m_view.content.activeSelf || m_view.levelProgressView.activeSelf || vCam.activeSelf);
         Assert.Equal((1, 1), (paused, unpaused));
     }

@@ -60,8 +60,8 @@ public class J4_SettingsTests : GameTest
         Assert.False(service.IsUpgradeUnlocked(Player.upgradeIdx_07_GigaDuck));
         Assert.True(service.IsUpgradeUnlocked(Player.upgradeIdx_01_DuckMotion));
         Assert.Equal(0, JourneyProgressionService.Instance.Loop);
-        Assert.Equal(0f, TimerSystem.Instance.RunTime);
-        Assert.False(TimerSystem.Instance.IsRunning);
+        TimerSystem.Instance.StartingNewLoop();
+        Assert.Empty(GalaxyManager.Instance.UnlockedAchievements);
     }
 
     [Fact]

@@ -146,7 +146,7 @@ public class J8_ProgressionTests : GameTest
         Assert.Equal(UNLOCKED[(int)EMode.disco], RiftColor(1));
         Assert.False(BandAidShown(1));
         Assert.All(Enumerable.Range(2, NODES - 2), i => Assert.Equal(LOCKED, RiftColor(i)));
-        Assert.Equal(LevelView.EState.Unlocked, m_levelView.State);
+        Assert.True(m_levelView.transform.Find("Unlocked").gameObject.activeSelf);
         Assert.Equal(2f, RuntimeManager.GlobalParameters["MusicType"]);
         Assert.Equal((float)PlayerDead.PlayerDead, RuntimeManager.GlobalParameters["PlayerDeadOrNot"]);
 
@@ -187,8 +187,7 @@ public class J8_ProgressionTests : GameTest
         Assert.Equal(1, journey.Level);
         Assert.Equal(9, journey.GlobalLevel);
         Assert.Equal("9", journey.GetStrLevel());
-        Assert.Equal(1, TimerSystem.Instance.Loops);
-        Assert.Equal(0f, TimerSystem.Instance.LoopTime);
+        Assert.Contains(AchievementsConstants.QUICKEST_QUACK, GalaxyManager.Instance.UnlockedAchievements);
         Assert.Contains(AchievementsConstants.NOT_AGAIN, GalaxyManager.Instance.UnlockedAchievements);
 
         // A new loop may play the levels of the last one again; a phase with too few levels repeats one.
@@ -242,40 +241,29 @@ public class J8_ProgressionTests : GameTest
     {
         BootToMenu();
         TimerSystem timer = TimerSystem.Instance;
-        PlayerLoopHost.RunFrames(60);
-        Assert.Equal(0f, timer.RunTime);
+        IReadOnlyCollection<string> unlocked = GalaxyManager.Instance.UnlockedAchievements;
+        PlayerLoopHost.RunFrames(600, 1f);
 
-        timer.StartTimer();
-        PlayerLoopHost.RunFrames(60);
-        timer.PauseTimer();
-        PlayerLoopHost.RunFrames(60);
-        timer.ResumeTimer();
-        PlayerLoopHost.RunFrames(60);
-        timer.CompleteLevel();
-        PlayerLoopHost.RunFrames(60);
-        Assert.Equal(2f, timer.LastLevelTime, 2);
-        Assert.Equal(2f, timer.RunTime, 2);
-        Assert.Equal(1, timer.LevelsCompleted);
-
-        // A loop over ten minutes unlocks neither quick achievement; the timer survives scene loads.
+        // 301 s counted of the loop: over five minutes, within ten; the timer survives scene loads.
         timer.StartTimer();
         SceneManager.LoadScene("Level_world1_phase1_1");
+        PlayerLoopHost.RunFrames(200, 1f);
+        timer.PauseTimer();
+        PlayerLoopHost.RunFrames(600, 1f);
+        timer.ResumeTimer();
+        PlayerLoopHost.RunFrames(101, 1f);
+        timer.CompleteLevel();
         PlayerLoopHost.RunFrames(600, 1f);
         timer.StartingNewLoop();
-        Assert.Empty(GalaxyManager.Instance.UnlockedAchievements);
-        Assert.Equal(602f, timer.BestLoopTime, 0);
+        Assert.Equal(new[] { AchievementsConstants.QUICK_QUACK }, unlocked);
 
-        PlayerLoopHost.RunFrames(240, 1f);
-        timer.StartingNewLoop();
-        Assert.Contains(AchievementsConstants.QUICK_QUACK, GalaxyManager.Instance.UnlockedAchievements);
-        Assert.Contains(AchievementsConstants.QUICKEST_QUACK, GalaxyManager.Instance.UnlockedAchievements);
-        Assert.Equal(2, timer.Loops);
-
+        // A reset loop starts from 0: 200 s after it are within five minutes.
+        timer.StartTimer();
+        PlayerLoopHost.RunFrames(200, 1f);
         timer.ResetTimer();
-        Assert.Equal(0f, timer.RunTime);
-        Assert.Equal(0, timer.Loops);
-        Assert.Equal(240f, timer.BestLoopTime, 0);
-        timer.RestartTimerSystem();
-        Assert.Equal(0f, timer.BestLoopTime);
+        timer.StartTimer();
+        PlayerLoopHost.RunFrames(200, 1f);
+        timer.StartingNewLoop();
+        Assert.Contains(AchievementsConstants.QUICKEST_QUACK, unlocked);
     }
 }

@@ -61,7 +61,7 @@ public class J9_PlayerTests : GameTest
         Assert.False(Player.dead);
         Assert.True(Player.canControlPlayer);
         Assert.Equal(1, State.Lives);
-        Assert.Equal(new[] { true, false, false }, restarted.Lives.heartArray.Select(_h => _h.IsFull));
+        Assert.Equal(new[] { true, false, false }, restarted.Lives.heartArray.Select(_h => _h.transform.Find("Full").gameObject.activeSelf));
         Assert.Contains(UnityEngine.Object.FindObjectsOfType<Transform>(), _t => _t.name == "ExtraLife(Clone)" && _t.position == new Vector3(4, 1, 0));
         Assert.False(File.Exists(Path.Combine(m_saveFolder, ScreenCaptureService.FILENAME)));
     }
@@ -86,12 +86,13 @@ public class J9_PlayerTests : GameTest
         GameObject pickup = new GameObject("ShieldPickup", typeof(BoxCollider2D)) { tag = TagsConstants.SHIELD_PICKUP_TAG };
         level.Player.SendMessage("OnTriggerEnter2D", pickup.GetComponent<BoxCollider2D>());
         Assert.True(State.Shield);
-        Assert.True(level.Lives.heartContainerView.ShieldShown);
+        GameObject shield = level.Lives.heartContainerView.transform.Find("ShieldImage").gameObject;
+        Assert.True(shield.activeSelf);
 
         level.Touch(TagsConstants.ENEMY_TAG);
         Assert.Equal(1, level.Player.health);
         Assert.False(level.Player.shieldIsActive);
-        Assert.False(level.Lives.heartContainerView.ShieldShown);
+        Assert.False(shield.activeSelf);
         Assert.Equal(0.05f, Time.timeScale);
         PlayerLoopHost.RunFrames(90);
 
