@@ -59,9 +59,10 @@ public class CameraTargetAim : MonoBehaviour
         cmCamera = cam.GetComponent<CinemachineVirtualCamera>();
         config = ConfigService.Instance.GetCameraFollowConfog();
         modifiers = GetComponentsInChildren<ICameraModifier>();
+        PlayerMovementTracker tracker = GetComponentInChildren<PlayerMovementTracker>();
         foreach (ICameraModifier modifier in modifiers)
         {
-            modifier.InjectTracker(GetComponentInChildren<PlayerMovementTracker>());
+            modifier.InjectTracker(tracker);
             modifier.ShowVisualComponent(config.enableVisualComps);
         }
         // This must run after cmCamera is fetched, since it sets cmCamera.Follow.

@@ -81,14 +81,9 @@ public class GalaxyManager : MonoBehaviour
     public void SetLeaderboardScore(string _name, int _score, Action _onDone)
     {
         Dictionary<ulong, GalaxyLeaderboardEntry> board = GetLeaderboard(_name);
-        if (m_SignedIn && !board.TryGetValue(MyGalaxyID, out GalaxyLeaderboardEntry entry))
+        if (m_SignedIn && (!board.TryGetValue(MyGalaxyID, out GalaxyLeaderboardEntry entry) || _score > entry.Score))
         {
             board[MyGalaxyID] = new GalaxyLeaderboardEntry { UserName = m_UserName, Score = _score };
-        }
-        else if (m_SignedIn && _score > board[MyGalaxyID].Score)
-        {
-            board[MyGalaxyID].Score = _score;
-            board[MyGalaxyID].UserName = m_UserName;
         }
         _onDone?.Invoke();
     }
