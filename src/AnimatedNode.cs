@@ -25,6 +25,10 @@ public class AnimatedNode : MonoBehaviour, IAnimatableNode
         prepareRiftUnlockSFXInstance = FMODUnity.RuntimeManager.CreateInstance(prepareRiftUnlockSFX);
     }
 
+    private void OnDestroy() {
+        prepareRiftUnlockSFXInstance.release();
+    }
+
     public void ExecuteRepair( System.Action _releaseCallback )
     {
         riftView.ExecuteRepair( () => Handle_RiftViewRepaired( _releaseCallback ) );

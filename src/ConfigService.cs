@@ -40,8 +40,11 @@ public class ConfigService : SingletonAsComponent<ConfigService>
         string cameraFollowPath = Path.Combine(Application.dataPath, "cameraFollow.json");
         try
         {
-            StreamReader sr = new StreamReader(cameraFollowPath);
-            string data = sr.ReadToEnd();
+            string data;
+            using (StreamReader sr = new StreamReader(cameraFollowPath))
+            {
+                data = sr.ReadToEnd();
+            }
 
             // Convert the JSON string back into a C# object
             CameraFollowConfig configFromJson = JsonUtility.FromJson<CameraFollowConfig>(data);

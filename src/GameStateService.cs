@@ -652,7 +652,7 @@ public class GameStateService : SingletonAsComponent<GameStateService>
 
     public ScoreState GetScoreWithID(string _id, bool _impossibleMode)
     {
-        return gameState.GetScoreWithID(_id, ImpossibleModeActive);
+        return gameState.GetScoreWithID(_id, _impossibleMode);
     }
     public float GetBestScoreValueWhitId(string _id)
     {

@@ -35,8 +35,8 @@ public class MainMenu : MonoBehaviour
         if (InputUpdater != null)
         {
             InputUpdater.onSchemeChange.AddListener(Handle_OnSchemeChanged);
+            Handle_OnSchemeChanged(InputUpdater.CurrentScheme);
         }
-        Handle_OnSchemeChanged(InputUpdater.CurrentScheme);
     }
 
     private void OnDisable()
@@ -129,6 +129,6 @@ public class MainMenu : MonoBehaviour
         UIAudioManager.Instance.PlayUIBtnSFX(ButtonChoiceForSFXOption._Canvas_MenuOptionsButtonClick);
 
         // pass a callback to the settings controller for when we close the panel
-        settings.OpenSettings(() => { Handle_OnSchemeChanged(InputUpdater.CurrentScheme); });
+        settings.OpenSettings(() => { if (InputUpdater != null) Handle_OnSchemeChanged(InputUpdater.CurrentScheme); });
     }
 }

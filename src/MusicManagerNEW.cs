@@ -80,6 +80,7 @@ public class MusicManagerNEW : MonoBehaviour
         else
         {
             Destroy(this.gameObject); //destory ourself cuz there is another exsiting MusicManager
+            return;
         }
         // The object stays alive across scene loads, so the music keeps playing without restarting
         // between scenes.

@@ -40,8 +40,8 @@ public class PopUp : MonoBehaviour {
     private void OnEnable() {
 		if (InputUpdater != null) {
 			Subscribe();
+			Handle_OnSchemeChanged(InputUpdater.CurrentScheme);
 		}
-		Handle_OnSchemeChanged(InputUpdater.CurrentScheme);
 	}
 
 	private void OnDisable() {

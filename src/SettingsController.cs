@@ -80,7 +80,10 @@ public class SettingsController : SingletonAsComponent<SettingsController>
 
     private void Start()
     {
-        Handle_OnSchemeChanged(InputUpdater.CurrentScheme);
+        if (InputUpdater != null)
+        {
+            Handle_OnSchemeChanged(InputUpdater.CurrentScheme);
+        }
         m_resetBtn.interactable = true;
     }
 
@@ -128,9 +131,8 @@ public class SettingsController : SingletonAsComponent<SettingsController>
         if (InputUpdater != null)
         {
             Subscribe();
+            Handle_OnSchemeChanged(InputUpdater.CurrentScheme);
         }
-
-        Handle_OnSchemeChanged(InputUpdater.CurrentScheme);
 
         m_confirmationPopUp.OnResetData += OnReset;
     }
@@ -312,7 +314,10 @@ public class SettingsController : SingletonAsComponent<SettingsController>
     public void Handle_OnResetDataPressed()
     {
         UIAudioManager.Instance.PlayUIBtnSFX(ButtonChoiceForSFXOption._SettingsMenuResetUserDataClick);
-        Unsubscribe();
+        if (InputUpdater != null)
+        {
+            Unsubscribe();
+        }
         m_confirmationPopUp.OpenPopUP(OnConfirmationClosed);
     }
 

@@ -108,6 +108,12 @@ public class WorldItemViewController : MonoBehaviour
         if(curtainDeployed)
             return;
 
+        // Once, on the first frame after enable.
+        if (curtainDelayEta == 0)
+        {
+            Initialize();
+        }
+
         // Unscaled time, because Initialize sets timeScale to 0 and scaled time would stop.
         curtainDelayEta += Time.unscaledDeltaTime;
         if (curtainDelayEta >= curtainDelay)
@@ -116,8 +122,6 @@ public class WorldItemViewController : MonoBehaviour
             ShowUnderCurtains(true);
 
         }
-
-        Initialize();
     }
 
     /// <summary>

@@ -94,6 +94,9 @@ public class J14_PickupsTests : GameTest
         Assert.Contains("event:/Gameplay/SFX/WorldItems/WorldItem_UnlockAnimation_RiftSlasher", RuntimeManager.StartedEvents);
         PlayerLoopHost.RunFrames(2);
         Assert.Equal(0f, Time.timeScale);
+        PlayerLoopHost.RunFrames(14);
+        // Set up once: the first piece is on its way while the curtain comes down.
+        Assert.True(view.pieces[0].transform.localPosition.y < 2f);
 
         Assert.True(PlayerLoopHost.RunUntil(() => !view.root.activeSelf, 600), Level.Errors());
         Assert.All(view.pieces, p => Assert.False(p.gameObject.activeSelf));

@@ -53,7 +53,7 @@ public class J2_SaveBranchesTests : GameTest
     }
 
     [Fact]
-    public void AnUnreadableFileIsDeletedAndAFreshStateMade()
+    public void AnUnreadableFileIsDeletedForAFreshStateButALockedOneIsKept()
     {
         Boot();
         Directory.CreateDirectory(Path.GetDirectoryName(DemoFile));
@@ -63,5 +63,12 @@ public class J2_SaveBranchesTests : GameTest
         Assert.Equal(UpgradeCollection.Instance.UpgradeCount, GameStateService.Instance.GetUpgradesCount());
         Assert.True(GameStateService.Instance.IsUpgradeUnlocked(Player.upgradeIdx_01_DuckMotion));
         Assert.False(File.Exists(DemoFile));
+
+        GameStateService.Instance.SaveGameState();
+        using (new FileStream(DemoFile, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+        {
+            GameStateService.Instance.LoadGameState();
+        }
+        Assert.True(File.Exists(DemoFile));
     }
 }

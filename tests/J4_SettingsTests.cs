@@ -84,6 +84,26 @@ public class J4_SettingsTests : GameTest
     }
 
     [Fact]
+    public void WithoutAnInputUpdaterTheMenuSettingsAndResetPopupStillOpenAndClose()
+    {
+        BootToMenu();
+        Object.Destroy(Object.FindObjectOfType<PlayerInputUpdater>());
+        GameObject menu = Object.FindObjectOfType<MainMenu>().gameObject;
+        PlayerLoopHost.RunFrame();
+        menu.SetActive(false);
+        menu.SetActive(true);
+
+        SettingsController settings = OpenSettings();
+        Press("ResetButton");
+        Assert.True(Object.FindObjectOfType<SettingsConfirmPopUp>().gameObject.activeSelf);
+        Press("DeclineButton");
+        Press("CloseButton");
+
+        Assert.False(settings.gameObject.activeSelf);
+        Assert.Empty(PlayerLoopHost.Exceptions);
+    }
+
+    [Fact]
     public void LanguageArrowsWrapOverEveryLanguageAndAreKept()
     {
         BootToMenu();

@@ -40,6 +40,10 @@ public class J5_LocalizationTests : GameTest
         Assert.Equal("設定", Text("SettingsButton").text);
         Assert.Equal("日本語", Text("Language").text);
         Assert.Equal((int)eSupportedLanguage.JAP, PlayerPrefs.GetInt("Lang"));
+
+        GameObject.Find("PlayButton").GetComponent<LocalizationComponent>().SetKeyWithLanguage("MENU_Play", (int)eSupportedLanguage.ENG);
+        Assert.Equal("Play", Text("PlayButton").text);
+        Assert.Equal("normal_ENG", Text("PlayButton").font.name);
     }
 
     [Fact]

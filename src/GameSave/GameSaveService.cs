@@ -33,6 +33,11 @@ namespace GameSave
                         return gameState;
                     }
                 }
+                catch (IOException e) when (!(e is EndOfStreamException))
+                {
+                    // The file could not be opened or read this time; it stays for the next load.
+                    return null;
+                }
                 catch (Exception)
                 {
                     DeleteGameState();

@@ -77,7 +77,7 @@ namespace Localization
         {
             m_Key = _key;
             m_Text.text = string.Empty;
-            m_Text.font = LocalizationService.Instance.GetFontAsset(m_FontKey);
+            m_Text.font = LocalizationService.Instance.GetFontAsset(m_FontKey, (eSupportedLanguage)_langIdx);
             m_Text.text = LocalizationService.Instance.GetTextWithKey(m_Key, _langIdx);
         }
 

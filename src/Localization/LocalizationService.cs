@@ -125,6 +125,11 @@ namespace Localization
             return Collection.GetFontAsset(_fontKey, m_Current);
         }
 
+        public TMPro.TMP_FontAsset GetFontAsset(string _fontKey, eSupportedLanguage _lang)
+        {
+            return Collection.GetFontAsset(_fontKey, _lang);
+        }
+
         public string GetTextWithKey(string _key)
         {
             if (m_RuntimeDictionary == null)
