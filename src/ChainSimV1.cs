@@ -19,8 +19,8 @@ public class ChainSimV1 {
 		public LinkPoint (float _x, float _y, float _radius, bool _isFixed) {
 			x = _x;
 			y = _y;
-			ox = 0;
-			oy = 0;
+			ox = _x;
+			oy = _y;
 			radius = _radius;
 			isFixed = _isFixed;
 		}

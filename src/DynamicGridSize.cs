@@ -30,13 +30,12 @@ public class DynamicGridSize : MonoBehaviour
         if (astar != null)
         {
             gridGraph = AstarPath.active.data.gridGraph;
-            // SetGridSize does nothing while gridGraph is null.
-            SetGridSize(width, depth,gridGraph.center);
             if (gridGraph == null)
             {
                 Debug.LogError("GridGraph not found.");
                 return;
             }
+            SetGridSize(width, depth,gridGraph.center);
         }
         else
         {

@@ -67,7 +67,8 @@ public class EnemyCounter : MonoBehaviour
             }
             else if (Time.time - startTime > timeWindow)
             {
-                enemiesKilled = 0;
+                // This kill opens the new window.
+                enemiesKilled = 1;
                 startTime = Time.time;
             }
         }

@@ -157,10 +157,15 @@ public class EnemyPortal : MonoBehaviour, IEntitySpawner
 
     /// <summary>
     /// Scaling the portal would move the child detection point, so its world position is saved and
-    /// restored to keep the spawn radius centre fixed.
+    /// restored to keep the spawn radius centre fixed. Without one, only the scale is set.
     /// </summary>
     public void SetLocalScale(Vector3 s)
     {
+        if (detectionRadiusCenterPoint == null)
+        {
+            transform.localScale = s;
+            return;
+        }
         Vector3 radHolder = detectionRadiusCenterPoint.position;
         transform.localScale = s;
         detectionRadiusCenterPoint.position = radHolder;

@@ -213,11 +213,15 @@ public class OffScreenTarget : SingletonAsComponent<OffScreenTarget>
             PlayParticles();
         }
         
-        // On world 3 boss levels the duck hint is shown once and cleared 3 s later.
+        // On world 3 boss levels the duck hint is shown once and cleared 3 s later, unless the
+        // target has moved on by then.
         if (world == 3 && isBossLevel && currentTarget == duckTarget)
         {
             yield return new WaitForSeconds(3);
-            currentTarget = null;
+            if (currentTarget == duckTarget)
+            {
+                currentTarget = null;
+            }
         }
     }
 

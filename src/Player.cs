@@ -14,7 +14,7 @@ using Random = UnityEngine.Random;
 /// Each value here must equal the layer's index in the project's layer settings; nothing in this
 /// class checks that they match.
 /// </summary>
-[RequireComponent(typeof(CharacterController))]
+[RequireComponent(typeof(Rigidbody2D))]
 public class Player : MonoBehaviour
 {
     #region Variables

@@ -290,7 +290,7 @@ public class PlayerAimGun : MonoBehaviour
 
         m_DiscoBallCharged = true;
 
-        // Only Girl mode switches to the disco ball automatically when it is recharged.
+        // Only Default mode switches to the disco ball automatically when it is recharged.
         if (player.mode == Player.PlayerMode.Default) {
             TryForceSwitchWeapon(WeaponType.Disco);
         }

@@ -38,6 +38,7 @@ public class PlayerMovementTracker : MonoBehaviour
         aimGun = player.GetComponent<PlayerAimGun>();
 
         previousPos = playerT.position;
+        curPosition = playerT.position;
         // Seeds direction with the position, not a delta, until the first movement replaces it.
         curDirection = playerT.position;
 

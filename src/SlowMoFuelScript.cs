@@ -25,6 +25,14 @@ public class SlowMoFuelScript : MonoBehaviour
         player.OnFuelChanged += Handle_OnFuelChanged;
     }
 
+    private void OnDestroy()
+    {
+        if (player != null)
+        {
+            player.OnFuelChanged -= Handle_OnFuelChanged;
+        }
+    }
+
     private void Handle_OnFuelChanged()
     {
 

@@ -233,7 +233,9 @@ public class TimeMachine : MonoBehaviour
     }
     void HandleCheatActivation()
     {
-        if (Input.GetKey("x") && Input.GetKey("l") && Input.GetKey("r") && Input.GetKey("o"))
+        // Toggles once per chord: in the frame its last key goes down.
+        if (Input.GetKey("x") && Input.GetKey("l") && Input.GetKey("r") && Input.GetKey("o")
+            && (Input.GetKeyDown("x") || Input.GetKeyDown("l") || Input.GetKeyDown("r") || Input.GetKeyDown("o")))
         {
             ToggleCheats();
         }

@@ -84,10 +84,9 @@ public class WeaponView : MonoBehaviour
 
         int w = unlockedWeapons.FindIndex(x => x.m_weaponType == _weaponType);
 
-        if (w >= 0)
+        if (w >= 0 && ActiveWeaponAtIndex(w, false))
         {
             currentIndex = w;
-            ActiveWeaponAtIndex(currentIndex, false);
         }
     }
    
@@ -115,11 +114,10 @@ public class WeaponView : MonoBehaviour
 
     private bool ActiveWeaponAtIndex(int index, bool _playAudio = true)
     {
-        // Set before the charge check, so the type still changes when activation is refused.
-        currentWeaponType = unlockedWeapons[index].m_weaponType;
+        // An uncharged disco weapon is skipped, and the current type stays as it was.
+        if (unlockedWeapons[index].m_weaponType == WeaponType.Disco && !player.playerAimGun.IsMiniDiscoBallCharged) { return false; }
 
-        // An uncharged disco weapon is skipped.
-        if (currentWeaponType == WeaponType.Disco && !player.playerAimGun.IsMiniDiscoBallCharged) { return false; }
+        currentWeaponType = unlockedWeapons[index].m_weaponType;
 
         DisableAllWeapons();
         unlockedWeapons[index].weaponObject.SetActive(true);

@@ -227,4 +227,14 @@ public class J16_DuckModeTests : GameTest
         glitch.Trigger(InputActionPhase.Performed);
         Assert.False(duck.usingKronoGlitch);
     }
+
+    [Fact]
+    public void ChainPointsStartAtRestSoTheFirstStepAddsNoSpeed()
+    {
+        ChainSimV1 chain = new ChainSimV1(3, new ChainSimDataV1 { stiffness = 0 });
+
+        chain.UpdateSim(new Vector2(0f, -10f), Vector2.zero, true, 0f);
+
+        Assert.Equal(new Vector2(0f, -0.2f), chain.GetPointPosition(1));
+    }
 }

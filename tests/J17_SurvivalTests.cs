@@ -195,7 +195,7 @@ public class J17_SurvivalTests : GameTest
         portal.spawnParticles = Level.Prefab("SpawnParticles");
         portal.rayParticle = portal.gameObject.AddComponent<ParticleSystem>();
         portal.sprite = portal.gameObject.AddComponent<SpriteRenderer>();
-        portal.detectionRadiusCenterPoint = Level.Child(portal.transform, "RadiusCenter").transform;
+        // No detection centre: the portal measures from itself.
         portal.distanceToStartSpawning = 50;
         // A wave every 8 s: the first portal's second wave comes after the regular cooldown.
         portal.spawnDelay = 8;

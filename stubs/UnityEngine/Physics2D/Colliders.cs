@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's 2D colliders, PlatformEffector2D and CharacterController (inert: shapes stored; OverlapPoint measures circles and boxes).
+// Stand-in for UnityEngine's 2D colliders and PlatformEffector2D (inert: shapes stored; OverlapPoint measures circles and boxes).
 namespace UnityEngine
 {
     public class Collider2D : Behaviour
@@ -47,9 +47,5 @@ namespace UnityEngine
     public class PlatformEffector2D : Behaviour
     {
         public float rotationalOffset { get; set; }
-    }
-
-    public class CharacterController : Component
-    {
     }
 }
