@@ -88,12 +88,16 @@ public class CameraTargetAim : MonoBehaviour
     }
 
     /// <summary>
-    /// Needs boundariesController and its four aux transforms, plus m_AuxBoundaries, each with a
-    /// SpriteRenderer.
+    /// Needs m_AuxBoundaries and, where there is a boundariesController, its four aux transforms,
+    /// each with a SpriteRenderer.
     /// </summary>
     private void ShowVisibleComponents(bool _visible)
     {
         m_AuxBoundaries.GetComponent<SpriteRenderer>().enabled = _visible;
+        if (boundariesController == null)
+        {
+            return;
+        }
         boundariesController.m_AuxTop.GetComponent<SpriteRenderer>().enabled = _visible;
         boundariesController.m_AuxBottom.GetComponent<SpriteRenderer>().enabled = _visible;
         boundariesController.m_AuxLeft.GetComponent<SpriteRenderer>().enabled = _visible;

@@ -59,6 +59,7 @@ public class DuckFlashes : MonoBehaviour
     
     public void CompleteWhiteEffect(bool _introEffect)
     {
+        currentIndex = 0;
         m_sprites[0].material = m_flashMaterial;
         StartCoroutine(WhiteEffect(_introEffect));
     }

@@ -91,8 +91,13 @@ public class Flash : MonoBehaviour
             if (i == loopColors.Count - 1)
             {
                 // Setting i to -1 makes the for-increment restart the list at index 0 without
-                // leaving the coroutine.
+                // leaving the coroutine. A frame passes first, so steps of no length can't spin
+                // within one frame.
                 i = -1;
+                yield return null;
+
+                if (_key != animKey)
+                    break;
             }
         }
     }

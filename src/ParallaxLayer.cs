@@ -17,6 +17,7 @@ public class ParallaxLayer : MonoBehaviour
 
     private Camera m_Camera;
     private Vector3 m_StartPosition;
+    private Vector3 m_LayerStartPosition;
 
     /// <summary>
     /// An empty or null permission list allows every world. Otherwise the world index must be
@@ -56,6 +57,7 @@ public class ParallaxLayer : MonoBehaviour
         // Uses the local position as a world position. This only lines up when the parent sits at
         // the origin.
         transform.position = localPos;
+        m_LayerStartPosition = localPos;
 
 
         // Depth 0 to 100 maps to a factor of 0 to 1. A layer at depth 50 moves half as far as the
@@ -74,8 +76,8 @@ public class ParallaxLayer : MonoBehaviour
 
         //Calculate the distance the camera has moved
         Vector3 delta = m_Camera.transform.position - m_StartPosition;
-        //Determine the new position
-        Vector3 newPosition = m_StartPosition + (delta * m_ParallaxFactor);
+        //Determine the new position: the layer's own place plus its share of the camera's travel
+        Vector3 newPosition = m_LayerStartPosition + (delta * m_ParallaxFactor);
 
         //Move the piece to the new position
         transform.localPosition = new Vector3(newPosition.x, newPosition.y, m_LayerDepthValue);

@@ -56,7 +56,7 @@ public class RainbowColorChanger : MonoBehaviour
         Color newColor = lastColor;
 
         //pick a different color
-        while (newColor == lastColor && TintColors.Count > 1)
+        while (newColor == lastColor && TintColors.Count > 1 && TintColors.Exists(x => x != lastColor))
         {
             newColor = TintColors[Random.Range(0, TintColors.Count)];
         }

@@ -7,6 +7,7 @@ public class RainbowListColorChanger : MonoBehaviour
     [SerializeField]
     public List<TintColors> TintColors2;
     private SpriteRenderer sprite;
+    private Coroutine changeColors;
     /// <summary>
     /// Selects which TintColors set is used; must be in range of TintColors2.
     /// </summary>
@@ -20,12 +21,12 @@ public class RainbowListColorChanger : MonoBehaviour
 
     private void OnEnable()
     {
-        StartCoroutine(ChangeColorsCoroutine());
+        changeColors = StartCoroutine(ChangeColorsCoroutine());
     }
 
     private void OnDisable()
     {
-        StopCoroutine(ChangeColorsCoroutine());
+        StopCoroutine(changeColors);
     }
     IEnumerator ChangeColorsCoroutine()
     {

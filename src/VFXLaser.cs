@@ -80,15 +80,16 @@ public class VFXLaser : MonoBehaviour
     }
     void OnMaterial() 
     {
-        // The check avoids assigning the material again every frame.
-        if (m_lineRenderer.material != materialOn)
+        // The check avoids assigning the material again every frame; reading sharedMaterial makes
+        // no instance.
+        if (m_lineRenderer.sharedMaterial != materialOn)
         {
             m_lineRenderer.material = materialOn;
         }
     }
     void OffMaterial()
     {
-        if (m_lineRenderer.material != materialOff)
+        if (m_lineRenderer.sharedMaterial != materialOff)
         {
             m_lineRenderer.material = materialOff;
         }

@@ -52,15 +52,14 @@ public class WorldBending : MonoBehaviour
             // Waits until the crossfade clip has played through once.
             if (nTime > 1)
             {
-                // Steps are per frame rather than per second, so the bend speed depends on the
-                // frame rate.
-                startsAt -= 0.175f;
+                // Steps are scaled by time, as per frame at 60 frames a second.
+                startsAt -= 0.175f * 60f * Time.deltaTime;
 
                 bendingMat.SetVector("PlayerPosition", spawnPoint.position);
 
                 bendingMat.SetFloat("Starts_at", startsAt);
 
-                randHeight -= 0.1f;
+                randHeight -= 0.1f * 60f * Time.deltaTime;
                 bendingMat.SetFloat("Height", randHeight);
 
                 timer -= Time.deltaTime;

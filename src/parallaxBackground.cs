@@ -17,8 +17,7 @@ public class parallaxBackground : MonoBehaviour
 
     public void Start()
     {
-        // The layer is positioned from the player's start position, not from its own.
-        startPosition = subject.position;
+        startPosition = transform.position;
         startz = transform.position.z;
     }
 

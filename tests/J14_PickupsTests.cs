@@ -160,6 +160,18 @@ public class J14_PickupsTests : GameTest
     }
 
     [Fact]
+    public void RainbowTintWithNoOtherColourKeepsItsColourAndTheGameRuns()
+    {
+        SpriteRenderer sprite = new GameObject("Rainbow").AddComponent<SpriteRenderer>();
+        RainbowColorChanger rainbow = sprite.gameObject.AddComponent<RainbowColorChanger>();
+        rainbow.TintColors = new System.Collections.Generic.List<Color> { Color.red, Color.red };
+        rainbow.lastColor = Color.red;
+
+        Assert.True(System.Threading.Tasks.Task.Run(() => PlayerLoopHost.RunFrames(10)).Wait(5000));
+        Assert.Equal(Color.red, sprite.color);
+    }
+
+    [Fact]
     public void PickupsShowInTheirTimeModeAndOnlyVisibleOnesAreCollected()
     {
         BootToLevel();

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Cinemachine;
 using UnityEngine;
 using UnityEngine.InputSystem;
@@ -22,17 +23,20 @@ public class J22_CameraVisualsTests : GameTest
     /// A level's camera rig: the virtual camera on the main camera, the level boundaries, the aim
     /// target and the movement tracker the offset modifiers read.
     /// </summary>
-    private CinemachineVirtualCamera BuildCameraRig()
+    private CinemachineVirtualCamera BuildCameraRig(bool _withBoundaries = true)
     {
         BootToMenu();
         m_player = Level.Load().Player;
         CinemachineVirtualCamera vCam = Camera.main.gameObject.AddComponent<CinemachineVirtualCamera>();
         GameObject rig = new GameObject("CameraRig");
-        BoundariesController bounds = rig.AddComponent<BoundariesController>();
-        bounds.m_AuxTop = Marker(rig, "Top").transform;
-        bounds.m_AuxBottom = Marker(rig, "Bottom").transform;
-        bounds.m_AuxLeft = Marker(rig, "Left").transform;
-        bounds.m_AuxRight = Marker(rig, "Right").transform;
+        if (_withBoundaries)
+        {
+            BoundariesController bounds = rig.AddComponent<BoundariesController>();
+            bounds.m_AuxTop = Marker(rig, "Top").transform;
+            bounds.m_AuxBottom = Marker(rig, "Bottom").transform;
+            bounds.m_AuxLeft = Marker(rig, "Left").transform;
+            bounds.m_AuxRight = Marker(rig, "Right").transform;
+        }
         CameraTargetAim aim = rig.AddComponent<CameraTargetAim>();
         Scenes.Set(aim, "m_AuxBoundaries", Marker(rig, "AuxBoundaries").transform);
         Scenes.Set(aim, "m_AuxPlayer", Level.Child(rig, "AuxPlayer").transform);
@@ -108,7 +112,8 @@ public class J22_CameraVisualsTests : GameTest
     [Fact]
     public void CrouchOffsetWaitsItsDelayOnTheGroundAndTheAttractorPullsOnlyWithinItsRadius()
     {
-        BuildCameraRig();
+        // A level without boundaries: the rig still sets up and hides its marker.
+        BuildCameraRig(false);
         CamMod_CrouchOffset crouch = Modifier<CamMod_CrouchOffset>(("m_OffsetMagnitude", 2f), ("m_SmoothFactor", 1f), ("m_CrouchDelay", 0.1f), ("m_StaticModeOnly", true));
         CamMod_AttractorOffset attractor = Modifier<CamMod_AttractorOffset>(("m_OffsetMagnitude", 5f));
         attractor.m_AuxVisual.position = new Vector3(3f, 4f, 0f);
@@ -130,6 +135,7 @@ public class J22_CameraVisualsTests : GameTest
         Assert.Equal(new Vector3(2f, 4f, 0f), attractor.GetOffset(0f));
         MovePlayer(new Vector3(-2f, 0f, 0f));
         Assert.Equal(Vector3.zero, attractor.GetOffset(0f));
+        Assert.False(GameObject.Find("AuxBoundaries").GetComponent<SpriteRenderer>().enabled);
     }
 
     [Fact]
@@ -197,6 +203,8 @@ public class J22_CameraVisualsTests : GameTest
         far.m_LayerDepthValue = 50f;
         far.m_ZoomInScale = 0.5f;
         far.m_ZoomOutScale = 1f;
+        ParallaxLayer near = new GameObject("Near").AddComponent<ParallaxLayer>();
+        near.transform.position = new Vector3(4f, 2f, 0f);
         ParallaxLayer worldOne = new GameObject("WorldOneOnly").AddComponent<ParallaxLayer>();
         worldOne.m_WorldIndexPermission = new[] { 1 };
         worldOne.transform.position = new Vector3(7f, 0f, 0f);
@@ -208,14 +216,14 @@ public class J22_CameraVisualsTests : GameTest
         camera.transform.position = new Vector3(10f, -4f, -10f);
         PlayerLoopHost.RunFrame();
         Assert.Equal(new Vector3(5f, -2f, 50f), far.transform.localPosition);
+        Assert.Equal(new Vector3(4f, 2f, 0f), near.transform.localPosition);
         Assert.Equal(0.875f, far.transform.localScale.x, 3);
         Assert.Equal(new Vector3(7f, 0f, 0f), worldOne.transform.position);
 
         Player player = new GameObject("Player").AddComponent<Player>();
         player.enabled = false;
-        player.transform.position = new Vector3(10f, -4f, 0f);
         parallaxBackground background = new GameObject("Background").AddComponent<parallaxBackground>();
-        background.transform.position = new Vector3(0f, 0f, 20f);
+        background.transform.position = new Vector3(10f, -4f, 20f);
         PlayerLoopHost.RunFrame();
         camera.transform.position = new Vector3(109f, -4f, -10f);
         PlayerLoopHost.RunFrame();
@@ -292,6 +300,10 @@ public class J22_CameraVisualsTests : GameTest
         PlayerLoopHost.RunFrames(20);
         Assert.Equal(Color.green, flash.panel.color);
         Assert.False(flash.panel.enabled);
+
+        // Steps of no length give the frame back instead of looping within it.
+        flash.globalDuration = 0f;
+        Assert.True(Task.Run(() => { flash.StartFlashLoop(); PlayerLoopHost.RunFrames(2); }).Wait(5000));
     }
 
     /// <summary>
