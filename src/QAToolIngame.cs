@@ -276,13 +276,12 @@ public class QAToolIngame : MonoBehaviour
 
     public void Handle_OnMegaExplosionClick()
     {
-        // Spawns a 4 by 10 grid of 40 ducks; the inner counter is used as x and the outer as y,
-        // covering x from -9 to 0 and y from -3 to 0.
-        for (int x = 0; x > -4; x--)
+        // Spawns a 4 by 10 grid of 40 ducks, covering x from -9 to 0 and y from -3 to 0.
+        for (int y = 0; y > -4; y--)
         {
-            for (int y = 0; y > -10; y--)
+            for (int x = 0; x > -10; x--)
             {
-                var pos = new Vector3(y, x, 0);
+                var pos = new Vector3(x, y, 0);
                 Instantiate(megaDuck, pos, Quaternion.identity);
             }
         }
