@@ -93,7 +93,7 @@ public class PauseMenu : MonoBehaviour
         SceneManager.sceneLoaded -= Handle_OnLevelWasLoaded;
     }
 
-    private void Handle_OnLevelWasLoaded(Scene arg0, LoadSceneMode arg1)
+    private void Handle_OnLevelWasLoaded(Scene _scene, LoadSceneMode _mode)
     {
         // Pause input is ignored for warmupTime seconds after each scene load. Invoke runs on
         // scaled time.
@@ -109,10 +109,9 @@ public class PauseMenu : MonoBehaviour
     /// <summary>
     /// Used in tutorial, giving control to PauseControllerTutorial 
     /// </summary>
-    public void BlockPauseInput(bool _allow)
+    public void BlockPauseInput(bool _block)
     {
-        // Passing true blocks pause input.
-        pauseInputBlocked = _allow;
+        pauseInputBlocked = _block;
     }
 
 
