@@ -30,11 +30,11 @@ public class QAToolContextWorldLevels : MonoBehaviour
         }        
     }
 
-    private void OnLevelClick(string _prefix )
+    private void OnLevelClick(string _suffix )
     {      
         // Scene names follow Level_world{world}_{suffix}; with world 2 and suffix "phase1_3" this
         // loads Level_world2_phase1_3.
-        string mapName = $"Level_world{world}_{_prefix}"; 
+        string mapName = $"Level_world{world}_{_suffix}"; 
         PauseMenu pauseMenu = FindObjectOfType<PauseMenu>();
         // Resume runs before the scene load; this throws if no PauseMenu is in the scene.
         pauseMenu.Resume();
