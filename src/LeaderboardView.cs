@@ -36,17 +36,17 @@ public class LeaderboardView : MonoBehaviour {
 
     private void Handle_OnLeaderboardLoaded() {
         //update and turn on entries
-        int _characterCount = 0;
+        int _rowCount = 0;
 
         if(LeaderboardsService.Instance.LeaderboardDataset != null){
-            _characterCount = LeaderboardsService.Instance.LeaderboardDataset.Count;
+            _rowCount = LeaderboardsService.Instance.LeaderboardDataset.Count;
         }
 
         // Rows beyond the returned data are cleared so stale names from earlier loads do not
         // remain.
         for (int i = 0; i < m_Entries.Count; i++) {
             //feed data
-            if (i < _characterCount) {
+            if (i < _rowCount) {
                 m_Entries[i].SetEntryValue(LeaderboardsService.Instance.LeaderboardDataset[i]);
             }
             //clear remaining entries
