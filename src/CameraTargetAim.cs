@@ -54,7 +54,7 @@ public class CameraTargetAim : MonoBehaviour
         boundariesController = FindObjectOfType<BoundariesController>();
         // The serialized m_AuxPlayer is the follow target: it starts on the player and Update offsets it.
         m_AuxPlayer.position = player.transform.position;
-        cam = Camera.main as Camera;
+        cam = Camera.main;
         rigidBody2D = player.GetComponent<Rigidbody2D>();
         cmCamera = cam.GetComponent<CinemachineVirtualCamera>();
         config = ConfigService.Instance.GetCameraFollowConfog();
