@@ -102,9 +102,8 @@ public class DuckFlashes : MonoBehaviour
        
         // The index is the QuarkType value (Normal 0, Disco 1, Rubber 2), so m_sprites must hold
         // at least three renderers in that order.
-        var _index = (int)_quarkType;
         currentIndex = (int)_quarkType;
-        m_sprites[_index].material = m_flashMaterial;
+        m_sprites[currentIndex].material = m_flashMaterial;
         
         
         StartCoroutine(FlashEffect());
