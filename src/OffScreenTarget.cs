@@ -203,12 +203,12 @@ public class OffScreenTarget : SingletonAsComponent<OffScreenTarget>
     /// <summary>
     /// Coroutine that delays playing particles for the first time.
     /// </summary>
-    /// <param name="_delay">Unique key for validating the coroutine context.</param>
-    private IEnumerator PlayParticlesFirstTime(byte _delay)
+    /// <param name="_key">Unique key for validating the coroutine context.</param>
+    private IEnumerator PlayParticlesFirstTime(byte _key)
     {
         // Scaled time, so the delay does not run down while Time.timeScale is 0.
         yield return new WaitForSeconds(currentTarget.waitFirstTime);
-        if (_delay == delayKey)
+        if (_key == delayKey)
         {
             PlayParticles();
         }
