@@ -12,7 +12,7 @@ public class GameStateService : SingletonAsComponent<GameStateService>
     {
         get
         {
-            return (GameStateService)_Instance;
+            return _Instance;
         }
     }
 

@@ -16,7 +16,7 @@ public class HydraInstanceController : SingletonAsComponent<HydraInstanceControl
     private Queue spawnQueue;
 
     public static HydraInstanceController Instance {
-        get { return (HydraInstanceController)_Instance; }
+        get { return _Instance; }
     }
 
     private void Start() {

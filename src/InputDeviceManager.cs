@@ -30,7 +30,7 @@ public class InputDeviceManager : SingletonAsComponent<InputDeviceManager>{
     private Vector2 leftStickForDuck;
 
     public static InputDeviceManager Instance {
-        get { return (InputDeviceManager)_Instance; }
+        get { return _Instance; }
     }
 
     public bool gamepad {

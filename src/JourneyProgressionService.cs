@@ -11,7 +11,7 @@ public class JourneyProgressionService : SingletonAsComponent<JourneyProgression
     {
         get
         {
-            return (JourneyProgressionService)_Instance;
+            return _Instance;
         }
     }
 

@@ -8,7 +8,7 @@ using UnityEngine;
 public class PickupTrackerService : SingletonAsComponent<PickupTrackerService>
 {
     public static PickupTrackerService Instance {
-        get { return (PickupTrackerService)_Instance; }
+        get { return _Instance; }
     }
 
     [SerializeField]

@@ -9,7 +9,7 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public class ProgressMapService : SingletonAsComponent<ProgressMapService>
 {
-    public static ProgressMapService Instance => (ProgressMapService)_Instance;
+    public static ProgressMapService Instance => _Instance;
 
     public enum LoadCommandType
     {

@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 
 public class ProgressMapViewController : SingletonAsComponent<ProgressMapViewController>
 {
-    public static ProgressMapViewController Instance => (ProgressMapViewController)_Instance;
+    public static ProgressMapViewController Instance => _Instance;
 
     // Nodes
     public List<AnimatedNode> nodes;

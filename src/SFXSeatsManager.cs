@@ -10,7 +10,7 @@ public class SFXSeatsManager : SingletonAsComponent<SFXSeatsManager>
     {
         get
         {
-            return (SFXSeatsManager)_Instance;
+            return _Instance;
         }
     }
     #endregion

@@ -13,7 +13,7 @@ public class ScreenCaptureService : SingletonAsComponent<ScreenCaptureService>
 
     public static new ScreenCaptureService Instance {
         get {
-            return ((ScreenCaptureService)_Instance);
+            return _Instance;
         }
     }
 

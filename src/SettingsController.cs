@@ -18,7 +18,7 @@ public class SettingsController : SingletonAsComponent<SettingsController>
     {
         get
         {
-            return (SettingsController)_Instance;
+            return _Instance;
         }
     }
     #endregion

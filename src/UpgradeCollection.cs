@@ -11,7 +11,7 @@ public class UpgradeCollection : SingletonAsComponent<UpgradeCollection>
     {
         get
         {
-            return (UpgradeCollection)_Instance;
+            return _Instance;
         }
     }
 

@@ -35,7 +35,7 @@ public class WorldContainerService : SingletonAsComponent<WorldContainerService>
     {
         get
         {
-            return (WorldContainerService)_Instance;
+            return _Instance;
         }
     }
 

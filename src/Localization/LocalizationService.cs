@@ -6,7 +6,7 @@ namespace Localization
 {
     public class LocalizationService : SingletonAsComponent<LocalizationService>
     {
-        public static new LocalizationService Instance { get { return _Instance as LocalizationService; } }
+        public static new LocalizationService Instance { get { return _Instance; } }
 
         private readonly string KEY_LANGUAGE = "Lang";
 
