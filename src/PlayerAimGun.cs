@@ -618,7 +618,7 @@ public class PlayerAimGun : MonoBehaviour
                     newBullet.GetComponent<BulletScript>().InjectOwnerID(transform.GetInstanceID());
 
                     //big duck upgrade scales the bullet
-                    float newScale = newBullet.transform.localScale.x * (1.0f + ((float)GameStateService.Instance.GetUpgradeStack(Player.upgradeIdx_08_BigDuck) * 0.6f));
+                    float newScale = newBullet.transform.localScale.x * (1.0f + (GameStateService.Instance.GetUpgradeStack(Player.upgradeIdx_08_BigDuck) * 0.6f));
                     newBullet.transform.localScale = new Vector3(newScale, newScale, 0.0f);
 
                     Rigidbody2D rigidbody = newBullet.GetComponent<Rigidbody2D>();
@@ -649,7 +649,7 @@ public class PlayerAimGun : MonoBehaviour
                     newBullet.GetComponent<BulletScript>().InjectOwnerID(transform.GetInstanceID());
 
                     //big duck upgrade scales the bullet
-                    float newScale = newBullet.transform.localScale.x * (1.0f + ((float)GameStateService.Instance.GetUpgradeStack(Player.upgradeIdx_08_BigDuck) * 0.6f));
+                    float newScale = newBullet.transform.localScale.x * (1.0f + (GameStateService.Instance.GetUpgradeStack(Player.upgradeIdx_08_BigDuck) * 0.6f));
                     newBullet.transform.localScale = new Vector3(newScale, newScale, 0.0f);
                     
                     Rigidbody2D rigidbody = newBullet.GetComponent<Rigidbody2D>();
@@ -680,7 +680,7 @@ public class PlayerAimGun : MonoBehaviour
                         newBullet1.GetComponent<BulletScript>().InjectOwnerID(transform.GetInstanceID());
 
                         //big duck upgrade scales the bullet
-                        float newScale1 = newBullet1.transform.localScale.x * (1.0f + ((float)GameStateService.Instance.GetUpgradeStack(Player.upgradeIdx_08_BigDuck) * 0.6f));
+                        float newScale1 = newBullet1.transform.localScale.x * (1.0f + (GameStateService.Instance.GetUpgradeStack(Player.upgradeIdx_08_BigDuck) * 0.6f));
                         newBullet1.transform.localScale = new Vector3(newScale1, newScale1, 0.0f);
 
                         Rigidbody2D rigidbody1 = newBullet1.GetComponent<Rigidbody2D>();

@@ -487,7 +487,7 @@ public class PlayerModeDuck : MonoBehaviour, IPlayerMode
     
     private void StartSpecialSkill() {
         FMODUnity.RuntimeManager.PlayOneShot("event:/Gameplay/SFX/Characters/Normal/KronoGlitchActivate");
-        FMODUnity.RuntimeManager.StudioSystem.setParameterByName("KronoGlitchActivate", (float)0);
+        FMODUnity.RuntimeManager.StudioSystem.setParameterByName("KronoGlitchActivate", 0f);
         usingKronoGlitch = true;
         glitchedMaterial.SetFloat(materialKeyFrequency, materialFrequencyValue);
         this.kronoGlitchFilter.SetActive(true);
@@ -510,7 +510,7 @@ public class PlayerModeDuck : MonoBehaviour, IPlayerMode
         }
 
         FMODUnity.RuntimeManager.PlayOneShot("event:/Gameplay/SFX/Characters/Normal/KronoGlitchDeactivate");
-        FMODUnity.RuntimeManager.StudioSystem.setParameterByName("KronoGlitchActivate", (float)1);
+        FMODUnity.RuntimeManager.StudioSystem.setParameterByName("KronoGlitchActivate", 1f);
         usingKronoGlitch = false;
         glitchedMaterial.SetFloat(materialKeyFrequency, 0f);
         this.kronoGlitchFilter.SetActive(false);

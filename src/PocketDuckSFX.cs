@@ -18,13 +18,13 @@ public class PocketDuckSFX : MonoBehaviour
 
     public void Handle_OnPocketDuckActivation()
     {
-        RuntimeManager.StudioSystem.setParameterByName("InvincibilityONOFF", (float)0);
+        RuntimeManager.StudioSystem.setParameterByName("InvincibilityONOFF", 0f);
         startInvincibilityMusic();
     }
     
     public void Handle_OnPocketDuckDeactivation()
     {
-        RuntimeManager.StudioSystem.setParameterByName("InvincibilityONOFF", (float)1);
+        RuntimeManager.StudioSystem.setParameterByName("InvincibilityONOFF", 1f);
         stopInvincibilityMusic();
     }
     
@@ -48,7 +48,7 @@ public class PocketDuckSFX : MonoBehaviour
     {
         // Resets the global parameter on destroy so invincibility audio does not stay on after
         // this object goes away.
-        RuntimeManager.StudioSystem.setParameterByName("InvincibilityONOFF", (float)1);
+        RuntimeManager.StudioSystem.setParameterByName("InvincibilityONOFF", 1f);
         invincibilityMusicInstance.stop(STOP_MODE.ALLOWFADEOUT);
         invincibilityMusicInstance.release();
     }

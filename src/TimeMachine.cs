@@ -854,7 +854,7 @@ public class TimeMachine : MonoBehaviour
         EditSoulAbsorbedText(soulsAbsorbed);
         // soulsNeeded is at least 1 except on credits and boss levels, where it is 0. There, the
         // float division gives NaN, or 1 once capped energy is 0/0.
-        soulBar.value = ((float)soulsAbsorbed / (float)soulsNeeded);
+        soulBar.value = ((float)soulsAbsorbed / soulsNeeded);
 
         // Only one hide-bar coroutine runs at a time. It waits until the bar is full, so the bar
         // hides on the first complete charge.
