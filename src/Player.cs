@@ -1374,7 +1374,7 @@ public class Player : MonoBehaviour
         // Max fuel is 100 plus 30 per DuckMotion stack, then multiplied by 1.5 per SlowQuack
         // stack. For example, 2 and 1 stacks give (100+60)*1.5 = 240. Fuel is also refilled to
         // full.
-        float fuel =  100f + (30 * GameStateService.Instance.GetUpgradeStack(upgradeIdx_01_DuckMotion));
+        float fuel =  PlayerFuelState.initialMaxFuel + (30 * GameStateService.Instance.GetUpgradeStack(upgradeIdx_01_DuckMotion));
         fuel *= Mathf.Pow(1.5f, (GameStateService.Instance.GetUpgradeStack(upgradeIdx_16_SlowQuack)));
         fuelState.maxFuel = (int)fuel;
         fuelState.currentFuel = fuelState.maxFuel;
