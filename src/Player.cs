@@ -211,7 +211,7 @@ public class Player : MonoBehaviour
     public Action OnFuelChanged;
 
 
-    private bool toggle = true;
+    private bool hudShown = true;
     
     private  Scene activeScene;
     public float chanceToDropHeartOnDeath = 0.5f;
@@ -1133,12 +1133,12 @@ public class Player : MonoBehaviour
                     
                     if (GameStateService.Instance.GetUpgradeStack(upgradeIdx_14_PayDuck) > 0)  // Pay Duck Upgrade
                     {
-                        GameObject explosion1 = Instantiate(ExplosionNoChain, transform.position, Quaternion.identity);
+                        GameObject explosion = Instantiate(ExplosionNoChain, transform.position, Quaternion.identity);
                         // The blast scales with the PayDuck stack: 1 stack gives 1.7x the prefab
                         // scale and 2 stacks give 2.4x. Z scale is set to 0.
-                        float explosion1Size = explosion1.transform.localScale.x *
+                        float explosionSize = explosion.transform.localScale.x *
                                                (1f + GameStateService.Instance.GetUpgradeStack(upgradeIdx_14_PayDuck) * 0.7f);
-                        explosion1.transform.localScale = new Vector3(explosion1Size, explosion1Size, 0f);
+                        explosion.transform.localScale = new Vector3(explosionSize, explosionSize, 0f);
                     }
                 }
                 else
@@ -1393,11 +1393,11 @@ public class Player : MonoBehaviour
         
         for (int i = 0; i < UpgradeCollection.Instance.upgrades.Count; i++)
         {
-            var upgrade = GameStateService.Instance.GetUpgradeStack(i);
+            var stacks = GameStateService.Instance.GetUpgradeStack(i);
 
-            if (upgrade > 0)
+            if (stacks > 0)
             {
-                for (var j = 0; j < upgrade; j++)
+                for (var j = 0; j < stacks; j++)
                 {
                     SpawnDuckling(UpgradeCollection.Instance.upgrades[i], i);
                 }
@@ -1409,8 +1409,8 @@ public class Player : MonoBehaviour
     {
         duckCounter++;
         Vector2 location = new Vector2(transform.position.x + (_index * 0.1f), transform.position.y);
-        GameObject temp = Instantiate(duckling, location, Quaternion.identity);
-        temp.GetComponent<DucklingYoshiEgg>().Initialize(_upgrade, duckCounter, _index);
+        GameObject newDuckling = Instantiate(duckling, location, Quaternion.identity);
+        newDuckling.GetComponent<DucklingYoshiEgg>().Initialize(_upgrade, duckCounter, _index);
     }
 
     /// <summary>
@@ -1714,16 +1714,16 @@ public class Player : MonoBehaviour
     {
         // The HUD is scaled to zero rather than deactivated, so its scripts keep running while it
         // is hidden.
-        if (toggle)
+        if (hudShown)
         {
-            toggle = false;
+            hudShown = false;
             PlayerHud.gameObject.transform.localScale = new Vector3(0.0f, 0.0f, 0.0f);
         }
         else
         {
-            if (!toggle)
+            if (!hudShown)
             {
-                toggle = true;
+                hudShown = true;
                 PlayerHud.gameObject.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
             }
         }
