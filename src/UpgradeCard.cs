@@ -141,10 +141,10 @@ public class UpgradeCard : MonoBehaviour
         pickAnUpgradeUI.PickCard(this);
     }
 
-    public void SetNavigation( Selectable _right, Selectable _lef ) 
+    public void SetNavigation( Selectable _right, Selectable _left ) 
     {
         navigation.selectOnRight = _right;
-        navigation.selectOnLeft = _lef;
+        navigation.selectOnLeft = _left;
         // Down always goes to the reroll button, whatever the card's position.
         navigation.selectOnDown = pickAnUpgradeUI.rerollBtn;
         cardBtn.navigation = navigation;

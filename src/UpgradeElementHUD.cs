@@ -51,9 +51,9 @@ public class UpgradeElementHUD : MonoBehaviour, IPointerEnterHandler, IPointerEx
         background.sprite = ChooseBackground();
     }
 
-    public void SetToolTipReference(Tooltip _tootTip) {
-        tooltipObject = _tootTip.gameObject;
-        toolTipScript = _tootTip;
+    public void SetToolTipReference(Tooltip _toolTip) {
+        tooltipObject = _toolTip.gameObject;
+        toolTipScript = _toolTip;
     }
     
     private Sprite ChooseBackground() {

@@ -63,9 +63,9 @@ public class WeaponView : MonoBehaviour
         player.OnKronoGlitchChange += Handle_OnGlitchChanged;
     }
 
-    private void Handle_OnGlitchChanged(bool obj)
+    private void Handle_OnGlitchChanged(bool _glitchActive)
     {
-        if (obj)
+        if (_glitchActive)
         {
             glitchedMaterial.SetFloat(materialKeyFrequency, materialFrequencyValue);
 
