@@ -147,8 +147,7 @@ public class CanvasUpgradeHUD : MonoBehaviour
         // Height over width, clamped to 0..1. For example 1080/1920 = 0.5625, and square or
         // portrait screens give 1.
         factor = Mathf.Clamp01((float)Screen.height/ Screen.width);
-        var value = curve.Evaluate(factor);
-        layoutGroup.spacing = GetScaling(value);
+        layoutGroup.spacing = GetScaling(curve.Evaluate(factor));
     }
 
     Vector2 GetScaling(float curveValue)

@@ -48,9 +48,7 @@ public class ShootingSystem : MonoBehaviour {
         }
         if (m_IAObject.init == false) return;
 
-        float _dt = Time.deltaTime;
-        
-        ShootValidation(_dt);
+        ShootValidation(Time.deltaTime);
        
     }
 

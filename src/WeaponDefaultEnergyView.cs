@@ -26,8 +26,6 @@ public class WeaponDefaultEnergyView : MonoBehaviour
         filler.fillAmount = player.fuelState.currentFuel / player.fuelState.maxFuel;
         // The edge sits between botPosition and topPosition; a fill of 0.5 puts it halfway.
         float newEdgePosition = Mathf.Lerp( botPosition, topPosition, filler.fillAmount );
-        Vector3 newpos = new Vector3(0, newEdgePosition, 0);
-
-        fillerEdge.localPosition = newpos;
+        fillerEdge.localPosition = new Vector3(0, newEdgePosition, 0);
     }
 }
