@@ -636,10 +636,10 @@ public class PlayerAimGun : MonoBehaviour
                 }
                 else if (GameStateService.Instance.GetUpgradeStack(Player.upgradeIdx_18_Duckannon) > 0)
                 {
-                    // Spread step in degrees: 57.29578 converts 0.3 radians to degrees, split into
+                    // Spread step in degrees: 0.3 radians converted to degrees, split into
                     // stack+1 gaps. Example: stack 2 gives 17.19/3 ≈ 5.73 degrees per extra
                     // bullet.
-                    var degreePerShot = 57.29578f * (0.3f / (GameStateService.Instance.GetUpgradeStack(Player.upgradeIdx_18_Duckannon) + 1));
+                    var degreePerShot = Mathf.Rad2Deg * (0.3f / (GameStateService.Instance.GetUpgradeStack(Player.upgradeIdx_18_Duckannon) + 1));
 
                     //first instance of middle shot bullet 
                     GameObject newBullet = Instantiate(ActiveBullet,
