@@ -266,7 +266,7 @@ public class SettingsController : SingletonAsComponent<SettingsController>
 
 
     /// <summary>
-    /// Wraps below 0 to 9, so the range 0..9 must match the eSupportedLanguage values.
+    /// Wraps below 0 to the last language.
     /// </summary>
     public void PrevLanguage()
     {
@@ -274,7 +274,7 @@ public class SettingsController : SingletonAsComponent<SettingsController>
         int language = (int)m_Current;
         language--;
 
-        if (language < 0) language = 9;
+        if (language < 0) language = (int)Localization.eSupportedLanguage.MAX - 1;
         ChangeLanguage(language);
     }
 
@@ -284,8 +284,7 @@ public class SettingsController : SingletonAsComponent<SettingsController>
         int language = (int)m_Current;
         language++;
 
-        // Index 10 wraps back to 0.
-        if (language >= 10) language = 0;
+        if (language >= (int)Localization.eSupportedLanguage.MAX) language = 0;
         ChangeLanguage(language);
     }
 
