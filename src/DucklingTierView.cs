@@ -40,7 +40,7 @@ public class DucklingTierView : MonoBehaviour
         progress.text = $"{count}/{upgrades.Count}";
         // A tier with no upgrades divides 0 by 0, and because the counts then match it still
         // reports the tier complete.
-        filler.fillAmount = ((float)count/(float)upgrades.Count);
+        filler.fillAmount = ((float)count/upgrades.Count);
 
         if(count == upgrades.Count)
         {

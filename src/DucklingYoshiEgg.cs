@@ -145,9 +145,9 @@ public class DucklingYoshiEgg : MonoBehaviour
 
                 // Aims one unit short of the recorded point so the duckling stops behind it
                 // instead of on it.
-                Vector2 dir = ((Vector2)targetPos - (Vector2)new Vector2(this.transform.position.x, this.transform.position.y)).normalized;
+                Vector2 dir = (targetPos - new Vector2(this.transform.position.x, this.transform.position.y)).normalized;
                 // Moves at most 20 units per second toward that point.
-                transform.position = Vector2.MoveTowards(transform.position, targetPos - (Vector2) dir, Time.deltaTime * 20);
+                transform.position = Vector2.MoveTowards(transform.position, targetPos - dir, Time.deltaTime * 20);
             }
         }
     }
