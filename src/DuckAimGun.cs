@@ -125,10 +125,9 @@ public class DuckAimGun : MonoBehaviour
         else {
             Vector3 mouseWorldPosition = CodeMonkey.Utils.UtilsClass.GetMouseWorldPosition();
             Vector3 aimGunEndPointPosition = aimGunEndPointTransform.position;
-            Vector3 shootDirV3 = mouseWorldPosition;
             // Mouse shots aim from the gun end point, while the rotation above aims from the gun
             // pivot.
-            shootDir = (shootDirV3 - aimGunEndPointPosition).normalized;
+            shootDir = (mouseWorldPosition - aimGunEndPointPosition).normalized;
             
         }
         gunAnimator.SetTrigger("Shoot");
