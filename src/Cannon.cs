@@ -38,7 +38,7 @@ public class Cannon : MonoBehaviour
 
     [SerializeField] private GameObject objectForSound;
 
-    [@SerializeField] private Transform owner;
+    [SerializeField] private Transform owner;
     private Player player;
     private CircleCollider2D circleCollider;
 
