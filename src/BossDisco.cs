@@ -55,12 +55,12 @@ public class BossDisco : MonoBehaviour
     private void Awake()
     {
         lightSaberDC = new LightSaberDamageControl(lightSaberCooldown);
-        FMOD.Studio.PARAMETER_DESCRIPTION param;
-        RuntimeManager.StudioSystem.getParameterDescriptionByName("DiscoBossHealth", out param);
-        DiscoBossHealthParamID = param.id;
-        FMOD.Studio.PARAMETER_DESCRIPTION param2;
-        RuntimeManager.StudioSystem.getParameterDescriptionByName("BossDamageComboHit", out param2);
-        BossDamageComboHitID = param2.id;
+        FMOD.Studio.PARAMETER_DESCRIPTION healthParam;
+        RuntimeManager.StudioSystem.getParameterDescriptionByName("DiscoBossHealth", out healthParam);
+        DiscoBossHealthParamID = healthParam.id;
+        FMOD.Studio.PARAMETER_DESCRIPTION comboHitParam;
+        RuntimeManager.StudioSystem.getParameterDescriptionByName("BossDamageComboHit", out comboHitParam);
+        BossDamageComboHitID = comboHitParam.id;
     }
 
     // Start is called before the first frame update

@@ -326,8 +326,8 @@ public class Cannon : MonoBehaviour
         {
             if (owner != null)
             {
-                BulletScript b = other.gameObject.GetComponent<BulletScript>();
-                if (owner.GetInstanceID() == b.OwnerID) {
+                BulletScript bullet = other.gameObject.GetComponent<BulletScript>();
+                if (owner.GetInstanceID() == bullet.OwnerID) {
                     return;
                 }
             }

@@ -56,11 +56,11 @@ public class Duckling : MonoBehaviour {
     private void FixedUpdate()  // rotacion del bicho
     {
         // The 0.01 dead zone keeps tiny path jitter from flipping the sprite back and forth.
-        bool condition1 = aiPath.desiredVelocity.x >= 0.01f && !enemyIsFacingRight;
-        bool condition2 = aiPath.desiredVelocity.x <= -0.01f && enemyIsFacingRight;
+        bool shouldFaceRight = aiPath.desiredVelocity.x >= 0.01f && !enemyIsFacingRight;
+        bool shouldFaceLeft = aiPath.desiredVelocity.x <= -0.01f && enemyIsFacingRight;
         
-        if (condition1) { Flip(); }
-        else if (condition2) { Flip(); }
+        if (shouldFaceRight) { Flip(); }
+        else if (shouldFaceLeft) { Flip(); }
     }
 
     public void Flip() {

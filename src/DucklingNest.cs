@@ -155,11 +155,11 @@ public class DucklingNest : MonoBehaviour
 
             // Progress along the leg from 0 to 1, shaped by the state's curve, e.g. 0.5 s into a 2
             // s leg gives 0.25 before the curve.
-            float e = flyingETA / expectedDuration;
-            float c = curCurve.Evaluate(e);
+            float progress = flyingETA / expectedDuration;
+            float curvedProgress = curCurve.Evaluate(progress);
 
             animFlying.renderer.flipX = previousTarget.position.x < nextTarget.position.x;
-            movablePivot.position = Vector3.Lerp(previousTarget.position, nextTarget.position, c);
+            movablePivot.position = Vector3.Lerp(previousTarget.position, nextTarget.position, curvedProgress);
         }
     }
 

@@ -36,14 +36,14 @@ public class EnemyCounter : MonoBehaviour
            hasFirstEnemyBeenKilled = false;
         }
 
-        public void CountEnemies(int x)
+        public void CountEnemies(int amount)
         {
             // A negative count is a kill; it is recorded before the total is changed.
-            if (x < 0)
+            if (amount < 0)
             {
                 enemyKilled();
             }
-            currentNumberOfEnemies += x;
+            currentNumberOfEnemies += amount;
         }
 
         private void enemyKilled()

@@ -159,15 +159,15 @@ public class EnemyPortal : MonoBehaviour, IEntitySpawner
     /// Scaling the portal would move the child detection point, so its world position is saved and
     /// restored to keep the spawn radius centre fixed. Without one, only the scale is set.
     /// </summary>
-    public void SetLocalScale(Vector3 s)
+    public void SetLocalScale(Vector3 scale)
     {
         if (detectionRadiusCenterPoint == null)
         {
-            transform.localScale = s;
+            transform.localScale = scale;
             return;
         }
         Vector3 radHolder = detectionRadiusCenterPoint.position;
-        transform.localScale = s;
+        transform.localScale = scale;
         detectionRadiusCenterPoint.position = radHolder;
     }
 

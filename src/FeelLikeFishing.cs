@@ -56,9 +56,9 @@ public class FeelLikeFishing : MonoBehaviour
         {
             // Upper bound is exclusive, so this picks 0 to 4; fishes and fishStrings need at least
             // five entries, in matching order.
-            int v = Random.Range(0, 5);
-            fishSR.sprite = fishes[v];
-            resultTxt.text = fishStrings[v];
+            int fishIndex = Random.Range(0, 5);
+            fishSR.sprite = fishes[fishIndex];
+            resultTxt.text = fishStrings[fishIndex];
         }
         else
         {

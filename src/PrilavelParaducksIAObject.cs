@@ -157,8 +157,8 @@ public class PrilavelParaducksIAObject : MonoBehaviour
 	/// </summary>
 	private void OnTriggerEnter2D(Collider2D other) {
 		if(other.gameObject.CompareTag(TagsConstants.DUCKINATOR_TAG)) {
-			Duckinator _d = other.gameObject.GetComponent<Duckinator>();
-			if(_d != null && _d.IsWaitingForAI) {
+			Duckinator _duckinator = other.gameObject.GetComponent<Duckinator>();
+			if(_duckinator != null && _duckinator.IsWaitingForAI) {
 				RuntimeManager.PlayOneShotAttached("event:/Gameplay/SFX/Characters/Normal/PlayerDeadAIBot", objectForSound);
 				isBlocked = true;
 				init = false;
@@ -167,7 +167,7 @@ public class PrilavelParaducksIAObject : MonoBehaviour
 				animator.SetBool(strIsWalking, false);
 				animator.SetBool(strIsShocking, true);
 				aim.SetActive(false);
-				_d.CaptureIA(transform, ()=> Hide());
+				_duckinator.CaptureIA(transform, ()=> Hide());
 			}
 		}else if(other.gameObject.CompareTag(TagsConstants.BULLET_TAG) || other.gameObject.CompareTag(TagsConstants.ENEMY_TAG)) {
 			shield.SetActive(true);

@@ -33,10 +33,10 @@ public class endlessModeRounds : MonoBehaviour
         if (playerIsAlive == true)
         {
             roundText.text = currentRound.ToString();
-            foreach (endlessSpawner i in CoreSpawners)
+            foreach (endlessSpawner spawner in CoreSpawners)
             {
                 // Pushes the round number to every core spawner each frame.
-                i.currentRound = currentRound;
+                spawner.currentRound = currentRound;
             }
 
             if (readyForNextRound == true)
@@ -57,9 +57,9 @@ public class endlessModeRounds : MonoBehaviour
             currentRound++;
             roundText.text = currentRound.ToString();
             roundDuration++;
-            foreach (endlessSpawner i in CoreSpawners)
+            foreach (endlessSpawner spawner in CoreSpawners)
             {
-                i.SpawnPortal();
+                spawner.SpawnPortal();
             }
             readyForNextRound = true;
 
@@ -85,9 +85,9 @@ public class endlessModeRounds : MonoBehaviour
             currentRound++;
             roundText.text = currentRound.ToString();
             roundDuration=roundDuration + 3;
-            foreach (endlessSpawner i in CoreSpawners)
+            foreach (endlessSpawner spawner in CoreSpawners)
             {
-                i.SpawnPortal();
+                spawner.SpawnPortal();
             }
             readyForNextRound = true;
 
