@@ -90,15 +90,15 @@ public class AIChain : MonoBehaviour {
 			Vector3 targetPos = player.transform.position - transform.position;
 			Vector2 ownPos = Vector2.zero;
 
-			float value = (hookEta/hookDuration);
-			Vector2 realTargetPos = Vector2.Lerp(ownPos, targetPos, value);
+			float hookProgress = (hookEta/hookDuration);
+			Vector2 realTargetPos = Vector2.Lerp(ownPos, targetPos, hookProgress);
 
 			bool updatePoints = hookEta >= hookDuration;
 			simulator.UpdateSim(new Vector2(realTargetPos.x, realTargetPos.y), ownPos, updatePoints, dt);
 			int toCollapse = 0;
 			// Links are only collapsed once the hook has fully landed, so the chain does not
 			// shorten while it is still shooting out.
-			if (value > 0.99f) {
+			if (hookProgress > 0.99f) {
 				toCollapse = GetLinksToCollapseForDistance(targetPos.magnitude);
 			}
 			simulator.CompactLinks(toCollapse);

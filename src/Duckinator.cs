@@ -315,8 +315,8 @@ public class Duckinator : MonoBehaviour
             _eta += Time.deltaTime;
             // Fraction of the drag; it can pass 1 on the last frame, so the curve should clamp or
             // be flat past 1.
-            float dragDuration = _eta / _duration;
-            _drag.position = Vector3.Lerp(_from, _to, dragAnimCurve.Evaluate(dragDuration));
+            float dragProgress = _eta / _duration;
+            _drag.position = Vector3.Lerp(_from, _to, dragAnimCurve.Evaluate(dragProgress));
 
             // The do-while runs at least one frame even when _duration is zero or less.
             yield return 0;

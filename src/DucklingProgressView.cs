@@ -16,7 +16,7 @@ public class DucklingProgressView : MonoBehaviour
     private void Start()
     {
         List<Upgrade> upgradesList = UpgradeCollection.Instance.upgrades;
-        int countIndex = 0;
+        int countIndexA = 0;
         int countIndexB = 0;
         int countIndexS = 0;
         for (int i = 0; i < upgradesList.Count; i++)
@@ -29,7 +29,7 @@ public class DucklingProgressView : MonoBehaviour
                     ducklingsB[countIndexB++].Initialize(upgradesList[i], pathContainerB);
                     break;
                 case UpgradeTier.A:
-                    ducklingsA[countIndex++].Initialize(upgradesList[i], pathContainerA);
+                    ducklingsA[countIndexA++].Initialize(upgradesList[i], pathContainerA);
                     break;
                 case UpgradeTier.S:
                     ducklingsS[countIndexS++].Initialize(upgradesList[i], pathContainerS);

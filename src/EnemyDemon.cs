@@ -287,8 +287,8 @@ public class EnemyDemon : Enemy
 	public IEnumerator shootCoroutine()
 	{
 		// The particles follow windUpParticlesPos because they are parented to it.
-		Transform transform = Instantiate(windUpParticles, windUpParticlesPos.position, windUpParticlesPos.rotation).transform;
-		transform.parent = windUpParticlesPos.transform;
+		Transform particles = Instantiate(windUpParticles, windUpParticlesPos.position, windUpParticlesPos.rotation).transform;
+		particles.parent = windUpParticlesPos.transform;
 		
 		demonDuckWindUpSFX.Play();
 		yield return new WaitForSeconds(shootingDelay);
