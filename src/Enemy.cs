@@ -344,7 +344,7 @@ public class Enemy : MonoBehaviour
 		}
 		else if (other.gameObject.CompareTag(TagsConstants.BULLET_GIGA_LASER_TAG))
 		{
-			TakeDamage(1);
+			TakeDamage(defaultDamage);
 		}
 	}
 
@@ -352,7 +352,7 @@ public class Enemy : MonoBehaviour
 	{
 		if (other.gameObject.CompareTag(TagsConstants.DISCOBALL_TRIGGER_TAG))
 		{
-			TakeDamage(1);
+			TakeDamage(defaultDamage);
 		}
 		else if (other.gameObject.CompareTag(TagsConstants.EXPLOSION_NO_CHAIN_TAG))
 		{

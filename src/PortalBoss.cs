@@ -162,7 +162,7 @@ public class PortalBoss : MonoBehaviour
     {
         if (other.gameObject.CompareTag("Bullet"))
         {
-            int damage = 1;
+            int damage = defaultDamage;
             BulletScript DamageTypeScript = other.gameObject.GetComponent<BulletScript>();
             if (DamageTypeScript != null)
             {
@@ -179,21 +179,21 @@ public class PortalBoss : MonoBehaviour
     {
         if (other.gameObject.CompareTag("DiscoBallTrigger"))
         {
-            TakeDamage(1);
+            TakeDamage(defaultDamage);
             Instantiate(damageEffect, transform.position, Quaternion.identity);
             Instantiate(enemySpawnee, other.transform.position, Quaternion.identity);
         }
 
         else if (other.gameObject.CompareTag("ExplosionNoChain"))
         {
-            TakeDamage(1);
+            TakeDamage(defaultDamage);
             Instantiate(damageEffect, transform.position, Quaternion.identity);
             Instantiate(enemySpawnee, other.transform.position, Quaternion.identity);
         }
 
         else if (other.gameObject.CompareTag("RiftSlasher"))
         {
-            TakeDamage(1);
+            TakeDamage(defaultDamage);
             Instantiate(damageEffect, transform.position, Quaternion.identity);
             Instantiate(enemySpawnee, other.transform.position, Quaternion.identity);
         }
@@ -209,7 +209,7 @@ public class PortalBoss : MonoBehaviour
             }
 
             _gigaLaserGUIDs.Add(trId);
-            int damage = 1;
+            int damage = defaultDamage;
             BulletScript DamageTypeScript = other.gameObject.GetComponent<BulletScript>();
             if (DamageTypeScript != null)
             {
@@ -226,7 +226,7 @@ public class PortalBoss : MonoBehaviour
             // Entering deals one hit at once; further hits while staying inside are paced by the
             // saber damage controller.
             lightSaberDC.OnEnter();
-            TakeDamage(1);
+            TakeDamage(defaultDamage);
         }
     }
 
@@ -236,7 +236,7 @@ public class PortalBoss : MonoBehaviour
         {
             if (lightSaberDC.OnStay())
             {
-                TakeDamage(1);
+                TakeDamage(defaultDamage);
             }
 
             return;
